@@ -5,6 +5,11 @@ using Zalretra.Utilities;
 using Zalretra.GamePlayer;
 using Zalretra.GameManager;
 
+public enum AlertType { kAlertTypeSimple, kAlertTypeWithImage, KAlertTypeInviteFriends, KAlertTypeAchievementUnlock, KAlertTypeLikeUs, KAlertTypeRateNow, KAlertTypeAlertWithLifeIndicator, kAlertTypeFollower, kAlertTypeRewardVideo }
+public enum AlertCloseStatus { kAlertCloseStatusOk, kAlertCloseStatusCancel }
+public enum AlertCloseButtonStatus { kDisplayClose, kDisplayNoClose, kDisplayNoCloseNoAction }
+public interface AlertBackgroundSpriteProvider { UISprite GetBackgroundSprite(); }
+
 /// <summary>
 /// Drives one alert at a time. A caller sets m_alertType, calls Init or InitAlertWithImage, then
 /// Show. Closing runs through Dismiss, a 0.3 second scale tween, then postCloseDialog, which fires

@@ -8,6 +8,8 @@ using Zalretra.GameEngine;
 using Zalretra.GameManager;
 using Zalretra.LocalizationManager;
 
+public enum OfferLocation { kOfferLocationGameScreen = 0, kOfferLocationLevelIntro = 1, kOfferLocationLevelFail = 2, kOfferLocationLevelMap = 3, kOfferLocationReward = 4 }
+
 /**
  * Booster Offer IAP Dialog is a dialog which gets shown when the user has finished all his boosters, so instead
  * of the standard popup the user is presented with a graphics presentation

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;using System.Collections.Generic;
 using System;
-using Zalretra.GemManager;
 using Zalretra.GameManager;
 using Zalretra.GamePlayer;
 using Zalretra.Utilities;

@@ -2,13 +2,10 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Zalretra.GameResource;
 using Zalretra.GamePlayer;
 using Zalretra.GameEngine;
 using Zalretra.GameManager;
-using Zalretra.MetagameManager;
 using Zalretra.Utilities;
-using Zalretra.Dialogs;
 
 public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
 {

@@ -1,10 +1,7 @@
 using UnityEngine;
 using MiniJSON;
-using UI;
-using Zalretra.Model;
 using Zalretra.GameEngine;
 using Zalretra.Utilities;
-using Zalretra.ScreenManager;
 using Zalretra.GameManager;
 
 public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider

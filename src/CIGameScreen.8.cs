@@ -7,38 +7,6 @@ using Zalretra.GameEngine;
 using Zalretra.LocalizationManager;
 
 public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider {
-	public AudioClip mClickSound;
-	public AudioClip mGreenTileSFX;
-	public AudioClip mSuperTileSFX;
-	public AudioClip mGoldTileSFX;
-	public AudioClip mScoreUpdateSFX;
-	public GameObject mGridObject;
-	public GameObject mScoreObject;
-	public GameObject mWordObject;
-	public GameObject mWordScoreObject;
-	public GameObject mTimeObject;
-	public GameObject mMoveObject;
-	public GameObject mScoreAnimateObject;
-	public GameObject mHintScoreAnimateObject;
-	public GameObject mTimeScoreAnimateObject;
-	public GameObject mMoveScoreAnimateObject;
-	public GameObject mGreenScoreAnimateObject;
-	public GameObject mSuperScoreAnimateObject;
-	public GameObject mGoldScoreAnimateObject;
-	public GameObject mLevelMapObject;
-    
-    bool isIphone ;
-    public GameObject mCombopackObject;
-	public GameObject mGameScreen;
-
-	/// <summary>
-	/// Score currently shown on screen. Each bonus method adds its bonus here before calling
-	/// updateScoreTo, which counts up from mDisplayScore - bonus to mDisplayScore.
-	/// </summary>
-	int mDisplayScore;
-	bool mGamePaused;
-
-	GameObject mRacingFriend;
 	
 	void animateMovesBonus(){
 		CIUtilities.PlaySound(mClickSound);

@@ -8,7 +8,6 @@ using Zalretra.GameManager;
 using Zalretra.NGUI;
 using Zalretra.GamePlayer;
 using Zalretra.Constants;
-using Zalretra.Analytics;
 using Zalretra.LocalizationManager;
 using Zalretra.Utilities;
 using P31.Integration;

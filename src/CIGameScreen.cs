@@ -12,13 +12,6 @@ using UnityEngine;
 
 public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
 {
-	enum StarAnimationState
-	{
-		eAnimatingStar1 = 0,
-		eAnimatingStar2,
-		eAnimatingStar3,
-	}
-
 	CIGameScreen.CIDropPanelState mDropPanelState;
 	float mSavedTimeScale;
 	public AudioClip mClickSound;

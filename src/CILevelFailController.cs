@@ -8,9 +8,10 @@ using Zalretra.LocalizationManager;
 using Zalretra.Utilities;
 using Zalretra.ResolutionSwitchController;
 
+public delegate void AlertDelegate(AlertCloseStatus closeStatus);
+
 public class CILevelFailController : MonoBehaviour
 {
-	public delegate void AlertDelegate(AlertCloseStatus closeStatus);
 	
 	public GameObject mLevelFailReasonGraphic = null;
 	public GameObject mLevelFailReasonLabel = null;

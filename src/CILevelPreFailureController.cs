@@ -2,10 +2,8 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Zalretra.GamePlayer;
-using Zalretra.SoundManager;
 using Zalretra.GameEngine;
 using Zalretra.GameManager;
-using Zalretra.ResourceManager;
 using Zalretra.LocalizationManager;
 
 

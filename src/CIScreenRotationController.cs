@@ -4,9 +4,6 @@ using Zalretra.GamePlayer;
 using Zalretra.Utilities;
 using Zalretra.Constants;
 using Zalretra.GameEngine;
-using Zalretra.SoundManager;
-using Zalretra.AchievementManager;
-using Zalretra.Localisation;
 using Zalretra.ResolutionSwitchController;
 
 public class CIScreenRotationController : MonoBehaviour {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Zalretra.SoundManager;
 using Zalretra.Utilities;
 using Zalretra.GamePlayer;
 using Zalretra.GameManager;

@@ -5,11 +5,8 @@ using System.Collections.Generic;
 using Zalretra.GameManager;
 using Zalretra.GamePlayer;
 using Zalretra.LocalizationManager;
-using Zalretra.ParseBridge;
-using Zalretra.UIFoundation;
 using Zalretra.GameEngine;
 using Zalretra.ResolutionSwitchController;
-using Zalretra.EventManager;
 using Zalretra.Utilities;
 
 public class DailyBonusController : MonoBehaviour {

@@ -5,6 +5,12 @@ using Prime31;
 using Zalretra.GamePlayer;
 using Zalretra.GameManager;
 
+public enum FbLoginState { LoginSuccessfull, LoginFailedGeneric, LoginFailedNoNetwork, LoginFailedPermissionDenied, LoginFailedLoginCancelled }
+public enum FbUserState { Online, Offline }
+public enum FbRequestType { Login, GetFriends, GetFriendsDetails, GetFriendsInstalled, GetMyDetails, GetUserState, SubmitScore, PostScoreWithScreenShot, TellAFriend }
+public enum FacebookEventType { kFbEventSimple, kFbEventWithParameter }
+public enum FacebookEvent { kFbCompletedSessions, kFbGamesPlayed, kFbIPadPlayers, kFbIPhonePlayers, kFbLevelCompleted, kFbPaywallCompletion, kFbLoggedIn, kFbFriendsCount, kBoltSinks, kFbELifeRequests, kFbEMovesSent, kGameVersion, kFbEOfferPackShown, kFbOfferPackPurchased, kFbFirstPurchase, kPurchases, kFbEShares, kLocationEnabled, kFbETest }
+
 //This class handles all Facebook specific functionality like Login,PostingScore and LogEvents.
 
 public class FacebookInterface : MonoBehaviour

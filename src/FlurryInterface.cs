@@ -3,6 +3,12 @@ using System.Linq;
 using System.Collections.Generic;
 using Prime31;
 
+public enum FlurryEventType { kFlurryEventSimple, kFlurryEventWithParameter }
+public enum FlurryEvent
+{
+	kFETest, kFELaunchPlay, kFESettings, kFELevelRanking, kFEGamesPlayed, kFELevelFailure, kFEPopularPacks, kFEVirality, kFEAbout, kFELevelProgression, kFELevelPassedEasy, kFELevelPassedMedium, kFELevelPassedHard, kFELevelCompleteByDay, kFEPurchaseByLevel, kFEPurchaseByDay, kFETrophies, kFELevelFailureDetailed, kFELocation, kFEPaywallAttempts, kFEPaywallSuccess, kFEExtraLife, kFELevelTarget, kFEPaywallPurchaseByDay, kFELifeRequest, kFEMovesSent, kFEPushNotification, kFEPushNotificationDialogue, kFESuccessTiming, kFEFailureTiming, kFEVCPaywallSuccess, kFEVCLevelCompleteByDay, kFEVCGamesPlayed, kFEVCPopularPacks, kFEPaywallDetailed, kFEGameRestart, kFELevelComplete, kFEiPadPlayer, kFEiPhonePlayer, kFEGroupDevice, kFEPurchaseWithBolts, kFEBoltPurchase, kFEOfferPackShown, kFEOfferPackPurchased, kFEFacebookOffer, kFEFacebookLoginBonus, kThemes, kFEGCLogin, kFEFacebookLogin, kFEInvite, kFELevelRankingNew, kFELevelStartBoosterNew, kFEInGameBoosterNew, kFELevelFailureNew, kFELevelPassedEasyNew, kFELevelPassedMediumNew, kFELevelPassedHardNew, kFELevelFailureDetailedNew, kFEGameLossBoosterNew, kFELevelTargetNew, kFEN_IAP_Purchases, kFEN_GS_Tips_Shown, kFEN_GC_Tips_Shown, kFEN_GS_Tips_Purchased, kFEN_GC_Tips_Purchased, kFE_Level_Vs_Bolts, kFollowing, kUnFollowing, kLevelMapTaps, kFEN_Daily_Bonus, kFreeBoltCredit, kFAQUrl, kFEN_Grid_Rotations, kZodiacButtonTaps, kFETutorialTaps, kFETutorial, kRateNowClicked, kLikeUsClicked, kOutOfLifeShown, kFEN_Offer_Pack_Shown, kFEN_Offer_Pack_Purchased, kFEN_Booster_with_Bolts, kFEN_Games_Passed_VHard, kFEChartboostRequest, kFEChartboostClicks, kFEChartboostImpressions, kFEAdMobRequest, kFEAdMobImpressions, kFEAdMobClicks, kFESupersonicRequest, kFESupersonicClicked, kFESupersonicShown, kFESupersonicCompletedViews, kFEBoltStoreOpen
+}
+
 /// <summary>
 /// Keys holding "{0}" and "{1}" must go through LogLevelBasedEvent, and "{0}"-only keys through
 /// LogLevelCompletedEvent. Otherwise the braces are sent literally. The leading "[...] " part is

@@ -2,6 +2,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Zalretra.Utilities;
+
+public enum FollowerCellStatus { kNone, kFollow, kUnFollow, kLimitReached, kMySelf }
 public class FollowersCell : MonoBehaviour {
 	private FollowerCellStatus mStatus;
 	private string mFbId;

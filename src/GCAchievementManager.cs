@@ -7,6 +7,12 @@ using Zalretra.Utilities;
 using MiniJSON;
 using UnityEngine;
 
+public enum GCAchievementTriggeringCondition
+{
+	kWordWithGreenTiles, kWordWithGoldTiles, kWordWithSuperTiles, kWordWithGreenGoldSuperTile, kWordSix, kWordSeven, kWordEight, kWordNine, kWordTen, kLoginFB, kDestroyer, kGreenParadise, kGoldMiner, kSuperStriker, kVoweless, kPalindromist, kSixer, kWinningStreak, kLastHope, kFantasticFour, kTopNotch, kCompleteAries, kCompleteTaurus, kCompleteGemini, kCompleteCancer, kCompleteLeo, kCompleteVirgo, kCompleteLibra, kCompleteSagittarius, kCompleteScorpius, kCompleteCapricorn, kCompleteAquarius, kCompletePisces, k10Crown, k25Crown, k50Crown, k75Crown, k100Crown
+}
+public enum AchievementParam { kAchievementParamName, kAchievementParamDescription, kAchievementParamCompletedDescription, kAchievementParamAID, kAchievementParamID, kAchievementParamIsCompleted, kAchievementParamProgress, kAchievementParamTarget, kAchievementParamImagePath, kAchievementParamHeaderID, kAchievementParamDetailID, kAchievementParamIsClaimed }
+
 public class GCAchievementManager : MonoBehaviour
 {
 	private Dictionary<string, object> m_configDict;

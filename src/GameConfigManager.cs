@@ -9,6 +9,12 @@ using Zalretra.Utilities;
 using Zalretra.GameManager;
 using Zalretra.LocalizationManager;
 
+public enum ABTestType { kTypeA = 0, kTypeB = 1, testTypeLevelMenuHashPagerTest, kABTestIAP = kTypeA, kABTestReal = kTypeA, kABTestIAPOnly = kTypeA }
+public enum ABTestCase { kBoltOrReal = 1 }
+public enum UserType { kUnknown = 0, kMinnow = 1, kDolphin = 2, kWhale = 3, kNonSpender = 4, kAll }
+public enum OfferType { kAll = 0, kMinnow = 1, kNonSpenderStruggler = 4, kNonSpenderSkilled = 5, k1DayRetention = 6, k3DayRetention = 7, k7DayRetention = 8, kFBLoggedIn = 9, kFBNotLoggedIn = 10 }
+public static class LetterDifficultyTestType { public const ABTestType kNormalTestCase = ABTestType.kTypeA; }
+
 public class GameConfigManager : MonoBehaviour
 {
 	static GameConfigManager s_globalRef = null;

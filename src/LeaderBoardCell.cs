@@ -8,6 +8,8 @@ using Zalretra.LocalizationManager;
 using Zalretra.GamePlayer;
 using Zalretra.GameManager;
 
+public delegate void LeaderboardDelegate();
+
 public class LeaderboardCell : MonoBehaviour
 {
 	/// <summary>

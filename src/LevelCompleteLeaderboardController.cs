@@ -4,7 +4,6 @@ using System;
 using Zalretra.GameManager;
 using Zalretra.GamePlayer;
 using System.Linq;
-using Zalretra.GameSound;
 
 /// <summary>
 /// Builds the level-complete leaderboard from the level-begin screen's list, the server or the

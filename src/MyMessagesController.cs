@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Zalretra;
 using Zalretra.LocalizationManager;
-using Zalretra.DataManagement.ConfigurationManager;
 using Zalretra.GamePlayer;
 using Zalretra.GameManager;
 using Zalretra.Utilities;

@@ -9,6 +9,20 @@ using MiniJSON;
 using System;
 using System.Collections.Generic;
 
+public enum PowerupType { kPowerupTypeBooster = 0, kPowerupTypeStratergizer = 1, kPowerupTypeSaveMe = 2, kPowerupTypeComboPack = 3 }
+public enum PowerupParam { kPowerupParamName, kPowerupParamProductID, kPowerupParamValue, kPowerupParamImage, kPowerupParamUsage, kPowerupParamPrice, kPowerupParamVirtualPrice, kPowerupParamUseVirtualPrice, kPowerupParamID, kPowerupParamBenefits }
+public enum PowerupConfigType { kPowerupConfigLevelBegin, kPowerupConfigInGame, kPowerupConfigLevelLost, kPowerupConfigComboPack }
+public enum PowerupBoosterType { kPowerupBoosterTypeGreenTile = 1, kPowerupBoosterTypeGoldTile, kPowerupBoosterTypeSuperTile, kPowerupBoosterTypeGreenGoldTile, kPowerupBoosterTypeGreenSuperTile, kPowerupBoosterTypeGoldSuperTile, kPowerupBoosterTypeGreenGoldSuperTile, kPowerupBoosterTypeWildCard }
+public enum PowerupStratergizerType { eNone = 0, kPowerupStratergizerTypeReplacer, kPowerupStratergizerTypeShuffle, kPowerupStratergizerTypeDischarger, kPowerupStratergizerTypeShrinker, kPowerupStratergizerTypeSwapper, kPowerupStratergizerTypeTimeFreeze, kPowerupStratergizerTypeRefill }
+public enum PowerupSaveMeType
+{
+	kPowerupSaveMeType3Moves = 1, kPowerupSaveMeType5Moves, kPowerupSaveMeTypeResetTimedTiles, kPowerupSaveMeTypeNewLife, kPowerupSaveMeType10Sec, kPowerupSaveMeType2Rows, kPowerupSaveMeTypeAddMovesToTile,
+	kPowerupSaveMeTypeRegular = kPowerupSaveMeType5Moves, kPowerupSaveMeTypeTimeTile = kPowerupSaveMeTypeResetTimedTiles, kPowerupSaveMeTypeTimeOut = kPowerupSaveMeType10Sec,
+	kPowerupSaveMeTypeBoardFull = kPowerupSaveMeType2Rows, kPowerupSaveMeTypeMoveTile = kPowerupSaveMeTypeAddMovesToTile
+}
+public enum PowerupId { kPowerupId_SaveMe = 4 }
+public delegate void IAPDialogDelegate();
+
 public class PowerupManager : MonoBehaviour
 {
 	

@@ -7,6 +7,8 @@ using Zalretra.ResolutionSwitchController;
 /// <summary>
 /// Push notification prompt that slides in and rocks a bell until closed.
 /// </summary>
+public delegate void NotificationDelegate();
+
 public class PushNotificationAnimation : MonoBehaviour {
 	
 	//Gameobjects for Animation.

@@ -10,6 +10,10 @@ using System.Text;
 using System.IO;
 using Zalretra.Utilities;
 
+public enum eResponseStatus { Success = 1, FailedToConnect }
+[System.Flags]
+public enum SaveProfileDataType { Powerup = 1, Achievement = 2, Progress = 4, PayWall = 8 }
+
 
 /// <summary>
 /// Each member is sent as the integer message_type, starting at 1. Reordering or inserting members

@@ -1,6 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
 
+public enum SocialItemType { kSocialItemTypeExtraMoves, kSocialItemTypeLives, kSocialItemTypePaywall, kSocialItemTypeFollowing }
+public enum SocialItemState { kSocialItemStateRequest, kSocialItemStateAproved, kSocialItemStateRequestSent }
+
 public class SocialItemManager : MonoBehaviour
 {
 	private const string kSocialItemPaywall 			= "paywall";

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Zalretra.Network;
 
 /// <summary>
 /// Drifts the backdrop to x 0.25 and back every 15 seconds, forever.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using Zalretra.Network;
 using Zalretra.GamePlayer;
 using Zalretra.Utilities;
 

@@ -7,6 +7,11 @@
   using System;
   using System.Collections.Generic;
 
+public enum CashPackType { kCashPackType1 = 0, kCashPackType2, kCashPackType3, kCashPackType4, kCashPackType5, kCashPackType6 }
+public enum CashPackParam { kCashPackCount, kCashPackDiscount, kCashPackID, kCashPackImage, kCashPackName, kCashPackPrice, kCashPackProductID }
+public enum VCPProductType { kVCPProductPowerup, kVCPProductPaywall }
+public enum VCPurchaseStatus { kVCPurchaseStatusStart, kVCPurchaseStatusFinishedSuccess, kVCPurchaseStatusFinishedFailed }
+
 public class VCPInterface : MonoBehaviour {
 
     private const int m_initialBonus = 0;

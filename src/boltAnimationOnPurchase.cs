@@ -1,6 +1,8 @@
 using UnityEngine;
 using System.Collections;
 
+public delegate void boltAnimationCompleted();
+
 public class boltAnimationOnPurchase : MonoBehaviour
 {
     public GameObject mBoltTag;

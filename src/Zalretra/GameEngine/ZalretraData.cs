@@ -3,6 +3,16 @@ using UnityEngine;
 
 namespace Zalretra.GameEngine
 {
+	public enum CICellType
+	{
+		eNullType = 0, eNormalTile = 1, eGreenTile = 2, eGoldTile, eSuperTile, eWildCardTile, eTimedTile, eBasicBlockerTile, eCrudeBlockerTile, eMutantTile, eNoTile,
+		eTumbleVacantCell, eCrude2BlockerCell, eGlazedTile, eDoubleGlazedTile, ePinnedTile, eCrude4BlockerCell, eEmptyTile, eIngredient1Tile, eIngredient2Tile, eIngredient3Tile,
+		eHiddenBlocker, eCrude3BlockerCell, eShutteredClickTile, eShutteredNonClickTile, eCyclerTile, eMovedTile
+	}
+	public enum CIGameMode { eTimed = 1, eTumble }
+	public enum CIClearBoardType { eClearNone, eClearRows, eClearRowsAndColumn, eClearBottom2Rows }
+	public enum CIRelation { NOT_RELATED, TOP, BOTTOM, TOP_LEFT, TOP_RIGHT, BOTTOM_LEFT, BOTTOM_RIGHT }
+
 	/// <summary>
 	/// This is plain data for one board tile. The constructor repeats the initializer defaults for
 	/// five fields, while mGlazeType and mTransformPos are set only by their initializers.

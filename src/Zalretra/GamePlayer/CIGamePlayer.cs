@@ -13,6 +13,15 @@ using Zalretra.LocalizationManager;
 
 namespace Zalretra.GamePlayer
 {
+    public enum LevelPlayStatus { eInProgress, eCompleted, eOutOfMove, eTimeOver, eBoardFillup, eNotClearedGoal, eNotClearedGlaze, eNotClearedMoveTile, eTimedTileBurst }
+    public enum ClTileTypes
+    {
+        NORMAL_TILE = 1, GREEN_TILE, GOLD_TILE, SUPER_TILE, WILD_TILE, TIMED_TILE, BPOP_TILE, BPAPER_TILE, PTILE, DTILE, TUMBLE_TILE,
+        BST_TILE, GLAZED_TILE, DGLAZED_TILE, PINNED_TILE, BMU_TILE, ETILE, INGREDIENT1_TILE, INGREDIENT2_TILE, INGREDIENT3_TILE, HIDDEN_TILE
+    }
+    public enum CIQuestState { eQuestNone = 0, eQuestBegin, eQuestEnd }
+    public enum LevelMapState { eNone, eJustShowNextLevelAnim, eShowNextLevelAnimAndProceed, eShowOutOfLives }
+
     public class CIGamePlayer : IDisposable
     {
         private static CIGamePlayer instance;

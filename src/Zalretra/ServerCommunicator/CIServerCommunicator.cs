@@ -4,6 +4,13 @@ using System.Collections.Generic;
 using MiniJSON;
 
 namespace Zalretra.ServerCommunicator {
+public interface IServerCommunicator
+{
+	void startCommunication();
+	void errorCommunication(string error);
+	void endCommunication();
+}
+
 public class CIServerCommunicator : MonoBehaviour
 {
 	public IServerCommunicator mTarget;
