@@ -507,7 +507,7 @@ public class BoosterOfferIAPDialog : MonoBehaviour
 	 * 5) Offer is not enabled for player's level
 	 * Also give the string for time remaining
 	 */ 
-	public string getOfferRemainingTime(out bool outIsValid)
+	public string getOfferRemainingTime(ref bool outIsValid)
 	{
 		string outOfferRemainingTime = string.Empty;
 		
@@ -945,7 +945,7 @@ public class BoosterOfferIAPDialog : MonoBehaviour
                 mBolts2.SetActive(false);
 
                 // The life refill uses its own title and description text.
-                if (m_productId == (int)PowerupTypes.kPowerupTypeLifeRefill)
+                if (m_productId == 204)
                 {
                     UpdateLabelsForLifePowerup();
                 }
@@ -968,7 +968,7 @@ public class BoosterOfferIAPDialog : MonoBehaviour
                 mBolts1.SetActive(true);
                 mBolts2.SetActive(true);
                 PowerupManager powerupManager = PowerupManager.SharedInstance();
-                if (m_productId == (int)PowerupTypes.kPowerupTypeLifeRefill)
+                if (m_productId == 204)
                 {
                     UpdateLabelsForLifePowerup();
                 }

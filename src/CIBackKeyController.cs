@@ -326,7 +326,7 @@ public class CIBackKeyController : MonoBehaviour {
 	/// </summary>
 	void exitGameAlertClicked(AlertCloseStatus inState)
 	{
-		if(inState == AlertCloseStatus.kOptionButtonPressed)
+		if(inState == AlertCloseStatus.kAlertCloseStatusOk)
 		{
 			Application.Quit();
 		}

@@ -40,12 +40,12 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
             PowerupManager.SharedInstance().SetHintFriendId(CIGamePlayer.Instance().mCurrentHintProviderId);
         }
 
-        // A saved hint count only overrides the swap-tile power-up value when it is positive; with
+        // A saved hint count only overrides the refill (hint) power-up value when it is positive; with
         // zero or less the manager keeps whatever value it already had.
         if (CIGamePlayer.Instance().mCurrentHintCount > 0)
         {
             PowerupManager.SharedInstance().SetPowerupValue(PowerupType.kPowerupTypeStratergizer,
-                (int) PowerupStratergizerType.eSwapTile, PowerupParam.kPowerupParamValue,
+                (int) PowerupStratergizerType.kPowerupStratergizerTypeRefill, PowerupParam.kPowerupParamValue,
                 CIGamePlayer.Instance().mCurrentHintCount);
         }
 
@@ -265,7 +265,7 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
             else
             {
                 CIWeatherEffectsManager pWeatherManager = gameObject.GetComponent<CIWeatherEffectsManager>();
-                if (pWeatherManager.mIsShowingEffect != WeatherEffectType.eNone)
+                if (pWeatherManager.mIsShowingEffect != CIWeatherEffectsManager.CIWeatherEffects.eNone)
                 {
                     pWeatherManager.stopEffect(pWeatherManager.mIsShowingEffect);
                 }
@@ -719,7 +719,7 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
             string message = CILocalizationManager.Instance().Get("nowords");
             showPanelAnimationWithText(message);
             CIUtilities.PlaySound(mClickSound);
-            // When no word is found, one swap-tile power-up is given back and the grid is shuffled
+            // When no word is found, one refill (hint) power-up is given back and the grid is shuffled
             // after the 2.6 s message.
             Invoke("noWordOnShuffle", 2.6f);
         }
@@ -736,7 +736,7 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
         CIGamePlayer.Instance().setAnimating(false);
         mPowerUpSelectionState = PowerupStratergizerType.eNone;
         PowerupManager.SharedInstance().AddPowerup(PowerupType.kPowerupTypeStratergizer,
-            (int) PowerupStratergizerType.eSwapTile, 1);
+            (int) PowerupStratergizerType.kPowerupStratergizerTypeRefill, 1);
         shuffleGrid();
     }
 

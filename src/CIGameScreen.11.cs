@@ -200,7 +200,7 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
 			bool hasSuperTile = false;
 			bool hasGoldTile = false;
 			bool hasGreenTile = false;
-			List<CICellData> conversions = CIGameManager.Instance().mSpecialTileConversions;
+			List<CISpecialCellData> conversions = CIGameManager.Instance().mSpecialTileConversions;
 			for (int i = 0; i < conversions.Count; ++i)
 			{
 				GameObject tileObject = mGridObject.transform.GetChild(conversions[i].mPos).gameObject;
@@ -305,7 +305,7 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
 	
 	private void useShuffle(AlertCloseStatus inState)
 	{
-		if (inState == AlertCloseStatus.kOK)
+		if (inState == AlertCloseStatus.kAlertCloseStatusOk)
 		{
 			Invoke("postUseShuffle", 0.2f);
 		}

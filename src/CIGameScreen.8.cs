@@ -378,7 +378,7 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
 	
     void backAlertClicked(AlertCloseStatus inState)
     {
-        if (inState == AlertCloseStatus.kAlertStatusNoButton)
+        if (inState == AlertCloseStatus.kAlertCloseStatusOk)
         {
             // Default threshold is 5 moves when settings lack moves_per_fail. Quitting before that
             // many moves does not count as a failed attempt.
@@ -404,8 +404,8 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
                 animatePausMenu();
                 unPauseGame();
             }
-            // Grants 4 SaveMe powerups on every confirmed exit.
-            PowerupManager.SharedInstance().AddPowerup(PowerupType.kPowerupTypeSaveMe, 4);
+            // Costs one life (SaveMe index 4) on every confirmed exit.
+            PowerupManager.SharedInstance().AddPowerup(PowerupType.kPowerupTypeSaveMe, 4, -1);
             PowerupManager.SharedInstance().ClearHintFriendId();
             // eNone stops the map from playing a next-level animation after a quit.
             CIGamePlayer.Instance().mShowNextLevelAnim = LevelMapState.eNone;
@@ -450,7 +450,7 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
             string tempMessage = CILocalizationManager.Instance().Get("loselifewarning");
             string tempImage = "restart_icon";
             // Title is the localized "exitgame" text with "?" appended. backAlertClicked receives
-            // the result, and only the No button status leads to leaving the level.
+            // the result, and only the Ok status (the exit button) leads to leaving the level.
             tempAlertController.InitAlertWithImage(tempTitle+"?", tempMessage, tempImage, 
                                                    string.Empty, backAlertClicked,
                                                    null, tempTitle, null, 0, AlertCloseButtonStatus.kDisplayClose);

@@ -681,7 +681,7 @@ public partial class CIGameScreen : MonoBehaviour , AlertBackgroundSpriteProvide
 	
 	private void restartAlertClicked ( AlertCloseStatus inState ) 
 	{
-		if ( inState == AlertCloseStatus.kAlertClickPositive ) 
+		if ( inState == AlertCloseStatus.kAlertCloseStatusOk ) 
 		{
 			int maxMove = 5;
 			if(CIGameEngine.Instance().mGameSettings.ContainsKey("moves_per_fail"))

@@ -345,7 +345,7 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
 			Dictionary<string,object> levelDetails = (Dictionary<string,object>)CIGameEngine.Instance().mLevelDetails["level_" + CIGamePlayer.Instance().mCurrentLevel];
 			
 			// For timeed game mode
-			int timeToDisplay = Convert.ToInt16(levelDetails["target_duration"]) - CIGamePlayer.Instance().mDuration;
+			int timeToDisplay = (int)(Convert.ToInt16(levelDetails["target_duration"]) - CIGamePlayer.Instance().mDuration);
 			if (timeToDisplay < 0)
 				timeToDisplay = 0;
 			
@@ -705,7 +705,7 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
 		}
 		
 		// Refresh all cells
-		if(mPowerUpSelectionState == PowerupStratergizerType.eNONE)
+		if(mPowerUpSelectionState == PowerupStratergizerType.eNone)
 		{
 			if(false == CIGamePlayer.Instance().isAnimating())
 			{
@@ -733,7 +733,7 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
 		CIGameManager.Instance().mLastClickedCell = inIndex;
 		
 		// We are selecting the powerup
-		if(mPowerUpSelectionState != PowerupStratergizerType.eNONE)
+		if(mPowerUpSelectionState != PowerupStratergizerType.eNone)
 		{
 			usePowerUpOnUI();
 			

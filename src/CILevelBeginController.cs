@@ -302,7 +302,7 @@ public class CILevelBeginController : MonoBehaviour
 		// Starts fully transparent so the ValueTo below can fade it in.
 		mLevelBeginContainer.parent.alpha = 0f;
         CIGamePlayer.Instance().mShowNextLevelAnim = LevelMapState.eNone;
-        if (CIGamePlayer.Instance().mQuestState != QuestState.kNone)
+        if (CIGamePlayer.Instance().mQuestState != CIQuestState.eQuestNone)
         {
             // While a quest is active the top panel's second child is hidden.
             mTopPanelObject.transform.GetChild(1).gameObject.SetActive(false);

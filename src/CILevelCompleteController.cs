@@ -848,7 +848,7 @@ public class CILevelCompleteController : MonoBehaviour {
 	/// </summary>
 	private void rateNowAlertClicked(AlertCloseStatus inState)
 	{
-		if(inState == AlertCloseStatus.kAlertOkSelected)
+		if(inState == AlertCloseStatus.kAlertCloseStatusOk)
 		{
 			Application.OpenURL("https://play.google.com/store/apps/details?id=com.example.wordpuzzle");
 			PlayerPrefs.SetInt("hasRated", 1);
@@ -865,7 +865,7 @@ public class CILevelCompleteController : MonoBehaviour {
 		FlurryInterface flurry_instance = FlurryInterface.SharedInstance();
 		Dictionary<string,string> flurryDict = flurry_instance.FlurryDict;
 		flurryDict.Clear();
-		string cond = (inState == AlertCloseStatus.kAlertOkSelected)?("OK"):("CANCEL");
+		string cond = (inState == AlertCloseStatus.kAlertCloseStatusOk)?("OK"):("CANCEL");
 		string value = "Level" + CIGamePlayer.Instance().mCurrentLevel.ToString("000");
 		flurryDict.Add (cond, value);
 		flurry_instance.LogEvent(FlurryEventType.kFlurryEventWithParameter, FlurryEvent.kRateNowClicked, false);
@@ -876,7 +876,7 @@ public class CILevelCompleteController : MonoBehaviour {
 		FlurryInterface flurry_instance = FlurryInterface.SharedInstance();
 		Dictionary<string,string> flurryDict = flurry_instance.FlurryDict;
 		flurryDict.Clear();
-		string cond = (inState == AlertCloseStatus.kAlertOkSelected)?("OK"):("CANCEL");
+		string cond = (inState == AlertCloseStatus.kAlertCloseStatusOk)?("OK"):("CANCEL");
 		string value = "Level" + CIGamePlayer.Instance().mCurrentLevel.ToString("000");
 		flurryDict.Add (cond, value);
 		flurry_instance.LogEvent(FlurryEventType.kFlurryEventWithParameter, FlurryEvent.kLikeUsClicked, false);
@@ -1036,7 +1036,7 @@ public class CILevelCompleteController : MonoBehaviour {
 	{
 		CIResolutionSwitchController.SharedInstance().loadFBSyncAtlas (true);
 		LogLikeUsEvent (status);
-		if(status == AlertCloseStatus.kAlertOkSelected)
+		if(status == AlertCloseStatus.kAlertCloseStatusOk)
 		{
 			StartCoroutine("OpenFacebookPage");
 			showLevelMap();
@@ -1228,7 +1228,7 @@ public class CILevelCompleteController : MonoBehaviour {
 			}
 			// Progress is saved to the server on every win while logged in, whether or not a score
 			// was posted.
-			ServerInterface.SharedInstance().SaveProfileData(SaveProfileDataType.kSaveTypeProgress, delegate(ServerResponse response) {
+			ServerInterface.SharedInstance().SaveProfileData(SaveProfileDataType.Progress, delegate(ServerResponse response) {
 				if (response.m_status == eResponseStatus.Success)
 				{
 					///debug logs
@@ -1587,7 +1587,7 @@ public class CILevelCompleteController : MonoBehaviour {
 				fb.login(delegate(object state) {
 					// The login callback state arrives as a boxed int.
 					FbLoginState loginState = (FbLoginState)((int)state);
-					if(loginState == FbLoginState.kFbLoginStateSuccess)
+					if(loginState == FbLoginState.LoginSuccessfull)
 					{
 						// After login the grid is rebuilt with friends first, and capture starts
 						// only once that finishes.

@@ -1016,7 +1016,7 @@ public class CILevelFailController : MonoBehaviour
 			// The login result comes back boxed as an int and is cast to the login state enum.
 			FbLoginState loginState = (FbLoginState)((int)obj);
 			
-			if (loginState == FbLoginState.LoginSuccessful)
+			if (loginState == FbLoginState.LoginSuccessfull)
 			{
 				Dictionary<string, string> events = new Dictionary<string, string>();
 				events.Add("LOGIN", "Facebook");

@@ -7,6 +7,7 @@ using Zalretra.GamePlayer;
 using Zalretra.GameEngine;
 using Zalretra.Utilities;
 using Zalretra.LocalizationManager;
+using ResolutionSwitchController = Zalretra.ResolutionSwitchController;
 using System;
 
 public class CILevelMapController : MonoBehaviour {
@@ -1389,7 +1390,7 @@ public class CILevelMapController : MonoBehaviour {
 	
     private void inviteNowAlertClicked(AlertCloseStatus inState)
     {
-        if(inState == AlertCloseStatus.kAlertCloseOk)
+        if(inState == AlertCloseStatus.kAlertCloseStatusOk)
         {
             FacebookInterface.SharedInstance().showInviteFriendsDialogue(inviteFriendsCallBack);
         }
@@ -1634,7 +1635,7 @@ public class CILevelMapController : MonoBehaviour {
 	private void lifeAlertClicked(AlertCloseStatus inState)
 	{
         mLevelMapGrid.SetActive(true);
-		if(inState == AlertCloseStatus.kAlertCloseOk)
+		if(inState == AlertCloseStatus.kAlertCloseStatusOk)
 		{
 			CIUtilities.PlaySound(mClickSound);
             CIScreenshotGrab.SharedInstance().addBlurBackground(ShowIAPDialogForLife, -100);
@@ -2408,7 +2409,7 @@ public class CILevelMapController : MonoBehaviour {
 	public void GetPlayersProgressFromServer(List<string> friendsList)
 	{
 		int level = CIGameManager.Instance().getNumberOfLevelsCompleted();
-		Dictionary<int, int> levelScoreDict = CIGameManager.Instance().getLevelsScoresDict();
+		Dictionary<string, object> levelScoreDict = CIGameManager.Instance().getLevelsScoresDict();
 		// Get all prfiles including self profile
 		ServerInterface.SharedInstance().GetPlayersProgress(friendsList, level, levelScoreDict, PlayersProgressHandler, true);
     }
@@ -2871,7 +2872,7 @@ public class CILevelMapController : MonoBehaviour {
 			}
 			else if(max_level < levelProgressCount)
 			{
-				ServerInterface.SharedInstance().SaveProfileData(SaveProfileDataType.kDataTypeProgress, delegate(ServerResponse response_content) 
+				ServerInterface.SharedInstance().SaveProfileData(SaveProfileDataType.Progress, delegate(ServerResponse response_content) 
 				                                                 {
 					if(response_content.m_status == eResponseStatus.Success)
 					{

@@ -199,7 +199,7 @@ public class CILevelPreFailureController : MonoBehaviour {
 	
 	private void OnAlertClosed(AlertCloseStatus closeStatus) 
 	{
-		if (AlertCloseStatus.kCloseButtonAction == closeStatus)
+		if (AlertCloseStatus.kAlertCloseStatusOk == closeStatus)
 		{
 			UsePowerupAndPlayOn();
 			CIGamePlayer.Instance().SetBoolInProgress("is_level_lost_once", true); //So that it does not appear next time the fail is triggerred

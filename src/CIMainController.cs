@@ -534,7 +534,7 @@ public class CIMainController : MonoBehaviour
 
 	private void alertClicked(AlertCloseStatus inState)
 	{
-		if (inState == AlertCloseStatus.kClosedRetry)
+		if (inState == AlertCloseStatus.kAlertCloseStatusOk)
 		{
 			Application.OpenURL("https://play.google.com/store/apps/details?id=com.ZaldaLia.zalretra");
 		}

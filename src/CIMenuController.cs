@@ -284,7 +284,7 @@ public class CIMenuController : MonoBehaviour, AlertBackgroundSpriteProvider,Zal
 
     void exitGameAlertClicked(AlertCloseStatus inState)
     {
-        if (inState == AlertCloseStatus.kCloseButtonClicked)
+        if (inState == AlertCloseStatus.kAlertCloseStatusOk)
         {
             Application.Quit();
         }
@@ -313,9 +313,9 @@ public class CIMenuController : MonoBehaviour, AlertBackgroundSpriteProvider,Zal
 
     void weatherAlertClicked(AlertCloseStatus inState)
     {
-        if (inState == AlertCloseStatus.kCloseButtonClicked)
+        if (inState == AlertCloseStatus.kAlertCloseStatusOk)
         {
-            // Weather alert answer: 0 is saved when the close button is clicked, 1 otherwise.
+            // Weather alert answer: 0 is saved when OK is clicked, 1 otherwise.
             PlayerPrefs.SetInt("weatherAlertCancelled", 0);
             updateWeather();
         }
@@ -507,7 +507,7 @@ public class CIMenuController : MonoBehaviour, AlertBackgroundSpriteProvider,Zal
 	
 	void updateAlertCompleted(AlertCloseStatus closeStatus)
 	{
-		if (closeStatus == AlertCloseStatus.kCloseButtonClicked)
+		if (closeStatus == AlertCloseStatus.kAlertCloseStatusOk)
 		{
 			// The gift is granted once per version: the "1.04" pref is set with the grant and
 			// checked here. The store opens in every branch, whether or not a gift was given.
@@ -827,10 +827,10 @@ public class CIMenuController : MonoBehaviour, AlertBackgroundSpriteProvider,Zal
         
         FacebookInterface.SharedInstance().login((fbLoginState) =>
         {
-            // The callback value is cast through int into FbLoginState. Only LoginSucceeded hides
+            // The callback value is cast through int into FbLoginState. Only LoginSuccessfull hides
             // the login button; every failure shows it again.
             FbLoginState aState = (FbLoginState)((int)fbLoginState);
-            if (aState == FbLoginState.LoginSucceeded)
+            if (aState == FbLoginState.LoginSuccessfull)
             {
                 Dictionary<string, string> aParams = new Dictionary<string, string>();
                 aParams.Add("LOGIN", "Facebook");

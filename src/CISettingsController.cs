@@ -336,7 +336,7 @@ public class CISettingsController : MonoBehaviour
             // FbLoginState.
             FacebookInterface.SharedInstance().login(delegate(object obj) {
                 FbLoginState loginState = (FbLoginState)(int)obj;
-                if (loginState == FbLoginState.LoginSuccessful)
+                if (loginState == FbLoginState.LoginSuccessfull)
                 {
                     UpdateFBLogout();
                     // Set only after a successful login, just before the bonus check.

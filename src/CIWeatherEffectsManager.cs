@@ -1,4 +1,5 @@
 using UnityEngine;
+using Zalretra.Utilities;
 
 /// <summary>
 /// Holds one GameObject per weather effect and switches them on and off by the CIWeatherEffects

@@ -322,7 +322,7 @@ public class FacebookInterface : MonoBehaviour
 			{
 				if(onSyncCompletion != null)
 					onSyncCompletion(true);
-				ServerInterface.SharedInstance().SaveProfileData(SaveProfileDataType.levelProgress, delegate (ServerResponse response_content) {
+				ServerInterface.SharedInstance().SaveProfileData(SaveProfileDataType.Progress, delegate (ServerResponse response_content) {
 					if (response_content.m_status == eResponseStatus.Success)
 					{
 						DebugUtility.Log("Zalretra: Save Data Successful");

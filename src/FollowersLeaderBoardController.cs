@@ -246,7 +246,7 @@ public class FollowersLeaderBoardController : UnityEngine.MonoBehaviour
 	{
 		// The stored callback runs only for a positive selection. Any other close status does
 		// nothing.
-		if ( status == AlertCloseStatus.kPositiveSelected )
+		if ( status == AlertCloseStatus.kAlertCloseStatusOk )
 		{
 			if ( null != mCallBack )
 			{

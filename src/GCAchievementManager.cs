@@ -220,7 +220,7 @@ public class GCAchievementManager : MonoBehaviour
 		}
 	}
 	
-	public void UpdateAchievementProgress(GCAchievementTriggeringCondition achievementID, int update)
+	public void UpdateAchievementProgress(GCAchievementTriggeringCondition achievementID, int update = 1)
 	{
 		// Words played in the tutorial never count toward achievements.
 		if (CITutorialController.Instance().mIsTutorialWord)
@@ -483,7 +483,7 @@ public class GCAchievementManager : MonoBehaviour
 				}
 			};
 			
-			ServerInterface.SharedInstance().SaveProfileData(SaveProfileDataType.kSaveProfileDataTypeAchievement, serverAchievementSaveResponse);
+			ServerInterface.SharedInstance().SaveProfileData(SaveProfileDataType.Achievement, serverAchievementSaveResponse);
 		}
 	}
 

@@ -192,7 +192,7 @@ public class GameCenter : MonoBehaviour
 		case "Libra":
 			mLeaderBoardID = "LEADERBOARD_ID_GEMINI";
 			break;		
-		case "Scorpio":
+		case "Scorpius":
 			mLeaderBoardID = "LEADERBOARD_ID_GEMINI";
 			break;		
 		case "Sagittarius":

@@ -174,7 +174,7 @@ public class GameConfigManager : MonoBehaviour
 		ABTestType effectiveTestType = GetABTestType ();
 		if (effectiveTestType == ABTestType.kTypeA)
 		{
-			if (VCPInterface.SharedInstance().CanPurchaseProduct(productId, VCPType.kBolt))
+			if (VCPInterface.SharedInstance().CanPurchaseProduct(productId, 1))
 			{
 				effectiveTestType = ABTestType.kTypeB;
 			}
@@ -727,7 +727,7 @@ public class GameConfigManager : MonoBehaviour
 	
 	void updateAlertCompleted(AlertCloseStatus closeStatus)
 	{
-		if (closeStatus == AlertCloseStatus.kClickStatus)
+		if (closeStatus == AlertCloseStatus.kAlertCloseStatusOk)
 		{
 			// The gift is granted at most once, guarded by "1.04". The store page opens on every
 			// click regardless.
@@ -982,11 +982,11 @@ public class GameConfigManager : MonoBehaviour
 		// This is set on any close, so the login prompt is never shown again whether the player
 		// logged in or not.
 		PlayerPrefs.SetInt("has_game", 1);
-		if (AlertCloseStatus.kClickStatus == status)
+		if (AlertCloseStatus.kAlertCloseStatusOk == status)
 		{
 			FacebookInterface.SharedInstance().login((obj) => {
 				var result1 = (FbLoginState)((int)obj);
-				if (result1 == FbLoginState.LoginSuccessful)
+				if (result1 == FbLoginState.LoginSuccessfull)
 				{
 					PlayerPrefs.SetInt("isFirstLaunch",1);
 					PlayerPrefs.SetInt("isFirstPlay",1);

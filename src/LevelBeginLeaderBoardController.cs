@@ -259,7 +259,7 @@ public class LevelBeginLeaderBoardController : MonoBehaviour {
 
     void OnEnable()
     {
-        if (Zalretra.GamePlayer.CIGamePlayer.Instance().mQuestState == QuestState.kInActivate)
+        if (Zalretra.GamePlayer.CIGamePlayer.Instance().mQuestState == Zalretra.GamePlayer.CIQuestState.eQuestNone)
         {
             m_highscoreLabel.SetActive(true);
 
@@ -281,7 +281,7 @@ public class LevelBeginLeaderBoardController : MonoBehaviour {
         ClearScrollView();
 
         //Don't display scores for quest
-        if (Zalretra.GamePlayer.CIGamePlayer.Instance().mQuestState != QuestState.kInActivate)
+        if (Zalretra.GamePlayer.CIGamePlayer.Instance().mQuestState != Zalretra.GamePlayer.CIQuestState.eQuestNone)
         {
             mActivityIndicator.StopAnimating();                      
             m_highscoreLabel.SetActive(false);
@@ -532,7 +532,7 @@ public class LevelBeginLeaderBoardController : MonoBehaviour {
             if (m_friendsHighScoreList != null || 0 < m_friendsHighScoreList.Count)
             {
                 //Don't display scores for quest
-                if (Zalretra.GamePlayer.CIGamePlayer.Instance().mQuestState != QuestState.kInActivate)
+                if (Zalretra.GamePlayer.CIGamePlayer.Instance().mQuestState != Zalretra.GamePlayer.CIQuestState.eQuestNone)
                 {
                     m_highscoreLabel.SetActive(false);
                 }
@@ -1480,7 +1480,7 @@ public class LevelBeginLeaderBoardController : MonoBehaviour {
             {
                 FbLoginState    status  =   (FbLoginState) obj;
 
-                if(status == FbLoginState.LoginSucess)
+                if(status == FbLoginState.LoginSuccessfull)
                 {
                     // Rerunning OnEnable rebuilds the board for the new session.
                     OnEnable();

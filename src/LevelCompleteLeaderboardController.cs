@@ -283,7 +283,7 @@ public class LevelCompleteLeaderboardController : MonoBehaviour
 
     void OnEnable( )
     {
-        if ( CIGamePlayer.Instance().mQuestState != QuestState.QUEST_STATE_NONE ) {
+        if ( CIGamePlayer.Instance().mQuestState != CIQuestState.eQuestNone ) {
             m_highscoreLabel.SetActive ( false );
             return;
         }
@@ -437,9 +437,9 @@ public class LevelCompleteLeaderboardController : MonoBehaviour
             // Get my score
             SortMyScoreInHighScores();
             int userIndex = mUserIndex;
+            bool bConnected =  FacebookInterface.SharedInstance().isSessionValid() || FollowersManager.SharedInstance().getTotalNumberOfFollowers() > 0;
             {
                 Dictionary <string, object> levelProgress = CIGamePlayer.Instance().mLevelProgress["levelprogress"] as Dictionary<string, object>;
-                bool bConnected =  FacebookInterface.SharedInstance().isSessionValid() || FollowersManager.SharedInstance().getTotalNumberOfFollowers() > 0;
                 // A crown is kept in level progress only for first place on a live board; an
                 // offline list could show a stale first place.
                 if ( 0 == userIndex ) {
@@ -852,7 +852,7 @@ public class LevelCompleteLeaderboardController : MonoBehaviour
             fbInterface.login ( ( System.Object obj ) =>
                 { 
                     FbLoginState loginState = (FbLoginState)(int)obj;
-                    if(loginState == FbLoginState.eSuccess)
+                    if(loginState == FbLoginState.LoginSuccessfull)
                     {
                         DebugUtility.Log(" FB Login Successful");
                     }

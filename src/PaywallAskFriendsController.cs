@@ -152,7 +152,7 @@ public class PaywallAskFriendsController : MonoBehaviour
 				{
 					FbLoginState	state	=	(FbLoginState)obj;
 				
-					if( state == FbLoginState.Success )
+					if( state == FbLoginState.LoginSuccessfull )
                 	{
                         DebugUtility.Log("PaywallAskFriends: FB Login Successful");
 	                    ShowAskFriendsDialog();
@@ -463,7 +463,7 @@ public class PaywallAskFriendsController : MonoBehaviour
 
     void inviteNowAlertClicked(AlertCloseStatus inState)
     {
-        if( inState == AlertCloseStatus.kCloseStatusHappyClicked)
+        if( inState == AlertCloseStatus.kAlertCloseStatusOk)
         {
             FacebookInterface.SharedInstance().showInviteFriendsDialogue(inviteFriendsCallBack);
         }

@@ -660,7 +660,7 @@ public class PowerupButton : MonoBehaviour
             facebookInterface.login(delegate(object fbLoginStateObj)
             {
                 FbLoginState fbLoginState = (FbLoginState)(int)fbLoginStateObj;
-                if (fbLoginState == FbLoginState.kLoginStateSuccessful)
+                if (fbLoginState == FbLoginState.LoginSuccessfull)
                 {
                     DebugUtility.Log("PowerupButton: FB Login Successful");
                 }

@@ -17,10 +17,11 @@ public enum PowerupStratergizerType { eNone = 0, kPowerupStratergizerTypeReplace
 public enum PowerupSaveMeType
 {
 	kPowerupSaveMeType3Moves = 1, kPowerupSaveMeType5Moves, kPowerupSaveMeTypeResetTimedTiles, kPowerupSaveMeTypeNewLife, kPowerupSaveMeType10Sec, kPowerupSaveMeType2Rows, kPowerupSaveMeTypeAddMovesToTile,
-	kPowerupSaveMeTypeRegular = kPowerupSaveMeType5Moves, kPowerupSaveMeTypeTimeTile = kPowerupSaveMeTypeResetTimedTiles, kPowerupSaveMeTypeTimeOut = kPowerupSaveMeType10Sec,
+	kPowerupSaveMeTypeRegular = kPowerupSaveMeType3Moves, kPowerupSaveMeTypeTimeTile = kPowerupSaveMeTypeResetTimedTiles, kPowerupSaveMeTypeTimeOut = kPowerupSaveMeType10Sec,
 	kPowerupSaveMeTypeBoardFull = kPowerupSaveMeType2Rows, kPowerupSaveMeTypeMoveTile = kPowerupSaveMeTypeAddMovesToTile
 }
 public enum PowerupId { kPowerupId_SaveMe = 4 }
+public static class CIConsts { public const int kInvalidID = Zalretra.Constants.CIConstants.kInvalidPowerupId; }
 public delegate void IAPDialogDelegate();
 
 public class PowerupManager : MonoBehaviour
@@ -1313,7 +1314,7 @@ public class PowerupManager : MonoBehaviour
 				}
 			};			
 			
-			ServerInterface.SharedInstance().SaveProfileData(SaveProfileDataType.kSaveProfileDataTypePowerup, setProfileDataCallBack);
+			ServerInterface.SharedInstance().SaveProfileData(SaveProfileDataType.Powerup, setProfileDataCallBack);
 		}
 	}
 	

@@ -479,7 +479,7 @@ public class UIFbSyncScript : MonoBehaviour, AlertBackgroundSpriteProvider
 			// The callback object is unboxed to int and then cast to the enum, so the plugin has
 			// to pass a boxed int.
 			FbLoginState loginState = (FbLoginState)((int)obj);
-			if(loginState == FbLoginState.LoginSuccess)
+			if(loginState == FbLoginState.LoginSuccessfull)
 			{
 				Dictionary<string, string> eventDict = new Dictionary<string, string>();
 				eventDict.Add("LOGIN", "Facebook");

@@ -420,7 +420,7 @@ public class VCPDialog : MonoBehaviour
 			{
 				if (FacebookInterface.SharedInstance().isSessionValid())
 				{
-					ServerInterface.SharedInstance().RemovePayWallRequests(FacebookInterface.SharedInstance().getInstalledFriendsIds());
+					ServerInterface.SharedInstance().RemovePayWallRequests(FacebookInterface.SharedInstance().getInstalledFriendsIds(), null, true);
 				}
 			}
 			

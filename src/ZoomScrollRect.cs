@@ -85,7 +85,7 @@ public class ZoomScrollRect : MonoBehaviour, System.IDisposable {
             // Two or more touches pinch. Scrolling is turned off during the pinch so the panel
             // does not drag. With no touches, scrolling is turned back on.
             if ((Input.touchCount >= 2) && 
-                (Zalretra.GamePlayer.CIGamePlayer.Instance().mShowNextLevelAnim == Zalretra.GamePlayer.CIGamePlayer.ShowNextLevelAnim.notplaying))
+                (Zalretra.GamePlayer.CIGamePlayer.Instance().mShowNextLevelAnim == Zalretra.GamePlayer.LevelMapState.eNone))
             {
                 // Store both touches.
                 Touch touchZero = Input.GetTouch(0);
@@ -122,7 +122,7 @@ public class ZoomScrollRect : MonoBehaviour, System.IDisposable {
                 // tapCount of 2 or 3 counts as a double tap. It is checked only on the Began
                 // phase, so it fires once per tap.
                 bool doubleTap = (touch.tapCount > 1 && touch.tapCount < 4) && 
-                    (Zalretra.GamePlayer.CIGamePlayer.Instance().mShowNextLevelAnim == Zalretra.GamePlayer.CIGamePlayer.ShowNextLevelAnim.notplaying) && 
+                    (Zalretra.GamePlayer.CIGamePlayer.Instance().mShowNextLevelAnim == Zalretra.GamePlayer.LevelMapState.eNone) && 
                         (touch.phase == TouchPhase.Began) && !(touch.phase == TouchPhase.Ended);
 
                 if (doubleTap)

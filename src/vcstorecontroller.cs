@@ -742,7 +742,7 @@ public class VCStoreController : MonoBehaviour
 	{
 	    // Started hides buy buttons and locks closing. Any other status is treated as finished:
 	    // success, or failure for every other value.
-	    if (VCPurchaseStatus.kVCPurchaseStatusStarted == status)
+	    if (VCPurchaseStatus.kVCPurchaseStatusStart == status)
 	    {
 	        m_isUserPurchasing = true;
 	        m_activityIndicator.StartAnimating();

@@ -148,13 +148,12 @@ namespace Zalretra.GameEngine
         }
 
         /// <summary>
-        /// The file names must match the names read in loadLocalGameConfig. Note that weather data
-        /// is saved as weather_words.json, while updateConfig takes it from the weather_poetry key.
+        /// The file names must match the names read in loadLocalGameConfig.
         /// </summary>
         public void writeToFile()
         {
             CIUtilities.Save("preset_words.json", System.Text.Encoding.UTF8.GetBytes(MiniJSON.Json.Serialize(mPresetWords)));
-            CIUtilities.Save("weather_words.json", System.Text.Encoding.UTF8.GetBytes(MiniJSON.Json.Serialize(mWeatherWords)));
+            CIUtilities.Save("weather_poetry.json", System.Text.Encoding.UTF8.GetBytes(MiniJSON.Json.Serialize(mWeatherWords)));
             CIUtilities.Save("inapp_details.json", System.Text.Encoding.UTF8.GetBytes(MiniJSON.Json.Serialize(mInAppDetails)));
             CIUtilities.Save("powerup_details.json", System.Text.Encoding.UTF8.GetBytes(MiniJSON.Json.Serialize(mPowerUpDetails)));
             CIUtilities.Save("achievement_infos.json", System.Text.Encoding.UTF8.GetBytes(MiniJSON.Json.Serialize(mAchievementInfos)));
@@ -189,7 +188,7 @@ namespace Zalretra.GameEngine
             // The file content is expected to be a JSON object for the dictionary fields and a
             // JSON array for the list fields. A mismatch throws InvalidCastException.
             mPresetWords = (Dictionary<string, object>)MiniJSON.Json.Deserialize(CIUtilities.getEncodedString(CIUtilities.Load(UnityEngine.Application.persistentDataPath + "/preset_words.json")));
-            mWeatherWords = (Dictionary<string, object>)MiniJSON.Json.Deserialize(CIUtilities.getEncodedString(CIUtilities.Load(UnityEngine.Application.persistentDataPath + "/weather_words.json")));
+            mWeatherWords = (Dictionary<string, object>)MiniJSON.Json.Deserialize(CIUtilities.getEncodedString(CIUtilities.Load(UnityEngine.Application.persistentDataPath + "/weather_poetry.json")));
             mInAppDetails = (Dictionary<string, object>)MiniJSON.Json.Deserialize(CIUtilities.getEncodedString(CIUtilities.Load(UnityEngine.Application.persistentDataPath + "/inapp_details.json")));
             mPowerUpDetails = (Dictionary<string, object>)MiniJSON.Json.Deserialize(CIUtilities.getEncodedString(CIUtilities.Load(UnityEngine.Application.persistentDataPath + "/powerup_details.json")));
             mAchievementInfos = (Dictionary<string, object>)MiniJSON.Json.Deserialize(CIUtilities.getEncodedString(CIUtilities.Load(UnityEngine.Application.persistentDataPath + "/achievement_infos.json")));

@@ -6,8 +6,8 @@ namespace Zalretra.GameEngine
 	public enum CICellType
 	{
 		eNullType = 0, eNormalTile = 1, eGreenTile = 2, eGoldTile, eSuperTile, eWildCardTile, eTimedTile, eBasicBlockerTile, eCrudeBlockerTile, eMutantTile, eNoTile,
-		eTumbleVacantCell, eCrude2BlockerCell, eGlazedTile, eDoubleGlazedTile, ePinnedTile, eCrude4BlockerCell, eEmptyTile, eIngredient1Tile, eIngredient2Tile, eIngredient3Tile,
-		eHiddenBlocker, eCrude3BlockerCell, eShutteredClickTile, eShutteredNonClickTile, eCyclerTile, eMovedTile
+		eTumbleVacantCell, eCrude2BlockerCell, eGlazedTile, eDoubleGlazedTile, ePinnedTile, eCrude3BlockerCell, eEmptyTile, eIngredient1Tile, eIngredient2Tile, eIngredient3Tile,
+		eHiddenBlocker, eCrude4BlockerCell, eShutteredClickTile, eShutteredNonClickTile, eCyclerTile, eMovedTile
 	}
 	public enum CIGameMode { eTimed = 1, eTumble }
 	public enum CIClearBoardType { eClearNone, eClearRows, eClearRowsAndColumn, eClearBottom2Rows }

@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Xunit;
+using Zalretra.GameManager;
+using Zalretra.GamePlayer;
+
+// The game's singletons are shared by all tests, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// The level gates of inapp_details, on the progress that CIGamePlayer keeps: a gate locks the
+/// level it stands before until the player unlocks it.
+/// </summary>
+public class PaywallTests
+{
+	static PaywallTests()
+	{
+		TestGame.Load();
+	}
+
+	/// <summary>
+	/// The first gate, as the config gives it, with the levels before it completed.
+	/// </summary>
+	static PaywallType FreshGate(out int level)
+	{
+		PaywallManager paywalls = PaywallManager.SharedInstance();
+		paywalls.RestorePaywallData(new Dictionary<string, object> { { "pay_walls", new List<object>() } });
+		PaywallType gate = (PaywallType)0;
+		level = Convert.ToInt32(paywalls.GetPaywallValue(gate, PaywallParam.kPaywallParamAfterLevel));
+		CIGamePlayer.Instance().mLevelProgress["levelprogress"] = new Dictionary<string, object>();
+		CIGamePlayer.Instance().unlockLevelsFromTo(1, level - 1);
+		paywalls.mCurrentPaywall = gate;
+		return gate;
+	}
+
+	[Fact]
+	public void GateOpensForBoltsButNotForUnpaidMoney()
+	{
+		PaywallManager paywalls = PaywallManager.SharedInstance();
+		PaywallType gate = FreshGate(out int level);
+		Assert.Equal(level - 1, CIGameManager.Instance().getNumberOfLevelsCompleted());
+		Assert.False(paywalls.isLevelLocked(level - 1));
+		Assert.True(paywalls.isLevelLocked(level));
+
+		bool bought = true;
+		paywalls.BuyPaywall(gate, success => bought = success);
+		Assert.False(bought);
+		int price = Convert.ToInt32(paywalls.GetPaywallValue(gate, PaywallParam.kPaywallParamVirtualPrice));
+		CIGamePlayer.Instance().SetIntInProgress("cash_balance", price - 1);
+		paywalls.BuyPaywallUsingVirtualCurrency(gate, success => bought = success);
+		Assert.False(bought);
+		Assert.True(paywalls.isLevelLocked(level));
+
+		CIGamePlayer.Instance().SetIntInProgress("cash_balance", price + 5);
+		paywalls.BuyPaywallUsingVirtualCurrency(gate, success => bought = success);
+		Assert.True(bought);
+		Assert.Equal(5, CIGamePlayer.Instance().GetIntInProgress("cash_balance"));
+		Assert.False(paywalls.isLevelLocked(level));
+		// The next run reads the gate's state from the save file.
+		Assert.False(((PaywallManager)Activator.CreateInstance(typeof(PaywallManager), true)).isLevelLocked(level));
+	}
+
+	[Fact]
+	public void GateOpensWhenThreeQuestLevelsAreWon()
+	{
+		PaywallManager paywalls = PaywallManager.SharedInstance();
+		PaywallType gate = FreshGate(out int level);
+		UnlockMoreLevelsUIController panel = TestGame.Wired<UnlockMoreLevelsUIController>();
+		panel.mQuestObject = TestGame.Wired<CIQuestController>().gameObject;
+
+		for (int won = 0; won < 3; won++)
+		{
+			panel.questButtonAction();
+			Assert.True(panel.mQuestObject.activeSelf);
+			Assert.True(paywalls.isLevelLocked(level));
+			// A quest level won: the level map's questEndButtonAction.
+			paywalls.setQuestProgress(gate, paywalls.getQuestProgress(gate) + 1);
+			paywalls.setQuestTimeStamp(gate, DateTime.Now.Ticks);
+		}
+		panel.questButtonAction();
+		Assert.False(paywalls.isLevelLocked(level));
+	}
+
+	/// <summary>
+	/// The map puts a gate's buy button where a level's number minus its slot equals the chapter's
+	/// from minus the gates before it: on each level's first slot, never on the doubled one.
+	/// </summary>
+	[Fact]
+	public void GatesBeforeALevelMatchTheMapSlots()
+	{
+		PaywallManager paywalls = PaywallManager.SharedInstance();
+		int level = Convert.ToInt32(paywalls.GetPaywallValue((PaywallType)0, PaywallParam.kPaywallParamAfterLevel));
+		int from = level - 2;
+		int to = level + 3;
+		object map = RuntimeHelpers.GetUninitializedObject(typeof(CILevelMapController));
+		int[] slots = (int[])typeof(CILevelMapController).GetMethod("generateLevelNumber", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(map, new object[] { from, to });
+
+		Assert.Contains(slots, slot => Array.IndexOf(slots, slot) != Array.LastIndexOf(slots, slot));
+		for (int i = 0; i < slots.Length; i++)
+		{
+			bool firstSlot = (i == 0 || slots[i - 1] != slots[i]);
+			Assert.Equal(firstSlot, slots[i] - i == from - paywalls.GetNumberOfPaywallBefore(from, to, slots[i]));
+		}
+	}
+}
+
+/// <summary>
+/// When the lives run out, the out-of-lives dialog sells lives for bolts; money that the store
+/// does not take buys none.
+/// </summary>
+public class OutOfLivesTests
+{
+	static OutOfLivesTests()
+	{
+		TestGame.Load();
+	}
+
+	[Fact]
+	public void LivesAreBoughtWithBoltsAndNotWithUnpaidMoney()
+	{
+		PowerupManager powerups = PowerupManager.SharedInstance();
+		// Each failed level costs a life, until none is left.
+		while (powerups.CanUsePowerup(204))
+		{
+			powerups.AddPowerup(PowerupType.kPowerupTypeSaveMe, 4, -1);
+		}
+		VCOutOfLivesController dialog = TestGame.Wired<VCOutOfLivesController>();
+		VCStoreController store = TestGame.Wired<VCStoreController>();
+		List<object> reports = new List<object>();
+		Assert.Same(dialog, VCOutOfLivesController.SharedInstance());
+		dialog.showOutOfLives(status => reports.Add(status), status => reports.Add(status));
+		Assert.True(dialog.isVisible());
+
+		// No bolts: the store opens, its bolts cost money that the billing does not take.
+		CIGamePlayer.Instance().SetIntInProgress("cash_balance", 0);
+		dialog.PurchaseAction();
+		Assert.True(store.m_widget.activeSelf);
+		bool paid = true;
+		VCPInterface.SharedInstance().BuyCashPack(CashPackType.kCashPackType1, success => paid = success);
+		Assert.False(paid);
+		Assert.False(powerups.CanUsePowerup(204));
+		Assert.True(dialog.isVisible());
+		Assert.Empty(reports);
+
+		int price = Convert.ToInt32(powerups.GetPowerupValue(204, PowerupParam.kPowerupParamVirtualPrice));
+		CIGamePlayer.Instance().SetIntInProgress("cash_balance", price);
+		dialog.PurchaseAction();
+		Assert.True(powerups.CanUsePowerup(204));
+		Assert.Equal(0, CIGamePlayer.Instance().GetIntInProgress("cash_balance"));
+		Assert.False(dialog.isVisible());
+		Assert.Equal(new List<object> { AlertCloseStatus.kAlertCloseStatusOk, VCOutOfLivesPurchaseStatus.kPurchaseSuccessful }, reports);
+	}
+}
+
+/// <summary>
+/// The game's singletons over the run-time data of src/Resources, with a fresh save folder.
+/// </summary>
+static class TestGame
+{
+	static TestGame()
+	{
+		Resources.RootPath = Path.Combine(Path.GetDirectoryName(ThisFile()), "..", "src", "Resources");
+		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "zalretra-tests-" + Guid.NewGuid().ToString("N"));
+		CIGamePlayer.Instance().loadGameConfigs();
+	}
+
+	public static void Load()
+	{
+	}
+
+	static string ThisFile([CallerFilePath] string path = "")
+	{
+		return path;
+	}
+
+	/// <summary>
+	/// Adds T to a new object and fills its empty references with blank objects, as a scene wires
+	/// them; each blank has a label, a sprite and a first child with a label. A frame then starts them.
+	/// </summary>
+	public static T Wired<T>() where T : MonoBehaviour
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		T component = go.AddComponent<T>();
+		foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			if (field.GetValue(component) == null && (field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType)))
+			{
+				GameObject blank = new GameObject(field.Name);
+				blank.AddComponent<UILabel>();
+				blank.AddComponent<UISprite>();
+				GameObject child = new GameObject(field.Name + "Child");
+				child.AddComponent<UILabel>();
+				child.transform.parent = blank.transform;
+				field.SetValue(component, field.FieldType == typeof(GameObject) ? blank : (blank.GetComponent(field.FieldType) ?? blank.AddComponent(field.FieldType)));
+			}
+		}
+		go.SetActive(true);
+		Engine.Frame();
+		return component;
+	}
+}
