@@ -7,13 +7,13 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
+	public enum TextureFormat { RGB24 = 3, ARGB32 = 5 }
+	public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
 
 	public class Texture : Object
 	{
-		public virtual int width { get; set; }
-		public virtual int height { get; set; }
+		public int width { get; protected set; }
+		public int height { get; protected set; }
 	}
 
 	public class Texture2D : Texture
@@ -25,13 +25,9 @@ namespace UnityEngine
 		{
 			this.width = width;
 			this.height = height;
-			this.format = format;
 			mPixels = new Color[Math.Max(0, width * height)];
 		}
-		public TextureFormat format { get; private set; }
 		public Color GetPixel(int x, int y) { return mPixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
-		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) mPixels[y * width + x] = color; }
-		public Color[] GetPixels() { return (Color[])mPixels.Clone(); }
 		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
 		{
 			var block = new Color[blockWidth * blockHeight];
@@ -44,8 +40,8 @@ namespace UnityEngine
 		/// <summary>Nothing is rendered: the pixels read from the screen are blank (black).</summary>
 		public void ReadPixels(Rect source, int destX, int destY)
 		{
-			for (int j = 0; j < (int)source.height; j++)
-				for (int i = 0; i < (int)source.width; i++) SetPixel(destX + i, destY + j, Color.black);
+			for (int y = Math.Max(0, destY); y < Math.Min(height, destY + (int)source.height); y++)
+				for (int x = Math.Max(0, destX); x < Math.Min(width, destX + (int)source.width); x++) mPixels[y * width + x] = Color.black;
 		}
 
 		/// <summary>A real PNG of the texture's pixels (8-bit RGBA).</summary>
@@ -131,19 +127,16 @@ namespace UnityEngine
 			Vector3 local = transform.InverseTransformPoint(p);
 			return new Vector3(local.x / UnitsPerPixel + Screen.width / 2f, local.y / UnitsPerPixel + Screen.height / 2f, local.z);
 		}
-		public Vector3 ScreenToWorldPoint(Vector3 p)
+		Vector3 ScreenToWorldPoint(Vector3 p)
 		{
 			return transform.TransformPoint(new Vector3((p.x - Screen.width / 2f) * UnitsPerPixel, (p.y - Screen.height / 2f) * UnitsPerPixel, p.z));
 		}
 		public Ray ScreenPointToRay(Vector3 p) { return new Ray(ScreenToWorldPoint(p), transform.forward); }
 	}
 
-	public class Collider : Component
+	public sealed class BoxCollider : Component
 	{
 		public bool enabled { get; set; } = true;
-	}
-	public class BoxCollider : Collider
-	{
 		public Vector3 center { get; set; }
 	}
 
@@ -152,6 +145,4 @@ namespace UnityEngine
 		public Color startColor { get; set; } = Color.white;
 		public void Emit(int count) { }
 	}
-
-
 }

@@ -341,7 +341,7 @@ namespace UnityEngine
 		{
 			ExceptionCount++;
 			string[] frames = (e.StackTrace ?? "").Split('\n').Select(f => f.Trim()).Where(f => f.Length > 0).ToArray();
-			string where = frames.FirstOrDefault(f => !f.StartsWith("at System.")) ?? frames.FirstOrDefault();
+			string where = frames.FirstOrDefault(f => !f.StartsWith("at System.") && !f.StartsWith("at UnityEngine.")) ?? frames.FirstOrDefault();
 			Console.WriteLine("Exception: " + e.GetType().Name + ": " + e.Message.Replace('\n', ' ') + (where != null ? " " + where : ""));
 		}
 
