@@ -172,6 +172,23 @@ namespace UnityEngine
 			return c;
 		}
 
+		/// <summary>Set by the host: answers GetComponent on an object that lacks the type (a blank
+		/// placeholder that a scene would have given it), or null.</summary>
+		public static Func<GameObject, Type, Component> ComponentFallback;
+
+		/// <summary>Set by the host: answers GetChild past the last child of a blank placeholder, or
+		/// throws as Unity does.</summary>
+		public static Func<Transform, int, Transform> ChildFallback;
+
+		/// <summary>Adds a component, lets the host wire its fields, then wakes it as a scene load would.</summary>
+		public static Component AddComponent(GameObject go, Type type, Action<Component> wire)
+		{
+			Component c = CreateComponent(type, go, false);
+			if (c != null) wire(c);
+			if (c is MonoBehaviour mb) RefreshBehaviour(mb);
+			return c;
+		}
+
 		internal static Type FindComponentType(string name)
 		{
 			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
@@ -306,6 +323,10 @@ namespace UnityEngine
 			if (m == null) return null;
 			int count = m.GetParameters().Length;
 			if (args == null || args.Length != count) args = count == 0 ? null : new object[] { args?.FirstOrDefault() };
+			// A number goes to a parameter of another number type converted, as iTween sends floats.
+			Type wanted = count == 1 ? m.GetParameters()[0].ParameterType : null;
+			if (wanted != null && wanted.IsPrimitive && args[0] is IConvertible && args[0].GetType().IsPrimitive && args[0].GetType() != wanted)
+				args[0] = Convert.ChangeType(args[0], wanted);
 			try { return m.Invoke(mb, args); }
 			catch (TargetInvocationException e) { LogException(e.InnerException); }
 			catch (ArgumentException e) { LogException(e); }

@@ -35,7 +35,7 @@ namespace UnityEngine
 		}
 		public Transform root { get { Transform t = this; while (t.mParent != null) t = t.mParent; return t; } }
 		public int childCount { get { return mChildren.Count; } }
-		public Transform GetChild(int index) { return mChildren[index]; }
+		public Transform GetChild(int index) { return index >= mChildren.Count && Engine.ChildFallback != null ? Engine.ChildFallback(this, index) : mChildren[index]; }
 		public IEnumerator GetEnumerator() { return mChildren.ToArray().GetEnumerator(); }
 		public int GetSiblingIndex() { return mParent == null ? 0 : mParent.mChildren.IndexOf(this); }
 
