@@ -21,12 +21,12 @@ public static class Scenes
 		{ "CISplashScene", new[] { new[] { typeof(CISplashScreen) } } },
 		{ "CILoadingScene", new[] { new[] { typeof(SceneLoader) }, new[] { typeof(PushNotificationAnimation) } } },
 		{ "CIMainMenu", new[] {
-			new[] { typeof(CIMenuController), typeof(UICamera) }, new[] { typeof(CISettingsController) }, new[] { typeof(CIAchievementsController) },
+			new[] { typeof(CIMenuController), typeof(UICamera), typeof(CIScreenshotGrab) }, new[] { typeof(CISettingsController) }, new[] { typeof(CIAchievementsController) },
 			new[] { typeof(AlertController) }, new[] { typeof(CIBackKeyController) }, new[] { typeof(UIFbSyncScript) }, new[] { typeof(DailyBonusController) },
 			new[] { typeof(VCStoreController) }, new[] { typeof(CIFreeBoltCreditUI) }, new[] { typeof(IAPDialog) }, new[] { typeof(VCPDialog) },
 			new[] { typeof(BoosterOfferIAPDialog) }, new[] { typeof(PushNotificationAnimation) } } },
 		{ "CIGameScreen", new[] {
-			new[] { typeof(CIGameScreen), typeof(UICamera) }, new[] { typeof(PowerupButtonController) }, new[] { typeof(CILevelMapController) },
+			new[] { typeof(CIGameScreen), typeof(UICamera), typeof(CIScreenshotGrab) }, new[] { typeof(PowerupButtonController) }, new[] { typeof(CILevelMapController) },
 			new[] { typeof(ZoomScrollRect), typeof(ScrollRectEnsureVisible) }, new[] { typeof(CILevelZodiacsView) }, new[] { typeof(CILevelBeginController), typeof(LevelBeginLeaderBoardController) },
 			new[] { typeof(CILevelCompleteController), typeof(LevelCompleteLeaderboardController) }, new[] { typeof(CILevelFailController) },
 			new[] { typeof(CILevelPreFailureController) }, new[] { typeof(CIQuestController) }, new[] { typeof(UnlockMoreLevelsUIController) },
@@ -140,7 +140,7 @@ public static class Scenes
 		if (typeof(Component).IsAssignableFrom(type))
 		{
 			Component root = sRoots.Values.FirstOrDefault(type.IsInstanceOfType);
-			if (root != null || sWiring.Contains(type)) return root;
+			if (root != null || sWiring.Contains(type) || IsRootType(type)) return root;
 			return Engine.AddComponent(NewPlaceholder(name, sReferences.transform), type, Wire);
 		}
 		if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract)
@@ -173,8 +173,12 @@ public static class Scenes
 	static Component Fallback(GameObject go, Type type)
 	{
 		if (go.GetComponents<Placeholder>().Length == 0 || type.IsAbstract || !typeof(Component).IsAssignableFrom(type) || type == typeof(Placeholder)) return null;
-		if (sTable.Values.Any(scene => scene.Any(root => root.Contains(type)))) return null;
-		return Engine.AddComponent(go, type, Wire);
+		return IsRootType(type) ? null : Engine.AddComponent(go, type, Wire);
+	}
+
+	static bool IsRootType(Type type)
+	{
+		return sTable.Values.Any(scene => scene.Any(root => root.Contains(type)));
 	}
 
 	/// <summary>Delivers a tap, as NGUI would: calls the handler on the first active component of the
