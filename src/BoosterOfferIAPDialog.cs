@@ -474,7 +474,7 @@ public class BoosterOfferIAPDialog : MonoBehaviour
             else
             {
 
-                if ((mOfferedBoosterId == 0) && (mOfferLocation != OfferLocation.kOfferLocationLevelMap))
+                if ((mOfferedBoosterId == 0) && (offerLocation != OfferLocation.kOfferLocationLevelMap))
                 {
                     isValid = false;
                 }

@@ -921,9 +921,9 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
     }
 
     /// <summary>
-    /// Scans from the end for the top row or from the start otherwise, and returns a row derived
-    /// from the first non-empty cell found. The top branch subtracts 2. An all-empty grid returns
-    /// 0.
+    /// Scans from the end for the top row or from the start otherwise, and returns the first of
+    /// two rows: the last non-empty row and the one above it, or the first non-empty row and the
+    /// one below it. i counts cells from 1. An all-empty grid returns 0.
     /// </summary>
     private int getNonEmptyRow(bool isTop = true)
     {
@@ -937,7 +937,7 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
                     continue;
                 }
 
-                nRow = i/CIGameManager.Instance().mGridSize - 2;
+                nRow = (i - 1)/CIGameManager.Instance().mGridSize - 1;
                 break;
             }
         }
@@ -950,7 +950,7 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
                     continue;
                 }
 
-                nRow = i/CIGameManager.Instance().mGridSize;
+                nRow = (i - 1)/CIGameManager.Instance().mGridSize;
                 break;
             }
         }

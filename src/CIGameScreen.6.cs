@@ -224,10 +224,9 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
 				}
 				int sourceIndex = j + blockersOnTop*the_GridSize;
 				if(destIndex != j-the_GridSize){
-					// When the diagonal source belongs to the next selection, i is meant to be
-					// stepped back. The post-decrement expression leaves i unchanged.
+					// When the diagonal source belongs to the next selection, i is stepped back.
 					if(CIGameManager.Instance().isPartOfNextSelection(i,destIndex))
-						i = i>0 ? i-- : i;
+						i = i>0 ? i-1 : i;
 					j=destIndex + the_GridSize;
 				}
 				CIGameManager.Instance().mCellData[sourceIndex].copyCell(CIGameManager.Instance().mCellData[destIndex]);

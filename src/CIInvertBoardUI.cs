@@ -74,8 +74,7 @@ public class CIInvertBoardUI : MonoBehaviour
 	public void closeAction ()
 	{
 		CIMainController.Instance ().playClickSound ();
-		// Stores 0 under this key when the dialog is closed.
-		PlayerPrefs.SetInt ("showedTheInvertBoardUI", 0);
+		PlayerPrefs.SetInt ("showedTheInvertBoardUI", 1);
 		Zalretra.GameManager.CIGameManager.Instance ().animateCloseDialog (gameObject, iTween.Hash ("x", 1, "time", 0.8, "oncomplete", "closeInvertBoard", "oncompletetarget", gameObject));
 		return;
 	}

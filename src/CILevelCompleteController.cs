@@ -1643,7 +1643,7 @@ public class CILevelCompleteController : MonoBehaviour {
 			{
 				int count =  Convert.ToInt32(parameters["count"]);
 				showFbBonus(powerupId,count);
-				LogLoginBonusEvent(powerupId);
+				if (powerupId != -1) LogLoginBonusEvent(powerupId);
 			}
 		}
 		else

@@ -728,9 +728,7 @@ public class CILevelFailController : MonoBehaviour
 						
 			try
 			{
-				// The friends_count setting is unboxed straight to int, so a value stored as long
-				// or double throws and falls back to 20.
-				friendsOnZalretra = (int)CIGameEngine.Instance().mFailureTips["friends_count"];
+				friendsOnZalretra = Convert.ToInt32(CIGameEngine.Instance().mFailureTips["friends_count"]);
 			} catch {
 				friendsOnZalretra = 20;
 			}
@@ -1067,12 +1065,12 @@ public class CILevelFailController : MonoBehaviour
 			int puId = PowerupManager.SharedInstance().GetPowerupWithProductId(packId);
 			
 			// The bonus is granted either when the pack maps to a known powerup or when it is a
-			// bolts pack. In the bolts case puId can be -1, and it is still passed on to logging.
+			// bolts pack. In the bolts case puId can be -1, and then nothing is logged.
 			if (puId != -1 || packId.Contains("bolts"))
 			{
 				int count = Convert.ToInt32(fbBonusDict["count"]);
 				showFbBonus(puId, count);
-				LogLoginBonusEvent(puId);
+				if (puId != -1) LogLoginBonusEvent(puId);
 			}
 		}
 	}
@@ -1214,7 +1212,6 @@ public class CILevelFailController : MonoBehaviour
         
         string level = "Level " + levelId.ToString("000");
 		
-        // With a bolts pack the id can be -1. If the lookup then returns null, ToLower throws.
         string puName = PowerupManager.SharedInstance().GetPowerupValue(puId, PowerupParam.kPowerupParamName) as string;
         puName = puName.ToLower();
         
@@ -1383,9 +1380,7 @@ public class CILevelFailController : MonoBehaviour
         }
 
         eventDict.Add(level, result);
-        // This is logged under the success timing event, even though it records time spent on a
-        // failure.
-        fInt.LogLevelBasedEvent(FlurryEventType.kFlurryEventWithParameter, FlurryEvent.kFESuccessTiming, levelId);
+        fInt.LogLevelBasedEvent(FlurryEventType.kFlurryEventWithParameter, FlurryEvent.kFEFailureTiming, levelId);
     }
     
     private void LogPushNotificationEventToFlurry(PushEventTypes impressionType)

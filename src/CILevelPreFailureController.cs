@@ -704,7 +704,7 @@ public class CILevelPreFailureController : MonoBehaviour {
 		for (int index = 0; index < powerUpConfiguration.Count; index++)
 		{
 			int tmpPowerupID = (int)Convert.ToDecimal(powerUpConfiguration[index]);
-			string unlockKey = string.Format("powerup_{0}_unlock", tmpPowerupID.ToString());
+			string unlockKey = string.Format("powerup_{0}_unlock", Mathf.Abs(tmpPowerupID).ToString());
 			if(tmpPowerupID > 0 || PlayerPrefs.GetInt(unlockKey, 0) == 1)//If powerup's unlock status is saved
 			{
 				usableIndex.Add(index); //Save usable index
@@ -713,7 +713,7 @@ public class CILevelPreFailureController : MonoBehaviour {
 		if (usableIndex.Count > 0) {
 			int arrayIndex = UnityEngine.Random.Range(0, usableIndex.Count);
 			int powerUpIndex = usableIndex[arrayIndex];
-			powerupId = (int)Convert.ToDecimal(powerUpConfiguration[powerUpIndex]);
+			powerupId = Mathf.Abs((int)Convert.ToDecimal(powerUpConfiguration[powerUpIndex]));
 		}
 		return powerupId;
 	}

@@ -921,7 +921,7 @@ public class CIMenuController : MonoBehaviour, AlertBackgroundSpriteProvider,Zal
                 int aCount = System.Convert.ToInt32(aDataSource["count"]);
                 
                 showFbBonus(aPowerupId, aCount);
-                LogLoginBonusEvent(aPowerupId);
+                if (aPowerupId != -1) LogLoginBonusEvent(aPowerupId);
             }
         }
         else

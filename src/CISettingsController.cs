@@ -445,7 +445,7 @@ public class CISettingsController : MonoBehaviour
             {
                 int count = Convert.ToInt32(pu_dict["count"]);
                 showFbBonus(id, count);
-                LogLoginBonusEvent (id);
+                if (id != -1) LogLoginBonusEvent (id);
             }
         }
         else

@@ -133,7 +133,7 @@ public class CITutorialController : MonoBehaviour {
 		}
 
 		if(nextTutorial==TutorialState.eTutoraial14_1){
-			mPauseButton.color = new Color(150,150,150);
+			mPauseButton.color = new Color(150/255f,150/255f,150/255f);
 		}
 
 		UIHoneycombGrid myGrid = mGridObject.GetComponent<UIHoneycombGrid>();

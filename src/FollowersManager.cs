@@ -397,7 +397,7 @@ public class FollowersManager : System.IDisposable {
 				if(followerDict["fbid"].ToString() == fbid){
 					((Dictionary<string, object>)mFollowersList[i])["status"] = 0;
 					Dictionary<string, object> followerDict2 = (Dictionary<string, object>)mFollowersList[i];
-					List<object> allLevels = (List<object>)followerDict2["levels"];
+					List<object> allLevels = followerDict2.ContainsKey("levels") ? (List<object>)followerDict2["levels"] : new List<object>();
 					// add the new level if not alredy added.
 					long levelValue = System.Convert.ToInt64(CIGamePlayer.Instance().mCurrentLevel);
 					// The check uses long to match values loaded from JSON, but the add stores an
@@ -572,18 +572,18 @@ public class FollowersManager : System.IDisposable {
 	}
 
 	/// <summary>
-	/// Only the "followers" key is written to the file.
+	/// The file holds the "followers" list and the "dirtyBit".
 	/// </summary>
 	public void saveFollowersDetailsToFile() {
         Dictionary<string, object> followersSetDictObj = new Dictionary<string, object>();
         followersSetDictObj.Add("followers", mFollowersList);
-        CIUtilities.Save("Followers.json", Encoding.UTF8.GetBytes(MiniJSON.Json.Serialize(followersSetDictObj)));
 
-		if(followersListChanged()){
+		if(followersListChanged() || dirtyBit == 1){
 			followersSetDictObj.Add("dirtyBit", 1);
 		}else{
 			followersSetDictObj.Add("dirtyBit", 0);
 		}
+        CIUtilities.Save("Followers.json", Encoding.UTF8.GetBytes(MiniJSON.Json.Serialize(followersSetDictObj)));
 	}
 
 }

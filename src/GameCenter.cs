@@ -181,31 +181,31 @@ public class GameCenter : MonoBehaviour
 			mLeaderBoardID = "LEADERBOARD_ID_GEMINI";
 			break;		
 		case "Cancer":
-			mLeaderBoardID = "LEADERBOARD_ID_GEMINI";
+			mLeaderBoardID = "LEADERBOARD_ID_CANCER";
 			break;		
 		case "Leo":
-			mLeaderBoardID = "LEADERBOARD_ID_GEMINI";
+			mLeaderBoardID = "LEADERBOARD_ID_LEO";
 			break;		
 		case "Virgo":
-			mLeaderBoardID = "LEADERBOARD_ID_GEMINI";
+			mLeaderBoardID = "LEADERBOARD_ID_VIRGO";
 			break;		
 		case "Libra":
-			mLeaderBoardID = "LEADERBOARD_ID_GEMINI";
+			mLeaderBoardID = "LEADERBOARD_ID_LIBRA";
 			break;		
 		case "Scorpius":
-			mLeaderBoardID = "LEADERBOARD_ID_GEMINI";
+			mLeaderBoardID = "LEADERBOARD_ID_SCORPIUS";
 			break;		
 		case "Sagittarius":
-			mLeaderBoardID = "LEADERBOARD_ID_GEMINI";
+			mLeaderBoardID = "LEADERBOARD_ID_SAGITTARIUS";
 			break;		
 		case "Capricorn":
-			mLeaderBoardID = "LEADERBOARD_ID_GEMINI";
+			mLeaderBoardID = "LEADERBOARD_ID_CAPRICORN";
 			break;		
 		case "Aquarius":
-			mLeaderBoardID = "LEADERBOARD_ID_GEMINI";
+			mLeaderBoardID = "LEADERBOARD_ID_AQUARIUS";
 			break;		
 		case "Pisces":
-			mLeaderBoardID = "LEADERBOARD_ID_GEMINI";
+			mLeaderBoardID = "LEADERBOARD_ID_PISCES";
 			break;
 		}
 		for(int i = fromLevel; i <= toLevel; i++){

@@ -843,11 +843,8 @@ public class GameConfigManager : MonoBehaviour
 					int powerUpId =  powerUpManager.GetPowerupWithProductId(originalPowerupName);
 					if( powerUpId != -1)
 					{
-						powerUpManager.AddPowerup(powerUpId,value);
+						ShowCongratulationAlert(powerUpId,value);
 					}
-					// Runs even when the id is unknown (-1). ShowCongratulationAlert adds the
-					// powerup again, so a known id is credited twice.
-					ShowCongratulationAlert(powerUpId,value);
 				}
 			}
 		}

@@ -529,7 +529,7 @@ public class LevelBeginLeaderBoardController : MonoBehaviour {
 
             mFollowersLeaderBoard.loginToFacebook(loginToFacebookAction);
 
-            if (m_friendsHighScoreList != null || 0 < m_friendsHighScoreList.Count)
+            if (m_friendsHighScoreList != null && 0 < m_friendsHighScoreList.Count)
             {
                 //Don't display scores for quest
                 if (Zalretra.GamePlayer.CIGamePlayer.Instance().mQuestState != Zalretra.GamePlayer.CIQuestState.eQuestNone)
@@ -810,7 +810,7 @@ public class LevelBeginLeaderBoardController : MonoBehaviour {
     {
         List<object> highScoreList  =   new List<object>();
 
-        if (m_friendsHighScoreList != null && m_friendsHighScoreList.Count <= 0)
+        if (m_friendsHighScoreList != null && m_friendsHighScoreList.Count > 0)
         {
             highScoreList  =   m_friendsHighScoreList;
         }
@@ -1548,7 +1548,7 @@ public class LevelBeginLeaderBoardController : MonoBehaviour {
 
                 showFbBonus(puid, count);
 
-                LogLoginBonusEvent(puid);
+                if (puid != -1) LogLoginBonusEvent(puid);
             }
         }
     }

@@ -251,7 +251,7 @@ public class LevelCompleteLeaderboardController : MonoBehaviour
     {
         bool isBot = false;
         string[] botIds = { "100000000000001","100000000000002","100000000000003","100000000000004","100000000000005","100000000000006","100000000000007","100000000000008","100000000000009","100000000000010"
-            ,"100000000000003" };
+            ,"100000000000011" };
         foreach (string botId in botIds)
         {
             if (botId == fid)
@@ -412,7 +412,7 @@ public class LevelCompleteLeaderboardController : MonoBehaviour
                     {
                         if(PlayerPrefs.GetString("PlayerFbId", "Invalid") == fbId)
                         {
-                            m_friendsHighScoreList.RemoveAt(i);
+                            m_friendsHighScoreList.RemoveAt(i--);
                         }
                     }
                 }

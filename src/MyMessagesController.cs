@@ -243,15 +243,18 @@ public class MyMessagesController : MonoBehaviour
 			if (null != names && names.Length > 0) {
 				name = names[0];
 			}
-			// Names whose first word contains a hyphen get no cell at all.
+			// Names whose first word contains a hyphen get no cell at all, and their entry is
+			// dropped so that cell i stays paired with entry i.
 			if(name.Contains("-"))
 			{
+				m_myMessageList.RemoveAt(i--);
 				continue;
 			}
 			// A follow request from someone already followed is skipped, since following again
 			// would change nothing.
 			if (type == (int)SocialItemType.kSocialItemTypeFollowing && FollowersManager.SharedInstance().isAlreadyInFollwersList(from))
 			{
+				m_myMessageList.RemoveAt(i--);
 				continue;
 			}
 			
@@ -321,8 +324,7 @@ public class MyMessagesController : MonoBehaviour
 		}
 		else
 		{
-			// Check-all is offered only for more than one message and send for at least one. These
-			// counts use the downloaded list, which can be larger than the number of cells shown.
+			// Check-all is offered only for more than one message and send for at least one.
 			if(m_myMessageList.Count>1)
 				m_checkAll.gameObject.SetActive(true);
 			else
@@ -730,7 +732,10 @@ public class MyMessagesController : MonoBehaviour
 			Transform child = panel.GetChild(i);
 			MessageCell cell = child.gameObject.GetComponent<MessageCell>();
 			if (cell.GetCheckBoxState())
+			{
 				GameObject.DestroyImmediate(child.gameObject);
+				m_myMessageList.RemoveAt(i);
+			}
 		}
 		m_scrollviewGrid.Reposition();
 	}
@@ -778,9 +783,7 @@ public class MyMessagesController : MonoBehaviour
 			if (null != cell)
 			{
 				
-				// Cell i is paired with m_myMessageList[i] by position, so this holds only while
-				// every list entry got a cell in order; entries skipped when the view was built
-				// shift the pairing.
+				// Cell i is paired with m_myMessageList[i] by position.
 				Dictionary<string, object> itemDict = m_myMessageList[i] as Dictionary<string, object>;
 				int type = (int)System.Convert.ToDecimal(itemDict["type"]);
 				int state = (int)System.Convert.ToDecimal(itemDict["item_state"]);

@@ -143,7 +143,6 @@ public class ServerInterface : MonoBehaviour
 	Dictionary<string,object> getCommonData(bool isCompressed = false)
 	{
 		string uniqueidentifier = SystemInfo.deviceName;
-		uniqueidentifier = SystemInfo.deviceModel;
 		
 		Dictionary<string, object> data = new Dictionary<string, object>();
 		data.Add("unique_id", CIUtilities.Instance().GetDeviceIdentifier());
@@ -208,14 +207,13 @@ public class ServerInterface : MonoBehaviour
 	
 	/// <summary>
 	/// Relative percentage example: a user score of 120 against a target of 100 gives 0.2. A
-	/// negative result is clamped to 0, and the result stays 0 if either score is 0. The scores are
-	/// looked up at index level-1.
+	/// negative result is clamped to 0, and the result stays 0 if either score is 0.
 	/// </summary>
 	public void GetLeaderBoard(int level, List<string> friendsList, System.Action<ServerResponse> completionhandler, bool isCompressed = false)
 	{
 		float relativePercentage = 0f;
-		int friendScore = Zalretra.GameManager.CIGameManager.Instance().getTargetScoreForLevel(level-1);
-		int userScore = Zalretra.GameManager.CIGameManager.Instance().getUserScoreForLevel(level-1);
+		int friendScore = Zalretra.GameManager.CIGameManager.Instance().getTargetScoreForLevel(level);
+		int userScore = Zalretra.GameManager.CIGameManager.Instance().getUserScoreForLevel(level);
 		if (friendScore != 0 && userScore != 0)
 		{
 			relativePercentage = (float)(userScore - friendScore)/(float)friendScore;

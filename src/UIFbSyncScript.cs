@@ -671,9 +671,9 @@ public class UIFbSyncScript : MonoBehaviour, AlertBackgroundSpriteProvider
 				
 				//Alert to Bonus
 				showFbBonus(puId, count);
-				// LogLoginBonusEvent looks up a power-up name by id; for a bolts pack the id can
-				// be -1.
-				LogLoginBonusEvent(puId);
+				// LogLoginBonusEvent looks up a power-up name by id; for a bolts pack the id is
+				// -1 and nothing is logged.
+				if (puId != -1) LogLoginBonusEvent(puId);
 				
 			}
 		}else{

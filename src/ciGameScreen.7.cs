@@ -92,7 +92,7 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
 					{
 						if(CIGameManager.Instance().isPartOfNextSelection(j, lNewIndex))
 						{
-							j = j>0? j--:j;
+							j = j>0? j-1:j;
 						}
 						// After a diagonal pull, i is moved so the next loop step continues from
 						// the column the tile came from.

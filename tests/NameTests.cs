@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using Zalretra.GamePlayer;
 
 /// <summary>
 /// Readers of FbLoginState and AlertCloseStatus were pointed at the names their producers send
@@ -56,6 +57,7 @@ public class NameTests
 		AlertController alert = WiredAlert();
 		GameConfigManager config = GameConfigManager.SharedInstance();
 		FacebookInterface.SharedInstance().logout();
+		CIGamePlayer.Instance().setAnimating(false);
 		PlayerPrefs.DeleteKey("isFirstPlay");
 		var fingerPrint = (Dictionary<string, object>)typeof(GameConfigManager).GetField("m_fingerPrintDict", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(config);
 		fingerPrint["has_game"] = true;

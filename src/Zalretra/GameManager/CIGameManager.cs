@@ -2217,7 +2217,7 @@ namespace Zalretra.GameManager
 										if (target_tiles.Count > 1) 
 										{
 											ptr = (CICellType)Convert.ToInt16 (((Dictionary<string, object>)target_tiles [1]) ["type"]);
-											remain_1 = target_count - CIGamePlayer.Instance ().mTargetTiles2 - getCountOfCell (ptr);
+											remain_1 = Convert.ToInt16 (((Dictionary<string, object>)target_tiles [1]) ["count"]) - CIGamePlayer.Instance ().mTargetTiles2 - getCountOfCell (ptr);
 										}
 										int string_index = -1;
 										if (remain >= 0 && remain_1 >= 0) 
@@ -3832,7 +3832,7 @@ namespace Zalretra.GameManager
 							}
 							if (i != a + mGridSize) 
 							{
-								a = i + mGridSize;
+								a = i - mGridSize;
 							}
 						}
 						if (!isThereEmptyCellBelow) 

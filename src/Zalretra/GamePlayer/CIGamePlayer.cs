@@ -150,13 +150,11 @@ namespace Zalretra.GamePlayer
         {
             Dictionary<string, object> levels = CIGameEngine.Instance().mLevelDetails;
             Dictionary<string, object> savedLevels = mLevelProgress["levelprogress"] as Dictionary<string, object>;
-            // Runs only for indexes below the number of configured levels, so crowns above that
-            // range are not written.
-            for(int i = 0; i < levels.Count; i++)
+            // Runs over the configured levels, so crowns above that range are not written.
+            for(int i = 1; i <= levels.Count; i++)
             {
-                // Saved levels are keyed "level" + index from 0 to the configured count minus one,
-                // while configuration uses "level_" + number. Indexes that have no saved record
-                // are skipped.
+                // Saved levels are keyed "level" + number, while configuration uses "level_" +
+                // number. Levels that have no saved record are skipped.
                 if(savedLevels.ContainsKey("level" + i))
                 {
                     Dictionary<string, object> li = (Dictionary<string, object>)savedLevels["level" + i];
@@ -195,7 +193,7 @@ namespace Zalretra.GamePlayer
             }
             Dictionary<string, object> savedLevels = mLevelProgress["levelprogress"] as Dictionary<string, object>;
             // Rebuilds the crown list from saved flags, replacing any earlier contents.
-            for (int i = 0; i < levels.Count; i++)
+            for (int i = 1; i <= levels.Count; i++)
             {
                 if (savedLevels.ContainsKey("level" + i))
                 {
@@ -1226,9 +1224,7 @@ namespace Zalretra.GamePlayer
                 int loginTipAttempts = 0;
                 try
                 {
-                    // A direct cast to int, so the value must be boxed as an int. Any other boxed
-                    // type, such as a long from JSON parsing, throws and falls back to 0.
-                    loginTipAttempts = (int)CIGameEngine.Instance().mFailureTips["login_tip_attempts"];
+                    loginTipAttempts = Convert.ToInt32(CIGameEngine.Instance().mFailureTips["login_tip_attempts"]);
                 }
                 catch { loginTipAttempts = 0; }
 
@@ -1409,7 +1405,7 @@ namespace Zalretra.GamePlayer
             {
                 reason = "outtime_text";
             }
-            else if (CIGameManager.Instance().mGameMode == CIGameMode.eTumble && CIGameManager.Instance().mFinalCellIndex >= CIGameManager.Instance().mGridSize * CIGameManager.Instance().mGridSize - 1)
+            else if (CIGameManager.Instance().mGameMode == CIGameMode.eTumble && CIGameManager.Instance().mFinalCellIndex >= CIGameManager.Instance().mGridSize * CIGameManager.Instance().mGridSize)
             {
                 reason = "board_filled_up";
             }
@@ -1449,7 +1445,7 @@ namespace Zalretra.GamePlayer
 
                 mLevelPlayStatus = LevelPlayStatus.eTimeOver;
             }
-            else if (CIGameManager.Instance().mGameMode == CIGameMode.eTumble && CIGameManager.Instance().mFinalCellIndex >= CIGameManager.Instance().mGridSize * CIGameManager.Instance().mGridSize - 1)
+            else if (CIGameManager.Instance().mGameMode == CIGameMode.eTumble && CIGameManager.Instance().mFinalCellIndex >= CIGameManager.Instance().mGridSize * CIGameManager.Instance().mGridSize)
             {
                 mLevelPlayStatus = LevelPlayStatus.eBoardFillup;
             }
