@@ -60,6 +60,12 @@ public static class Scenes
 		{ "VCStoreController.mFreeBoltCreditUI", typeof(CIFreeBoltCreditUI) }, { "ZoomScrollRect.scrollPanel", typeof(ScrollRectEnsureVisible) },
 	};
 
+	/// <summary>The tags that the code finds scene objects by.</summary>
+	static readonly Dictionary<Type, string> sTags = new Dictionary<Type, string>
+	{
+		{ typeof(CILevelMapController), "levelMap" }, { typeof(CILevelCompleteController), "levelComplete" }, { typeof(CILevelFailController), "levelFailure" },
+	};
+
 	static readonly Dictionary<Type, Component> sRoots = new Dictionary<Type, Component>();
 	static GameObject sReferences;	// holds the current scene's placeholders
 	static readonly HashSet<Type> sWiring = new HashSet<Type>();	// types being wired, to stop a cycle
@@ -105,6 +111,7 @@ public static class Scenes
 			GameObject go = new GameObject(types[0].Name);
 			go.SetActive(false);
 			go.AddComponent<Placeholder>();
+			if (sTags.TryGetValue(types[0], out string tag)) go.tag = tag;
 			foreach (Type type in types) sRoots[type] = go.AddComponent(type);
 			roots.Add(go);
 		}
@@ -120,7 +127,7 @@ public static class Scenes
 		for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
 			foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
-				bool serialized = field.IsPublic ? !field.IsNotSerialized : field.IsDefined(typeof(SerializeField), false);
+				bool serialized = field.IsPublic ? !field.IsDefined(typeof(NonSerializedAttribute), false) : field.IsDefined(typeof(SerializeField), false);
 				object value = field.GetValue(c);
 				if (!serialized || field.IsInitOnly || field.IsDefined(typeof(HideInInspector), false) || (value is Object o ? (bool)o : value != null)) continue;
 				object blank = field.FieldType == typeof(string) ? "" : t.Assembly != typeof(Initializer).Assembly ? null : Blank(field.FieldType, t.Name + "." + field.Name, field.Name);
