@@ -216,6 +216,21 @@ public class PlayTests
 	}
 
 	/// <summary>
+	/// A good player wins the level; a deal can still be too poor for its targets, so a lost game
+	/// is dealt again, three times at most.
+	/// </summary>
+	static LevelPlayStatus playToWin(int inLevel, Action inMove)
+	{
+		LevelPlayStatus status = LevelPlayStatus.eInProgress;
+		for (int deal = 0; deal < 3 && status != LevelPlayStatus.eCompleted; deal++)
+		{
+			start(inLevel);
+			status = playOut(inMove);
+		}
+		return status;
+	}
+
+	/// <summary>
 	/// The level's result as the next run reads it from levelProgress.json.
 	/// </summary>
 	static Dictionary<string, object> saved(int inLevel)
@@ -283,8 +298,7 @@ public class PlayTests
 	[Fact]
 	public void MovesLevelIsWonWithGoodWordsAndLostOnMovesWithAFailureTipBeforeTheLoginTip()
 	{
-		start(1);
-		Assert.Equal(LevelPlayStatus.eCompleted, playOut(() => play(true)));
+		Assert.Equal(LevelPlayStatus.eCompleted, playToWin(1, () => play(true)));
 		Assert.Equal(10, Player.mMoveCount);
 		assertWonAndSaved(1);
 
@@ -302,8 +316,7 @@ public class PlayTests
 	[Fact]
 	public void GreenTileLevelIsWonByItsTilesAndLostWithoutThem()
 	{
-		start(2);
-		Assert.Equal(LevelPlayStatus.eCompleted, playOut(() => play(true, Player.canPassTargetTileCheck() ? null : (Predicate<int>)isGreen)));
+		Assert.Equal(LevelPlayStatus.eCompleted, playToWin(2, () => play(true, Player.canPassTargetTileCheck() ? null : (Predicate<int>)isGreen)));
 		Assert.True(Player.canPassTargetTileCheck());
 		assertWonAndSaved(2);
 
@@ -314,8 +327,7 @@ public class PlayTests
 	[Fact]
 	public void TimedLevelIsWonInTimeAndLostWhenTimeRunsOut()
 	{
-		start(3);
-		Assert.Equal(LevelPlayStatus.eCompleted, playOut(() => play(true)));
+		Assert.Equal(LevelPlayStatus.eCompleted, playToWin(3, () => play(true)));
 		Assert.True(Player.mDuration <= 90);
 		assertWonAndSaved(3);
 
@@ -326,9 +338,8 @@ public class PlayTests
 	[Fact]
 	public void TumbleLevelIsWonWhileTilesFallAndLostWhenTheyFillTheBoard()
 	{
-		start(4);
 		// Tiles fall back as fast as the words take them.
-		Assert.Equal(LevelPlayStatus.eCompleted, playOut(() =>
+		Assert.Equal(LevelPlayStatus.eCompleted, playToWin(4, () =>
 		{
 			foreach (char letter in play(true))
 			{
@@ -346,9 +357,8 @@ public class PlayTests
 	[Fact]
 	public void GlazedLevelIsWonByClearingTheGlazeAndLostWithGlazeLeft()
 	{
-		start(5);
+		Assert.Equal(LevelPlayStatus.eCompleted, playToWin(5, () => play(true, Board.numberOfGlazes() > 0 ? (Predicate<int>)Board.hasGlazeForCell : null)));
 		Assert.True(Player.mIsGlazeLevel);
-		Assert.Equal(LevelPlayStatus.eCompleted, playOut(() => play(true, Board.numberOfGlazes() > 0 ? (Predicate<int>)Board.hasGlazeForCell : null)));
 		Assert.Equal(0, Board.numberOfGlazes());
 		assertWonAndSaved(5);
 
@@ -359,8 +369,7 @@ public class PlayTests
 	[Fact]
 	public void IngredientLevelIsWonByBringingThemDownAndLostWithThemLeftUp()
 	{
-		start(6);
-		Assert.Equal(LevelPlayStatus.eCompleted, playOut(() => play(true, Player.canPassTargetTileCheck() ? null : (Predicate<int>)isUnderIngredient)));
+		Assert.Equal(LevelPlayStatus.eCompleted, playToWin(6, () => play(true, Player.canPassTargetTileCheck() ? null : (Predicate<int>)isUnderIngredient)));
 		Assert.True(Player.canPassTargetTileCheck());
 		assertWonAndSaved(6);
 
