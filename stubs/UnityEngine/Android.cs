@@ -88,11 +88,19 @@ namespace UnityEngine
 			return System.Convert.ToBase64String(packed.ToArray());
 		}
 
+		/// <summary>Null for input that is not base64 gzip, which the caller then uses as it is.</summary>
 		public string GZdecompress(string gzip)
 		{
 			var text = new MemoryStream();
-			using (var unpack = new GZipStream(new MemoryStream(System.Convert.FromBase64String(gzip)), CompressionMode.Decompress))
-				unpack.CopyTo(text);
+			try
+			{
+				using (var unpack = new GZipStream(new MemoryStream(System.Convert.FromBase64String(gzip)), CompressionMode.Decompress))
+					unpack.CopyTo(text);
+			}
+			catch (Exception e) when (e is FormatException || e is InvalidDataException || e is ArgumentNullException)
+			{
+				return null;
+			}
 			return Encoding.UTF8.GetString(text.ToArray());
 		}
 	}
