@@ -52,7 +52,7 @@ public static class Scenes
 		{ "CILevelFailController.mPushNotificationPanel", typeof(PushNotificationAnimation) },
 		{ "CILevelMapController.mLevelMapHolder", typeof(ZoomScrollRect) }, { "CILevelMapController.mQuestObject", typeof(CIQuestController) },
 		{ "CILevelMapController.mUnlockMoreLevelObject", typeof(UnlockMoreLevelsUIController) },
-		{ "CILevelPreFailureController.mLevelFailObject", typeof(CILevelFailController) }, { "CILevelPreFailureController.mLevelMapObject", typeof(CILevelMapController) },
+		{ "CILevelPreFailureController.mLevelFailObject", typeof(CILevelFailController) }, { "CILevelPreFailureController.mPreLevelFailObject", typeof(CILevelPreFailureController) }, { "CILevelPreFailureController.mLevelMapObject", typeof(CILevelMapController) },
 		{ "CIQuestController.mUnlockMoreLevels", typeof(UnlockMoreLevelsUIController) },
 		{ "GiftMovesController.m_levelMapObject", typeof(CILevelMapController) }, { "MyMessagesController.m_levelMapObject", typeof(CILevelMapController) },
 		{ "SceneLoader.mPushNotificationUI", typeof(PushNotificationAnimation) },
@@ -63,8 +63,12 @@ public static class Scenes
 	/// <summary>The tags that the code finds scene objects by.</summary>
 	static readonly Dictionary<Type, string> sTags = new Dictionary<Type, string>
 	{
-		{ typeof(CILevelMapController), "levelMap" }, { typeof(CILevelCompleteController), "levelComplete" }, { typeof(CILevelFailController), "levelFailure" },
+		{ typeof(CIGameScreen), "MainCamera" }, { typeof(CIMenuController), "MainCamera" }, { typeof(CILevelMapController), "levelMap" }, { typeof(CILevelCompleteController), "levelComplete" }, { typeof(CILevelFailController), "levelFailure" },
 	};
+
+	/// <summary>Panels that the code shows by activating their object: they start inactive.</summary>
+	static readonly Type[] sHidden = { typeof(CILevelBeginController), typeof(CILevelCompleteController), typeof(CILevelFailController),
+		typeof(CILevelPreFailureController), typeof(CISettingsController), typeof(CIAchievementsController) };
 
 	static readonly Dictionary<Type, Component> sRoots = new Dictionary<Type, Component>();
 	static GameObject sReferences;	// holds the current scene's placeholders
@@ -74,7 +78,7 @@ public static class Scenes
 	public static void Start(string dataPath)
 	{
 		Application.persistentDataPath = dataPath;
-		Resources.RootPath = FindResources(AppContext.BaseDirectory) ?? Path.Combine(Environment.CurrentDirectory, "src", "Resources");
+		Resources.RootPath = FindResources(AppContext.BaseDirectory) ?? Resources.RootPath;
 		GameServerStandIn.Register();
 		Engine.ComponentFallback = Fallback;
 		Engine.ChildFallback = (parent, index) =>
@@ -86,6 +90,15 @@ public static class Scenes
 		Resources.PrefabBuilder = (path, prefab) => prefab.AddComponent<Placeholder>();
 		Application.SceneBuilder = Build;
 		Build("Bootstrap");
+	}
+
+	/// <summary>Takes the host's hooks off the engine again.</summary>
+	public static void Stop()
+	{
+		Engine.ComponentFallback = null;
+		Engine.ChildFallback = null;
+		Resources.PrefabBuilder = null;
+		Application.SceneBuilder = null;
 	}
 
 	static string FindResources(string dir)
@@ -116,7 +129,7 @@ public static class Scenes
 			roots.Add(go);
 		}
 		foreach (Component c in sRoots.Values.ToArray()) Wire(c);
-		foreach (GameObject go in roots) go.SetActive(true);
+		foreach (GameObject go in roots) go.SetActive(!go.GetComponents<MonoBehaviour>().Any(c => sHidden.Contains(c.GetType())));
 	}
 
 	/// <summary>Fills the empty serialized references of a component; a string reads "" as Unity

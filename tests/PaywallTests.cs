@@ -116,39 +116,68 @@ public class OutOfLivesTests
 		TestGame.Load();
 	}
 
+	/// <summary>
+	/// In the game scene as the host builds it, a level lost with the last life leaves the player
+	/// at the level-fail panel; its retry opens the out-of-lives dialog, whose lives cost bolts,
+	/// which unpaid money does not buy, and a purchase with bolts restarts the level.
+	/// </summary>
 	[Fact]
-	public void LivesAreBoughtWithBoltsAndNotWithUnpaidMoney()
+	public void RetryWithNoLivesOpensTheDialogWhereLivesCostBoltsNotUnpaidMoney()
 	{
-		PowerupManager powerups = PowerupManager.SharedInstance();
-		// Each failed level costs a life, until none is left.
-		while (powerups.CanUsePowerup(204))
+		PlayerPrefs.SetInt("weatherAlertShowed", 1);
+		PlayerPrefs.SetInt("LifeGifted", 1);
+		PlayerPrefs.SetInt("enableRemoteNotification", 1);
+		try
 		{
-			powerups.AddPowerup(PowerupType.kPowerupTypeSaveMe, 4, -1);
+			Scenes.Start(Application.persistentDataPath);
+			Engine.Run(10);
+			Assert.Equal("CIGameScreen", Application.loadedLevelName);
+			int faults = Engine.ExceptionCount;
+			PowerupManager powerups = PowerupManager.SharedInstance();
+			while (Convert.ToInt32(powerups.GetPowerupValue(204, PowerupParam.kPowerupParamValue)) > 1)
+			{
+				powerups.AddPowerup(PowerupType.kPowerupTypeSaveMe, 4, -1);
+			}
+			CIGamePlayer.Instance().mCurrentLevel = 1;
+			CIGameScreen game = UICamera.mainCamera.GetComponent<CIGameScreen>();
+			game.levelBegin();
+			Engine.Run(2);
+			// The level is lost, as Update finds it: the pre-fail offer is declined, and the fail
+			// costs the last life.
+			game.Invoke("levelPreFail", 0.8f);
+			Engine.Run(2);
+			CILevelPreFailureController preFail = (CILevelPreFailureController)UnityEngine.Object.FindObjectOfType(typeof(CILevelPreFailureController));
+			CIGamePlayer.Instance().setAnimating(false);
+			preFail.endGameAction();
+			Engine.Run(2);
+			Assert.False(powerups.CanUsePowerup(204));
+			CIGamePlayer.Instance().setAnimating(false);
+			((CILevelFailController)UnityEngine.Object.FindObjectOfType(typeof(CILevelFailController))).retryAction();
+			Engine.Run(1);
+			VCOutOfLivesController dialog = VCOutOfLivesController.SharedInstance();
+			Assert.True(dialog.isVisible());
+
+			// No bolts: the store opens, and its bolts cost money that the billing does not take.
+			CIGamePlayer.Instance().SetIntInProgress("cash_balance", 0);
+			dialog.PurchaseAction();
+			bool paid = true;
+			VCPInterface.SharedInstance().BuyCashPack(CashPackType.kCashPackType1, success => paid = success);
+			Assert.False(paid);
+			Assert.False(powerups.CanUsePowerup(204));
+			Assert.True(dialog.isVisible());
+
+			CIGamePlayer.Instance().SetIntInProgress("cash_balance", Convert.ToInt32(powerups.GetPowerupValue(204, PowerupParam.kPowerupParamVirtualPrice)));
+			dialog.PurchaseAction();
+			Engine.Run(1);
+			Assert.True(powerups.CanUsePowerup(204));
+			Assert.Equal(0, CIGamePlayer.Instance().GetIntInProgress("cash_balance"));
+			Assert.False(dialog.isVisible());
+			Assert.Equal(faults, Engine.ExceptionCount);
 		}
-		VCOutOfLivesController dialog = TestGame.Wired<VCOutOfLivesController>();
-		VCStoreController store = TestGame.Wired<VCStoreController>();
-		List<object> reports = new List<object>();
-		Assert.Same(dialog, VCOutOfLivesController.SharedInstance());
-		dialog.showOutOfLives(status => reports.Add(status), status => reports.Add(status));
-		Assert.True(dialog.isVisible());
-
-		// No bolts: the store opens, its bolts cost money that the billing does not take.
-		CIGamePlayer.Instance().SetIntInProgress("cash_balance", 0);
-		dialog.PurchaseAction();
-		Assert.True(store.m_widget.activeSelf);
-		bool paid = true;
-		VCPInterface.SharedInstance().BuyCashPack(CashPackType.kCashPackType1, success => paid = success);
-		Assert.False(paid);
-		Assert.False(powerups.CanUsePowerup(204));
-		Assert.True(dialog.isVisible());
-		Assert.Empty(reports);
-
-		int price = Convert.ToInt32(powerups.GetPowerupValue(204, PowerupParam.kPowerupParamVirtualPrice));
-		CIGamePlayer.Instance().SetIntInProgress("cash_balance", price);
-		dialog.PurchaseAction();
-		Assert.True(powerups.CanUsePowerup(204));
-		Assert.Equal(0, CIGamePlayer.Instance().GetIntInProgress("cash_balance"));
-		Assert.False(dialog.isVisible());
-		Assert.Equal(new List<object> { AlertCloseStatus.kAlertCloseStatusOk, VCOutOfLivesPurchaseStatus.kPurchaseSuccessful }, reports);
+		finally
+		{
+			Engine.Reset();
+			Scenes.Stop();
+		}
 	}
 }

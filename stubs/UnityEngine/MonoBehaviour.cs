@@ -132,7 +132,7 @@ namespace UnityEngine
 		/// <summary>Destroys every object, DontDestroyOnLoad ones included, and forgets all pending work.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in sObjects.ToArray()) if (!go.mDestroyed && go.transform.mParent == null) DestroyNow(go);
+			Unload(sObjects.Where(go => go.transform.mParent == null).ToArray());
 			sObjects.Clear();
 			sBehaviours.Clear();
 			sPendingStart.Clear();
@@ -291,13 +291,20 @@ namespace UnityEngine
 			return sPendingLevelOperation;
 		}
 
+		/// <summary>A scene unloads as Unity unloads it: every behaviour is disabled before any is
+		/// destroyed.</summary>
+		static void Unload(GameObject[] roots)
+		{
+			foreach (GameObject go in roots) { go.mActiveSelf = false; RefreshActivation(go); }
+			foreach (GameObject go in roots) if (!go.mDestroyed) DestroyNow(go);
+		}
+
 		static void LoadPendingLevel()
 		{
 			string name = sPendingLevel;
 			AsyncOperation operation = sPendingLevelOperation;
 			sPendingLevel = null;
-			foreach (GameObject go in SceneObjects())
-				if (!go.mDestroyed && go.transform.mParent == null && !go.mKeepOnLoad) DestroyNow(go);
+			Unload(SceneObjects().Where(go => go.transform.mParent == null && !go.mKeepOnLoad).ToArray());
 			Application.loadedLevelName = name;
 			if (Application.SceneBuilder != null) Protect(() => Application.SceneBuilder(name));
 			operation.isDone = true;
