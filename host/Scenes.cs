@@ -80,6 +80,14 @@ public static class Scenes
 		Application.persistentDataPath = dataPath;
 		Resources.RootPath = FindResources(AppContext.BaseDirectory) ?? Resources.RootPath;
 		GameServerStandIn.Register();
+		Wiring();
+		Application.SceneBuilder = Build;
+		Build("Bootstrap");
+	}
+
+	/// <summary>Lets blank placeholders gain the components and children the game asks them for.</summary>
+	static void Wiring()
+	{
 		Engine.ComponentFallback = Fallback;
 		Engine.ChildFallback = (parent, index) =>
 		{
@@ -88,8 +96,27 @@ public static class Scenes
 			return parent.GetChild(index);
 		};
 		Resources.PrefabBuilder = (path, prefab) => prefab.AddComponent<Placeholder>();
-		Application.SceneBuilder = Build;
-		Build("Bootstrap");
+	}
+
+	/// <summary>One component on a root object of its own, wired as a scene wires it and started,
+	/// outside any scene of the table.</summary>
+	public static T Add<T>() where T : MonoBehaviour
+	{
+		Wiring();
+		if (!sReferences)
+		{
+			sReferences = new GameObject("references");
+			sReferences.AddComponent<Placeholder>();
+		}
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		go.AddComponent<Placeholder>();
+		T component = go.AddComponent<T>();
+		sRoots[typeof(T)] = component;
+		Wire(component);
+		go.SetActive(true);
+		Engine.Frame();
+		return component;
 	}
 
 	/// <summary>Takes the host's hooks off the engine again.</summary>
@@ -159,7 +186,7 @@ public static class Scenes
 		if (type == typeof(UIAtlas)) return Resources.Load("Atlases/" + name, type);	// an atlas is a prefab, shared by name
 		if (typeof(Component).IsAssignableFrom(type))
 		{
-			Component root = sRoots.Values.FirstOrDefault(type.IsInstanceOfType);
+			Component root = sRoots.Values.FirstOrDefault(c => c && type.IsInstanceOfType(c));
 			if (root != null || sWiring.Contains(type) || IsRootType(type)) return root;
 			return Engine.AddComponent(NewPlaceholder(name, sReferences.transform), type, Wire);
 		}

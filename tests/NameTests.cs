@@ -23,8 +23,8 @@ public class NameTests
 	/// </summary>
 	internal static AlertController WiredAlert()
 	{
-		AlertController alert = TestGame.Wired<AlertController>();
-		AlertWidget widget = TestGame.Wired<AlertWidget>();
+		AlertController alert = Scenes.Add<AlertController>();
+		AlertWidget widget = Scenes.Add<AlertWidget>();
 		widget.mLifeUpdater = null;
 		widget.gameObject.AddComponent<UIWidget>();
 		widget.m_messageLabel = widget.m_messageLabel.transform.GetChild(0).GetComponent<UILabel>();

@@ -66,8 +66,8 @@ public class PaywallTests
 	{
 		PaywallManager paywalls = PaywallManager.SharedInstance();
 		PaywallType gate = FreshGate(out int level);
-		UnlockMoreLevelsUIController panel = TestGame.Wired<UnlockMoreLevelsUIController>();
-		panel.mQuestObject = TestGame.Wired<CIQuestController>().gameObject;
+		UnlockMoreLevelsUIController panel = Scenes.Add<UnlockMoreLevelsUIController>();
+		panel.mQuestObject = Scenes.Add<CIQuestController>().gameObject;
 
 		for (int won = 0; won < 3; won++)
 		{

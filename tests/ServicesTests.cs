@@ -44,7 +44,7 @@ public class ServicesTests
 	{
 		PowerupManager powerups = PowerupManager.SharedInstance();
 		int count = Convert.ToInt32(powerups.GetPowerupValue(101, PowerupParam.kPowerupParamValue));
-		IAPDialog dialog = TestGame.Wired<IAPDialog>();
+		IAPDialog dialog = Scenes.Add<IAPDialog>();
 		dialog.SetPowerupId(101);
 		Assert.Equal("$0.99", dialog.m_purchaseButtonLabel.text);
 
@@ -73,7 +73,7 @@ public class ServicesTests
 		PlayerPrefs.SetInt("isFirstLaunch", 1);
 		PlayerPrefs.SetInt("addLocationCount_onLaunch", 0);
 
-		CIMainController main = TestGame.Wired<CIMainController>();
+		CIMainController main = Scenes.Add<CIMainController>();
 		Assert.True(CIAdManager.SharedInstance().canShowAdd(CIAdManager.GameAddLocation.eOnLaunch));
 		Assert.False(CIAdManager.SharedInstance().isAddAvailable());
 		Assert.Equal(2, PlayerPrefs.GetInt("addLocationCount_onLaunch"));
