@@ -118,5 +118,8 @@ public class ServicesTests
 		Assert.True(File.Exists(saved));
 		Assert.Equal(ABTestType.kTypeB, config.GetPaywallTestType());
 		Assert.Equal(UserType.kNonSpender, config.GetUserType());
+		// The server offers the bonus of the first Facebook sign-in.
+		PlayerPrefs.DeleteKey("fbLogin");
+		Assert.True(Zalretra.Utilities.CIUtilities.isFbLoginOfferAvailable());
 	}
 }

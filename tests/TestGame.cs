@@ -9,7 +9,8 @@ using Zalretra.GamePlayer;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// The game's singletons over the run-time data of src/Resources, with a fresh save folder.
+/// The game's singletons over the run-time data of src/Resources, with a fresh save folder and a
+/// fresh folder for what the game-server stand-in keeps.
 /// </summary>
 static class TestGame
 {
@@ -17,11 +18,22 @@ static class TestGame
 	{
 		Resources.RootPath = Path.Combine(Path.GetDirectoryName(ThisFile()), "..", "src", "Resources");
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "zalretra-tests-" + Guid.NewGuid().ToString("N"));
+		FreshServer();
 		CIGamePlayer.Instance().loadGameConfigs();
 	}
 
 	public static void Load()
 	{
+	}
+
+	/// <summary>
+	/// Points the game-server stand-in at a new folder of its own, where it keeps nothing yet.
+	/// </summary>
+	public static string FreshServer()
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "zalretra-tests-server-" + Guid.NewGuid().ToString("N"));
+		Environment.SetEnvironmentVariable("GAME_SERVER_FOLDER", folder);
+		return folder;
 	}
 
 	static string ThisFile([CallerFilePath] string path = "")

@@ -1,10 +1,19 @@
 // Stand-in for the game's remote server (the host game-server.example of ServerInterface's URL) and
 // for the network check (GET http://www.google.com), registered with the engine stand-in's WWW by
-// GameServerStandIn.Register(). The server stores nothing and computes nothing: every message type
-// answers with success and the empty lists and objects that the game's reader of that reply needs.
+// GameServerStandIn.Register(). Every message type answers with success and the empty lists and
+// objects that the game's reader of that reply needs, except what the server keeps for a player:
+// - the date of the last acknowledged login bonus, per device (the common block's unique_id, as the
+//   daily bonus messages name no player), which dates the daily bonus answer;
+// - the profile that the game uploads, per player (message_data's fbid, "-" when logged out), with
+//   the device that saved it last, which the message count and the profile download answer from.
+// It relays nothing between players and computes nothing beyond these answers. It keeps them in the
+// folder that the environment variable GAME_SERVER_FOLDER names (default: zalretra-game-server in
+// the temp folder), shared by all data folders: login_bonus.json (unique_id -> "yyyy-MM-dd") and
+// profiles.json (fbid -> {device, profile_data}). The fingerprint answer offers the sign-in bonus.
 // A request whose common block asks for "gz" compression is answered with raw gzip bytes.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -13,6 +22,8 @@ using UnityEngine;
 public static class GameServerStandIn
 {
 	const int kStatusSuccess = 1;	// eResponseStatus.Success in the game's ServerInterface
+	const string kLoginBonusFile = "login_bonus.json";
+	const string kProfilesFile = "profiles.json";
 
 	public static void Register()
 	{
@@ -29,17 +40,30 @@ public static class GameServerStandIn
 		Dictionary<string, object> common = request != null ? request["common"] as Dictionary<string, object> : null;
 		Dictionary<string, object> messageData = request != null && request.ContainsKey("message_data") ? request["message_data"] as Dictionary<string, object> : null;
 		bool compressed = common != null && common.ContainsKey("compression") && "gz".Equals(common["compression"]);
+		int type = Convert.ToInt32(form["message_type"]);
+		string device = common != null ? Convert.ToString(common["unique_id"]) : "";
+		string player = messageData != null && messageData.ContainsKey("fbid") && !"-".Equals(messageData["fbid"]) ? Convert.ToString(messageData["fbid"]) : null;
+		// What is kept for this request: the login bonus dates by device, or the profiles by player.
+		Dictionary<string, object> kept = Load(type == 9 || type == 10 ? kLoginBonusFile : kProfilesFile);
+		Dictionary<string, object> profile = player != null && kept.ContainsKey(player) ? (Dictionary<string, object>)kept[player] : null;
+		Dictionary<string, object> parts = profile != null ? (Dictionary<string, object>)profile["profile_data"] : new Dictionary<string, object>();
 
 		Dictionary<string, object> reply = new Dictionary<string, object>();
 		reply.Add("status", kStatusSuccess);
-		switch (Convert.ToInt32(form["message_type"]))
+		switch (type)
 		{
 		case 5:		// GetLeaderboard
 			reply.Add("scores", new List<object>());
 			break;
-		case 9:		// GetDailyBonusDetails: no streak
-			reply.Add("login_bonus", 0);
-			reply.Add("time", 0);
+		case 9:		// GetDailyBonusDetails: 1 on the first day and the day after the last acknowledged bonus,
+					// 0 on its day, 2 (streak broken) later; time is today (this machine's date), in seconds since 1970
+			int days = kept.ContainsKey(device) ? (DateTime.Today - DateTime.ParseExact((string)kept[device], "yyyy-MM-dd", CultureInfo.InvariantCulture)).Days : 1;
+			reply.Add("login_bonus", days <= 0 ? 0 : days == 1 ? 1 : 2);
+			reply.Add("time", (long)(DateTime.Today - new DateTime(1970, 1, 1)).TotalSeconds);
+			break;
+		case 10:	// LoginBonusAcknowledgement: today's bonus is taken
+			kept[device] = DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+			Save(kLoginBonusFile, kept);
 			break;
 		case 18:	// GameSettingsOptimized: a config download, or the fingerprint with nothing new
 			if (messageData != null && messageData.ContainsKey("required_configs"))
@@ -52,10 +76,19 @@ public static class GameServerStandIn
 				reply.Add("abtest_case", null);
 				reply.Add("credit_infos", new List<object>());
 				reply.Add("fingerprint", new Dictionary<string, object>());
+				reply.Add("fb_bonus", true);
 			}
 			break;
-		case 20:	// GetGameData
-			reply.Add("profile_data", new Dictionary<string, object>());
+		case 19:	// SetGameData: the parts uploaded (gzip, base64, URL-escaped) replace the kept ones
+			if (player == null)
+				break;
+			foreach (KeyValuePair<string, object> part in (Dictionary<string, object>)MiniJSON.Json.Deserialize(Unzip(WWW.UnEscapeURL((string)messageData["profile_data"]))))
+				parts[part.Key] = part.Value;
+			kept[player] = new Dictionary<string, object> { { "device", device }, { "profile_data", parts } };
+			Save(kProfilesFile, kept);
+			break;
+		case 20:	// GetGameData: the kept profile
+			reply.Add("profile_data", parts);
 			break;
 		case 21:	// GetPlayersHints
 		case 22:	// GetFollowersHints
@@ -71,11 +104,13 @@ public static class GameServerStandIn
 		case 25:	// GetItems
 			reply.Add("items", new List<object>());
 			break;
-		case 28:	// SocialItemCount: nothing saved on the server, nothing waiting
+		case 28:	// SocialItemCount: nothing waiting; the levels of the kept progress, and whether this
+					// device saved it last
+			Dictionary<string, object> progress = parts.ContainsKey("progress_data") ? parts["progress_data"] as Dictionary<string, object> : null;
 			reply.Add("ietms_count", 0);
 			reply.Add("paywall_helps", 0);
-			reply.Add("max_level", 0);
-			reply.Add("same_device", true);
+			reply.Add("max_level", progress != null && progress.ContainsKey("levelprogress") ? ((Dictionary<string, object>)progress["levelprogress"]).Count : 0);
+			reply.Add("same_device", profile == null || device.Equals(profile["device"]));
 			break;
 		case 29:	// GetFriendsActivity
 			reply.Add("fb_activity", new List<object>());
@@ -95,5 +130,29 @@ public static class GameServerStandIn
 				gzip.Write(body, 0, body.Length);
 			return memory.ToArray();
 		}
+	}
+
+	static string Folder()
+	{
+		return Environment.GetEnvironmentVariable("GAME_SERVER_FOLDER") ?? Path.Combine(Path.GetTempPath(), "zalretra-game-server");
+	}
+
+	static Dictionary<string, object> Load(string name)
+	{
+		string path = Path.Combine(Folder(), name);
+		return (File.Exists(path) ? MiniJSON.Json.Deserialize(File.ReadAllText(path)) as Dictionary<string, object> : null) ?? new Dictionary<string, object>();
+	}
+
+	static void Save(string name, Dictionary<string, object> kept)
+	{
+		Directory.CreateDirectory(Folder());
+		File.WriteAllText(Path.Combine(Folder(), name), MiniJSON.Json.Serialize(kept));
+	}
+
+	static string Unzip(string base64)
+	{
+		using (GZipStream gzip = new GZipStream(new MemoryStream(Convert.FromBase64String(base64)), CompressionMode.Decompress))
+		using (StreamReader reader = new StreamReader(gzip, Encoding.UTF8))
+			return reader.ReadToEnd();
 	}
 }
