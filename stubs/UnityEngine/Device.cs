@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.dll): Screen, Input and SystemInfo of one portrait phone
-// (640x1136, 326 dpi, no touches, no keys), Handheld, Social (no sign-in), Physics (no colliders hit),
+// (640x1136, 326 dpi, no touches; the host presses a key, turns or shakes it), Handheld, Social (no sign-in), Physics (no colliders hit),
 // and the immediate-mode GUI, GL and Event members the game's code names.
 using System;
 
@@ -32,15 +32,20 @@ namespace UnityEngine
 
 	public static class Input
 	{
+		// What the host's device does this frame (Engine.PressKey, Turn, Shake).
+		internal static KeyCode? sKeyDown;
+		internal static Vector3 sAcceleration = new Vector3(0f, -1f, 0f);
+		internal static DeviceOrientation sOrientation = DeviceOrientation.Portrait;
+
 		public static int touchCount { get { return 0; } }
 		public static Touch[] touches { get { return new Touch[0]; } }
 		public static Touch GetTouch(int index) { throw new IndexOutOfRangeException("Index out of bounds."); }
-		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetKeyDown(KeyCode key) { return sKeyDown == key; }
 		public static bool GetKeyUp(KeyCode key) { return false; }
 		public static bool GetMouseButtonUp(int button) { return false; }
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
-		public static Vector3 acceleration { get { return new Vector3(0f, -1f, 0f); } }
-		public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Portrait; } }
+		public static Vector3 acceleration { get { return sAcceleration; } }
+		public static DeviceOrientation deviceOrientation { get { return sOrientation; } }
 	}
 
 	public static class SystemInfo

@@ -109,11 +109,33 @@ namespace UnityEngine
 			if (sPendingLevel != null) LoadPendingLevel();
 		}
 
-		/// <summary>Runs frames for the given simulated time.</summary>
-		public static void Run(float seconds)
+		/// <summary>Runs frames for the given game time; paced, each frame waits for its moment on the
+		/// clock, so that what the game times by the clock runs along.</summary>
+		public static void Run(float seconds, bool paced = false)
 		{
 			int frames = Math.Max(1, (int)Math.Ceiling(seconds / Time.kFrameTime - 1e-3));
-			for (int i = 0; i < frames; i++) Frame();
+			System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+			for (int i = 0; i < frames; i++)
+			{
+				int ahead = (int)(i * Time.kFrameTime * 1000f - clock.ElapsedMilliseconds);
+				if (paced && ahead > 0) System.Threading.Thread.Sleep(ahead);
+				Frame();
+			}
+		}
+
+		/// <summary>The device, as the host works it: a key down for one frame, a turn, a shake for one frame.</summary>
+		public static void PressKey(KeyCode key)
+		{
+			Input.sKeyDown = key;
+			Frame();
+			Input.sKeyDown = null;
+		}
+		public static void Turn(DeviceOrientation orientation) { Input.sOrientation = orientation; }
+		public static void Shake()
+		{
+			Input.sAcceleration = new Vector3(0f, -1f, 3f);
+			Frame();
+			Input.sAcceleration = new Vector3(0f, -1f, 0f);
 		}
 
 		/// <summary>The app goes to the background (true) or comes back: focus and pause, in a phone's order.</summary>
