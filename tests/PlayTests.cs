@@ -78,19 +78,7 @@ public class PlayTests
 			path = tried;
 		}
 
-		// cellClickedAtIndex: each tapped cell joins the path after the one it is adjacent to.
-		Board.mPathStack.Clear();
-		foreach (int cell in path)
-		{
-			Assert.True(Board.mPathStack.Count == 0 || CIGameEngine.Instance().cellIsAdjacent(cell, Board.mPathStack[Board.mPathStack.Count - 1].mPos, Board.mGridSize));
-			CICellData tapped = new CICellData();
-			tapped.copyCell(Board.mCellData[cell]);
-			tapped.mPos = cell;
-			Board.mPathStack.Add(tapped);
-			Board.mLastClickedCell = cell;
-			Board.updateCurrentWord();
-		}
-		string word = Board.mCurrentWord;
+		string word = tap(path.ToArray());
 		Assert.True(CIDictionaryAPI.Instance().isWordLegal(word.ToLowerInvariant()));
 		Assert.True(Board.updateCurrentScore() > 0);
 
@@ -122,6 +110,25 @@ public class PlayTests
 		Player.saveGame();
 		Player.mDuration += 3;
 		return word;
+	}
+
+	/// <summary>
+	/// cellClickedAtIndex: each tapped cell joins the path after the one it is adjacent to.
+	/// </summary>
+	static string tap(params int[] inCells)
+	{
+		Board.mPathStack.Clear();
+		foreach (int cell in inCells)
+		{
+			Assert.True(Board.mPathStack.Count == 0 || CIGameEngine.Instance().cellIsAdjacent(cell, Board.mPathStack[Board.mPathStack.Count - 1].mPos, Board.mGridSize));
+			CICellData tapped = new CICellData();
+			tapped.copyCell(Board.mCellData[cell]);
+			tapped.mPos = cell;
+			Board.mPathStack.Add(tapped);
+			Board.mLastClickedCell = cell;
+			Board.updateCurrentWord();
+		}
+		return Board.mCurrentWord;
 	}
 
 	/// <summary>
@@ -403,6 +410,38 @@ public class PlayTests
 		Assert.Equal(moves, Player.mMoveCount);
 		Assert.Equal(score, Player.mTotalScore);
 		Assert.True(Player.mIsGlazeLevel);
+	}
+
+	[Fact]
+	public void WildcardLevelDealsAWildcardAndAWordThroughItIsAccepted()
+	{
+		start(9);
+		int wild = Board.mCellData.FindIndex(cell => cell.mType == CICellType.eWildCardTile);
+		Assert.Equal('*', Board.mCellData[wild].mChar);
+		// The two cells after it spell the end of a word of three.
+		Board.mCellData[wild + 1].mChar = 'A';
+		Board.mCellData[wild + 2].mChar = 'T';
+		string word = tap(wild, wild + 1, wild + 2);
+		Assert.Equal("*AT", word);
+		// onSubmitClick takes the word, and its label shows the word that the wildcard made.
+		Assert.True(CIDictionaryAPI.Instance().isWordLegal(word.ToLowerInvariant()));
+		Assert.Matches("^[a-z]at$", CIDictionaryAPI.Instance().mLastValidWord);
+		Board.processRules();
+		Assert.True(Board.updateCurrentScore() > 0);
+	}
+
+	[Fact]
+	public void SuperTileLevelDealsASuperTileForAWordThroughAGreenAndAGoldTile()
+	{
+		start(12);
+		int green = Board.mCellData.FindIndex(cell => cell.mType == CICellType.eGreenTile);
+		Assert.Equal(CICellType.eGoldTile, Board.mCellData[green + 1].mType);
+		Board.mCellData[green].mChar = 'C';
+		Board.mCellData[green + 1].mChar = 'A';
+		Board.mCellData[green + 2].mChar = 'T';
+		Assert.True(CIDictionaryAPI.Instance().isWordLegal(tap(green, green + 1, green + 2).ToLowerInvariant()));
+		Board.processRules();
+		Assert.Contains(Board.mSpecialTileConversions, conversion => conversion.mType == CICellType.eSuperTile);
 	}
 
 	static Dictionary<string, object> tile(int inType, int inCount)

@@ -104,6 +104,28 @@ public class ServicesTests
 		Assert.Equal(faults, Engine.ExceptionCount);
 	}
 
+	/// <summary>
+	/// The settings' Facebook button acts on its own label: signed out it signs in, and the label
+	/// it then shows (logout_text) has it sign out, back to the sign-in label.
+	/// </summary>
+	[Fact]
+	public void SettingsFacebookButtonSignsInThenOut()
+	{
+		FacebookInterface facebook = FacebookInterface.SharedInstance();
+		facebook.logout();
+		CISettingsController settings = Scenes.Add<CISettingsController>();
+		CIGamePlayer.Instance().setAnimating(false);
+		Assert.Equal(CILocalizationManager.Instance().Get("loginfb_text"), settings.m_fbLogoutButtonLabel.text);
+		int faults = Engine.ExceptionCount;
+
+		settings.fbLogoutAction();
+		Assert.True(facebook.isSessionValid());
+		settings.fbLogoutAction();
+		Assert.False(facebook.isSessionValid());
+		Assert.Equal(CILocalizationManager.Instance().Get("loginfb_text"), settings.m_fbLogoutButtonLabel.text);
+		Assert.Equal(faults, Engine.ExceptionCount);
+	}
+
 	[Fact]
 	public void ConfigFingerprintCheckSavesTheServersAnswer()
 	{

@@ -11,7 +11,7 @@ using Xunit;
 /// </summary>
 public class StartTests
 {
-	static string Run(string dataPath, [CallerFilePath] string here = "")
+	static string Run(string dataPath, string input, [CallerFilePath] string here = "")
 	{
 		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + typeof(Scenes).Assembly.Location + "\" \"" + dataPath + "\"")
 		{
@@ -21,7 +21,7 @@ public class StartTests
 		};
 		using (Process host = Process.Start(start))
 		{
-			host.StandardInput.WriteLine("wait 10");
+			host.StandardInput.WriteLine(input);
 			host.StandardInput.Close();
 			string output = host.StandardOutput.ReadToEnd();
 			host.WaitForExit();
@@ -30,13 +30,15 @@ public class StartTests
 	}
 
 	[Fact]
-	public void FirstLaunchReachesTheMenuAndTheNextTheLevelMap()
+	public void FirstLaunchShowsThePushPromptThenReachesTheMenuAndTheNextTheLevelMap()
 	{
 		string dataPath = Path.Combine(Path.GetTempPath(), "zalretra-start-" + Guid.NewGuid().ToString("N"));
-		string[] first = Run(dataPath).Split('\n').Select(line => line.TrimEnd('\r')).ToArray();
+		// The loading scene holds the first launch on the push prompt until it is closed.
+		string[] first = Run(dataPath, "wait 10\nPushNotificationAnimation closeNotificationAction\nwait 3").Split('\n').Select(line => line.TrimEnd('\r')).ToArray();
+		Assert.Contains("Flurry event: Push Notification Dialogue {\"Impressions\":\"On Launch\"}", first);
 		Assert.Equal(new[] { "Scene: Bootstrap", "Scene: CISplashScene", "Scene: CILoadingScene", "Scene: CILoadingScene", "Scene: CIMainMenu" }, first.Where(line => line.StartsWith("Scene: ")));
 		Assert.Contains("Exceptions: 0", first);
-		string[] second = Run(dataPath).Split('\n').Select(line => line.TrimEnd('\r')).ToArray();
+		string[] second = Run(dataPath, "wait 10").Split('\n').Select(line => line.TrimEnd('\r')).ToArray();
 		Assert.Equal("Scene: CIGameScreen", second.Last(line => line.StartsWith("Scene: ")));
 		Assert.Contains("Exceptions: 0", second);
 	}
