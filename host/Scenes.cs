@@ -450,6 +450,7 @@ public static class Scenes
 		CIGameScreen screen = Object.FindObjectOfType(typeof(CIGameScreen)) as CIGameScreen;
 		if (screen != null && screen.mGameScreen.activeInHierarchy)
 		{
+			Console.WriteLine("Level " + Zalretra.GamePlayer.CIGamePlayer.Instance().mCurrentLevel);
 			Transform grid = screen.mGridObject.transform;
 			for (int row = 0; row < 7; row++)
 				Console.WriteLine("  " + string.Join(" ", Enumerable.Range(row * 7, 7).Select(i => Letter(grid.GetChild(i)))));
