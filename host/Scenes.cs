@@ -262,6 +262,7 @@ public static class Scenes
 	/// <summary>Lays the alert's widgets out at the child indexes the code names, hidden until shown.</summary>
 	static void Alert(AlertController alert)
 	{
+		alert.m_alertBackground.transform.parent = null;	// a hidden part, right under the alert: taken out to be laid again
 		Transform[] holders = alert.transform.Cast<Transform>().ToArray();
 		for (int i = 0; i < sAlertChildren.Length; i++)
 		{
@@ -447,6 +448,8 @@ public static class Scenes
 	public static void Show()
 	{
 		Console.WriteLine("Screen: " + Application.loadedLevelName);
+		// The panels and dialogs that are up: those that start hidden, shown now.
+		Console.WriteLine("Open: " + string.Join(", ", sRoots.Values.Where(IsOpen).Select(c => c.GetType().Name).Distinct()));
 		CIGameScreen screen = Object.FindObjectOfType(typeof(CIGameScreen)) as CIGameScreen;
 		if (screen != null && screen.mGameScreen.activeInHierarchy)
 		{
@@ -468,6 +471,19 @@ public static class Scenes
 		}
 		Console.WriteLine("Buttons: " + string.Join("; ", buttons));
 		Console.WriteLine("Texts: " + string.Join(" | ", Object.FindObjectsOfType(typeof(UILabel)).OfType<UILabel>().Where(l => l.enabled && l.text.Length > 0 && !told.Contains(l)).Select(l => l.text)));
+	}
+
+	static bool IsOpen(Component c)
+	{
+		if (!c || !c.gameObject.activeInHierarchy) return false;
+		if (sHidden.Contains(c.GetType().Name)) return true;
+		foreach (FieldInfo f in c.GetType().GetFields())
+		{
+			Object part = f.GetValue(c) as Object;
+			GameObject go = part is Component p ? p.gameObject : part as GameObject;
+			if (IsHidden(f) && go && go.activeSelf) return true;
+		}
+		return false;
 	}
 
 	static IEnumerable<UILabel> Labels(Transform t)
