@@ -71,7 +71,7 @@ public static class Scenes
 		{ "CIMainMenu:CIBackKeyController.mAlertMenuController", typeof(AlertController) },
 		{ "CIBackKeyController.mTropiesObject", null }, { "CIBackKeyController.mSettingsObject", null },
 		{ "CIBackKeyController.mAskFriendsObject", typeof(AskFriendsDialog) }, { "CIBackKeyController.mLevelPauseObject", "CIGameScreen.mPauseScreen" },
-		{ "CIBackKeyController.mIAPDialogueObject", typeof(IAPDialog) }, { "CIBackKeyController.mVCPDialogueObject", typeof(VCPDialog) },
+		{ "CIBackKeyController.mIAPDialogueObject", "IAPDialog.m_dialogWidget" }, { "CIBackKeyController.mVCPDialogueObject", typeof(VCPDialog) },
 		{ "CIBackKeyController.mVCStoreObject", typeof(VCStoreController) }, { "CIBackKeyController.mBoosterOfferDialogueObject", typeof(BoosterOfferIAPDialog) },
 		{ "CIBackKeyController.mGiftMovesObject", typeof(GiftMovesController) }, { "CIBackKeyController.mVCOutOfLifeAlertObject", typeof(VCOutOfLivesController) },
 		{ "CIBackKeyController.mOutOfLifePanelObject", typeof(VCOutOfLivesController) }, { "CIBackKeyController.mPowerUpTutorialObject", typeof(CIPowerupTutorial) },
@@ -94,9 +94,9 @@ public static class Scenes
 	/// start hidden. A hidden field's object hangs right under its component's object, before the rest.</summary>
 	static readonly HashSet<string> sHidden = new HashSet<string>
 	{
-		"CILevelBeginController", "CILevelCompleteController", "CILevelFailController", "CILevelPreFailureController", "CISettingsController",
+		"CILevelMapController", "CILevelBeginController", "CILevelCompleteController", "CILevelFailController", "CILevelPreFailureController", "CISettingsController",
 		"CIAchievementsController", "PushNotificationAnimation", "MyMessagesController", "AskFriendsDialog", "CIQuestController",
-		"UnlockMoreLevelsUIController", "PaywallAskFriendsController", "CILevelZodiacsView", "UIFbSyncScript",
+		"UnlockMoreLevelsUIController", "PaywallAskFriendsController", "CILevelZodiacsView", "UIFbSyncScript", "CIInvertBoardUI",
 		"m_widget", "m_dialogWidget", "m_dialogBackground", "m_alertBackground", "mAboutObject", "mTutorialObject", "mTutorialScreen", "mPauseScreen",
 		"CIGameScreen.mGameScreen", "mReplaceSelectGridPanel", "UIBoosterTutorial.mBoosterContent", "UIBoosterTutorial.mBackground",
 		"CIMainController.mBackgroundMusic", "CIMainController.mGameMusic", "CIMainController.mLevelMapMusic",
