@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>
 /// The game started as the README starts it: the host builds the first scene and the game switches
-/// scenes by itself.
+/// scenes by itself; the typed lines reach it as a player's taps.
 /// </summary>
 public class StartTests
 {
@@ -19,6 +19,7 @@ public class StartTests
 			RedirectStandardInput = true,
 			RedirectStandardOutput = true,
 		};
+		start.Environment["GAME_SERVER_FOLDER"] = TestGame.FreshServer();
 		using (Process host = Process.Start(start))
 		{
 			host.StandardInput.WriteLine(input);
@@ -29,17 +30,41 @@ public class StartTests
 		}
 	}
 
+	static string[] Lines(string output)
+	{
+		return output.Split('\n').Select(line => line.TrimEnd('\r')).ToArray();
+	}
+
 	[Fact]
 	public void FirstLaunchShowsThePushPromptThenReachesTheMenuAndTheNextTheLevelMap()
 	{
 		string dataPath = Path.Combine(Path.GetTempPath(), "zalretra-start-" + Guid.NewGuid().ToString("N"));
 		// The loading scene holds the first launch on the push prompt until it is closed.
-		string[] first = Run(dataPath, "wait 10\nPushNotificationAnimation closeNotificationAction\nwait 3").Split('\n').Select(line => line.TrimEnd('\r')).ToArray();
+		string[] first = Lines(Run(dataPath, "wait 10\nPushNotificationAnimation closeNotificationAction\nwait 3"));
 		Assert.Contains("Flurry event: Push Notification Dialogue {\"Impressions\":\"On Launch\"}", first);
 		Assert.Equal(new[] { "Scene: Bootstrap", "Scene: CISplashScene", "Scene: CILoadingScene", "Scene: CILoadingScene", "Scene: CIMainMenu" }, first.Where(line => line.StartsWith("Scene: ")));
 		Assert.Contains("Exceptions: 0", first);
-		string[] second = Run(dataPath, "wait 10").Split('\n').Select(line => line.TrimEnd('\r')).ToArray();
+		string[] second = Lines(Run(dataPath, "wait 10"));
 		Assert.Equal("Scene: CIGameScreen", second.Last(line => line.StartsWith("Scene: ")));
 		Assert.Contains("Exceptions: 0", second);
+	}
+
+	/// <summary>
+	/// The README's first game: the tutorial's word, read off the board with show and tapped cell by
+	/// cell, is taken and spends a move.
+	/// </summary>
+	[Fact]
+	public void FirstGameTakesTheWordTappedOnTheBoard()
+	{
+		string dataPath = Path.Combine(Path.GetTempPath(), "zalretra-start-" + Guid.NewGuid().ToString("N"));
+		string[] output = Lines(Run(dataPath, "wait 10\nPushNotificationAnimation closeNotificationAction\nwait 3\nCIMenuController singlePlayerAction\nwait 10\nshow\n"
+			+ "tap tile22.0\ntap tile23.0\ntap tile24.0\ntap tile25.0\nwait 3\nshow"));
+		// Row 3 of the board, the fourth line after the level's.
+		Assert.Matches("^  [A-Z] W O R D [A-Z] [A-Z]$", output[Array.IndexOf(output, "Level 1") + 4]);
+		string[] scores = output.Where(line => line.StartsWith("Score ")).ToArray();
+		Assert.Equal(2, scores.Length);
+		Assert.Contains("Moves 10", scores[0]);
+		Assert.Contains("Moves 9", scores[1]);
+		Assert.Contains("Exceptions: 0", output);
 	}
 }
