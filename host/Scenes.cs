@@ -430,8 +430,11 @@ public static class Scenes
 	{
 		UICamera.currentTouch = new UICamera.MouseOrTouch { current = go };
 		UICamera.current = Object.FindObjectOfType(typeof(UICamera)) as UICamera;
-		try { action(); }
-		catch (Exception e) { Console.WriteLine("Exception: " + (e.InnerException ?? e)); }
+		Engine.Protect(() =>
+		{
+			try { action(); }
+			catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+		});
 		UICamera.currentTouch = null;
 	}
 
@@ -500,6 +503,8 @@ public static class Scenes
 	static string Letter(Transform cell)
 	{
 		UISprite letter = cell.childCount > 2 ? cell.GetChild(2).gameObject.GetComponents<UISprite>().FirstOrDefault() : null;
+		UISprite tile = cell.childCount > 0 ? cell.GetChild(0).gameObject.GetComponents<UISprite>().FirstOrDefault() : null;
+		if (tile != null && tile.spriteName == "wild_cell") return "*";	// CIGameManager's sprite of a wildcard tile
 		return letter == null || letter.alpha <= 0f || string.IsNullOrEmpty(letter.spriteName) ? "." : letter.spriteName.ToUpperInvariant();
 	}
 }

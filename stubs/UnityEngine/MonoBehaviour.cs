@@ -381,7 +381,8 @@ namespace UnityEngine
 				if (mb.mAwoken && !mb.mDestroyed && mb.gameObject.activeInHierarchy) Call(mb, name, args);
 		}
 
-		static void Protect(Action action)
+		/// <summary>Runs a callback as Unity runs one: an exception is printed and counted, not thrown.</summary>
+		public static void Protect(Action action)
 		{
 			try { action(); }
 			catch (Exception e) { LogException(e); }
