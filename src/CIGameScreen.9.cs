@@ -1019,7 +1019,7 @@ public partial class CIGameScreen : MonoBehaviour , AlertBackgroundSpriteProvide
 			_fbInterface.LogEvent(FacebookEventType.kFbEventSimple, FacebookEvent.kFbGamesPlayed, (Dictionary<string, string>)null);
 			
 			if (GameConfigManager.SharedInstance().GetABTestType() == ABTestType.kTypeB) {
-								_flurryInterface.LogEvent (FlurryEventType.kFlurryEventWithParameter, FlurryEvent.kFEVCGamesPlayed, false);
+								_flurryInterface.LogLevelBasedEvent (FlurryEventType.kFlurryEventWithParameter, FlurryEvent.kFEVCGamesPlayed, levelNumber, false);
 						}
 
 			OnFlurryGameInit();

@@ -1156,8 +1156,6 @@ public class CIPowerupUsageHintController : MonoBehaviour {
         // scaled down.
         mTutorialScreen.transform.parent.localScale = Vector3.one;
 
-		mShowComplete = false;
-		mIsIntroductoryHint = false;
 		bool bCanShowTip = false;
 		
 		if (isShowingTutorial())
@@ -1165,6 +1163,8 @@ public class CIPowerupUsageHintController : MonoBehaviour {
 			return bCanShowTip;
 		}
 		
+		mShowComplete = false;
+		mIsIntroductoryHint = false;
 		mTutorialState = getTutorialState();
 
 		if(mTutorialState != TutorialState.eTutorial_None)

@@ -320,6 +320,51 @@ public class PlayTests
 		Assert.Contains(tip, new[] { CILocalizationManager.Instance().Get("tip_moves_1"), CILocalizationManager.Instance().Get("tip_moves_2") });
 	}
 
+	/// <summary>
+	/// Lines typed to the host, then a line it answers "No handler" to, up to which its output is
+	/// read.
+	/// </summary>
+	static string[] type(System.Diagnostics.Process inHost, string inLines)
+	{
+		inHost.StandardInput.WriteLine(inLines + "\nTyped lines");
+		List<string> output = new List<string>();
+		for (string line = inHost.StandardOutput.ReadLine(); line != null && line != "No handler Typed lines"; line = inHost.StandardOutput.ReadLine())
+		{
+			output.Add(line);
+		}
+		return output.ToArray();
+	}
+
+	/// <summary>
+	/// Level 1 from the README's start: the booster tip that opens after the first word is left open
+	/// while a word that the finder finds on the board shown is tapped and sent on each move.
+	/// </summary>
+	[Fact]
+	public void MovesRunOutUnderAnOpenBoosterTipAndThePreFailureDialogComesOnceItIsClosed()
+	{
+		string dataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "zalretra-play-" + Guid.NewGuid().ToString("N"));
+		using (System.Diagnostics.Process host = StartTests.Launch(dataPath))
+		{
+			string[] output = type(host, "wait 10\nPushNotificationAnimation closeNotificationAction\nwait 3\nCIMenuController singlePlayerAction\nwait 10\n"
+				+ "tap tile22.0\ntap tile23.0\ntap tile24.0\ntap tile25.0\nwait 3");
+			Assert.Contains(output, line => line.StartsWith("Flurry event: [Levels 001 to 015] VC Games Played "));
+			for (int move = 0; move < 9; move++)
+			{
+				output = type(host, "show");
+				// The tip opens after the first word once the tutorial is over.
+				Assert.Equal(move > 0, output.Contains("Open: CIGameScreen, CIPowerupUsageHintController"));
+				string board = string.Concat(output.Skip(Array.IndexOf(output, "Level 1") + 1).Take(7)).Replace(" ", "").Replace('.', '#').Replace('*', '#');
+				List<int> path = find(board.ToLowerInvariant().ToCharArray(), false);
+				type(host, string.Concat(path.Select(cell => "tap tile" + cell + ".0\n")) + "CIGameScreen onSubmitClick\nwait 3");
+			}
+			output = type(host, "show\nCIPowerupUsageHintController endTutorial\nwait 3\nshow");
+			Assert.Contains(output, line => line.StartsWith("Score ") && line.Contains("Moves 0 "));
+			Assert.Equal("Open: CILevelPreFailureController", output.Last(line => line.StartsWith("Open: ")));
+			host.StandardInput.Close();
+			host.WaitForExit();
+		}
+	}
+
 	[Fact]
 	public void GreenTileLevelIsWonByItsTilesAndLostWithoutThem()
 	{

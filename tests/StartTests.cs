@@ -11,7 +11,10 @@ using Xunit;
 /// </summary>
 public class StartTests
 {
-	static string Run(string dataPath, string input, [CallerFilePath] string here = "")
+	/// <summary>
+	/// The host started on a data folder and a fresh game-server folder, its input and output open.
+	/// </summary>
+	public static Process Launch(string dataPath, [CallerFilePath] string here = "")
 	{
 		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + typeof(Scenes).Assembly.Location + "\" \"" + dataPath + "\"")
 		{
@@ -20,7 +23,12 @@ public class StartTests
 			RedirectStandardOutput = true,
 		};
 		start.Environment["GAME_SERVER_FOLDER"] = TestGame.FreshServer();
-		using (Process host = Process.Start(start))
+		return Process.Start(start);
+	}
+
+	static string Run(string dataPath, string input)
+	{
+		using (Process host = Launch(dataPath))
 		{
 			host.StandardInput.WriteLine(input);
 			host.StandardInput.Close();
