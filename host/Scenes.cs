@@ -64,6 +64,7 @@ public static class Scenes
 		{ "mFBSynch", typeof(UIFbSyncScript) }, { "mFbSyncUIObject", typeof(UIFbSyncScript) },
 		{ "mGameScreenObject", "CIGameScreen.mGameScreen" }, { "CITutorialController.mGridObject", "CIGameScreen.mGridObject" },
 		{ "CIPowerupUsageHintController.mGameGrid", "CIGameScreen.mGridObject" },
+		{ "CISettingsController.mTutorialObject", "CIMenuController.mTutorialObject" }, { "CISettingsController.mTutorialGrid", "CIMenuController.mTutorialGrid" },
 		// The back key sees the objects of its own scene; those of the other scene stay empty.
 		{ "CIMainMenu:CIBackKeyController.mMenuObject", "CIMenuController.mMenuObject" }, { "CIMainMenu:CIBackKeyController.mAboutObject", "CIMenuController.mAboutObject" },
 		{ "CIMainMenu:CIBackKeyController.mTutorialObject", "CIMenuController.mTutorialObject" }, { "CIMainMenu:CIBackKeyController.mSettingsObject", typeof(CISettingsController) },

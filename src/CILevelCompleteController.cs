@@ -1038,7 +1038,8 @@ public class CILevelCompleteController : MonoBehaviour {
 		LogLikeUsEvent (status);
 		if(status == AlertCloseStatus.kAlertCloseStatusOk)
 		{
-			StartCoroutine("OpenFacebookPage");
+			// This screen is already hidden here, so the persistent main controller runs the coroutine.
+			CIMainController.Instance().StartCoroutine(OpenFacebookPage());
 			showLevelMap();
 		}
 		else
