@@ -5,17 +5,23 @@
 // - the date of the last acknowledged login bonus, per device (the common block's unique_id, as the
 //   daily bonus messages name no player), which dates the daily bonus answer;
 // - the profile that the game uploads, per player (message_data's fbid, "-" when logged out), with
-//   the device that saved it last, which the message count and the profile download answer from.
+//   the device that saved it last and the name that the player's scores are posted under, which the
+//   message count, the profile download and the leaderboard (a row per kept player asked for, with
+//   the level's score of the kept progress) answer from;
+// - the credits waiting for a device, which the fingerprint answer offers until they are acknowledged;
+// - the config files placed for download, whose versions (a hash of the file) the fingerprint answers.
 // It relays nothing between players and computes nothing beyond these answers. It keeps them in the
 // folder that the environment variable GAME_SERVER_FOLDER names (default: zalretra-game-server in
-// the temp folder), shared by all data folders: login_bonus.json (unique_id -> "yyyy-MM-dd") and
-// profiles.json (fbid -> {device, profile_data}). The fingerprint answer offers the sign-in bonus.
+// the temp folder), shared by all data folders: login_bonus.json (unique_id -> "yyyy-MM-dd"),
+// profiles.json (fbid -> {device, profile_data, name}), credits.json (unique_id -> [{iap_id, value,
+// from, to}]) and game_config/<config key>.json. The fingerprint answer offers the sign-in bonus.
 // A request whose common block asks for "gz" compression is answered with raw gzip bytes.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
+using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
 
@@ -24,6 +30,8 @@ public static class GameServerStandIn
 	const int kStatusSuccess = 1;	// eResponseStatus.Success in the game's ServerInterface
 	const string kLoginBonusFile = "login_bonus.json";
 	const string kProfilesFile = "profiles.json";
+	const string kCreditsFile = "credits.json";
+	const string kConfigFolder = "game_config";
 
 	public static void Register()
 	{
@@ -43,8 +51,8 @@ public static class GameServerStandIn
 		int type = Convert.ToInt32(form["message_type"]);
 		string device = common != null ? Convert.ToString(common["unique_id"]) : "";
 		string player = messageData != null && messageData.ContainsKey("fbid") && !"-".Equals(messageData["fbid"]) ? Convert.ToString(messageData["fbid"]) : null;
-		// What is kept for this request: the login bonus dates by device, or the profiles by player.
-		Dictionary<string, object> kept = Load(type == 9 || type == 10 ? kLoginBonusFile : kProfilesFile);
+		// What is kept for this request: the login bonus dates or the credits by device, or the profiles by player.
+		Dictionary<string, object> kept = Load(type == 9 || type == 10 ? kLoginBonusFile : type == 18 || type == 30 ? kCreditsFile : kProfilesFile);
 		Dictionary<string, object> profile = player != null && kept.ContainsKey(player) ? (Dictionary<string, object>)kept[player] : null;
 		Dictionary<string, object> parts = profile != null ? (Dictionary<string, object>)profile["profile_data"] : new Dictionary<string, object>();
 
@@ -52,8 +60,17 @@ public static class GameServerStandIn
 		reply.Add("status", kStatusSuccess);
 		switch (type)
 		{
-		case 5:		// GetLeaderboard
-			reply.Add("scores", new List<object>());
+		case 5:		// GetLeaderboard: the player and each friend asked for whose kept progress has the level
+			List<object> scores = new List<object>();
+			foreach (string id in new HashSet<string>(((List<object>)messageData["friends"]).ConvertAll(Convert.ToString)) { Convert.ToString(messageData["fbid"]) })
+			{
+				Dictionary<string, object> other = kept.ContainsKey(id) ? (Dictionary<string, object>)kept[id] : null;
+				Dictionary<string, object> levels = other != null ? Levels((Dictionary<string, object>)other["profile_data"]) : null;
+				if (levels != null && levels.ContainsKey("level" + messageData["level"]))
+					scores.Add(new Dictionary<string, object> { { "fbid", id }, { "name", other.ContainsKey("name") ? other["name"] : "" },
+						{ "score", ((Dictionary<string, object>)levels["level" + messageData["level"]])["Score"] }, { "follower", 0 } });
+			}
+			reply.Add("scores", scores);
 			break;
 		case 9:		// GetDailyBonusDetails: 1 on the first day and the day after the last acknowledged bonus,
 					// 0 on its day, 2 (streak broken) later; time is today (this machine's date), in seconds since 1970
@@ -65,17 +82,33 @@ public static class GameServerStandIn
 			kept[device] = DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
 			Save(kLoginBonusFile, kept);
 			break;
-		case 18:	// GameSettingsOptimized: a config download, or the fingerprint with nothing new
+		case 15:	// SetLeaderboardNew: the name that the player's scores are posted under
+			if (player == null)
+				break;
+			kept[player] = profile = profile ?? new Dictionary<string, object> { { "device", device }, { "profile_data", parts } };
+			profile["name"] = messageData["name"];
+			Save(kProfilesFile, kept);
+			break;
+		case 18:	// GameSettingsOptimized: a config download (each placed file asked for, base64 gzip), or the
+					// fingerprint: the device's credits and a version of each placed config file
+			string configs = Path.Combine(Folder(), kConfigFolder);
 			if (messageData != null && messageData.ContainsKey("required_configs"))
 			{
-				reply.Add("game_config", new Dictionary<string, object>());
+				Dictionary<string, object> download = new Dictionary<string, object>();
+				foreach (object key in (List<object>)messageData["required_configs"])
+					if (File.Exists(Path.Combine(configs, key + ".json")))
+						download.Add((string)key, Convert.ToBase64String(Zip(File.ReadAllBytes(Path.Combine(configs, key + ".json")))));
+				reply.Add("game_config", download);
 			}
 			else
 			{
+				Dictionary<string, object> fingerprint = new Dictionary<string, object>();
+				foreach (string file in Directory.Exists(configs) ? Directory.GetFiles(configs, "*.json") : new string[0])
+					fingerprint.Add(Path.GetFileNameWithoutExtension(file), Convert.ToHexString(MD5.HashData(File.ReadAllBytes(file))));
 				reply.Add("abtest_type", null);
 				reply.Add("abtest_case", null);
-				reply.Add("credit_infos", new List<object>());
-				reply.Add("fingerprint", new Dictionary<string, object>());
+				reply.Add("credit_infos", kept.ContainsKey(device) ? kept[device] : new List<object>());
+				reply.Add("fingerprint", fingerprint);
 				reply.Add("fb_bonus", true);
 			}
 			break;
@@ -84,7 +117,9 @@ public static class GameServerStandIn
 				break;
 			foreach (KeyValuePair<string, object> part in (Dictionary<string, object>)MiniJSON.Json.Deserialize(Unzip(WWW.UnEscapeURL((string)messageData["profile_data"]))))
 				parts[part.Key] = part.Value;
-			kept[player] = new Dictionary<string, object> { { "device", device }, { "profile_data", parts } };
+			kept[player] = profile = profile ?? new Dictionary<string, object>();
+			profile["device"] = device;
+			profile["profile_data"] = parts;
 			Save(kProfilesFile, kept);
 			break;
 		case 20:	// GetGameData: the kept profile
@@ -106,14 +141,20 @@ public static class GameServerStandIn
 			break;
 		case 28:	// SocialItemCount: nothing waiting; the levels of the kept progress, and whether this
 					// device saved it last
-			Dictionary<string, object> progress = parts.ContainsKey("progress_data") ? parts["progress_data"] as Dictionary<string, object> : null;
 			reply.Add("ietms_count", 0);
 			reply.Add("paywall_helps", 0);
-			reply.Add("max_level", progress != null && progress.ContainsKey("levelprogress") ? ((Dictionary<string, object>)progress["levelprogress"]).Count : 0);
+			reply.Add("max_level", Levels(parts) != null ? Levels(parts).Count : 0);
 			reply.Add("same_device", profile == null || device.Equals(profile["device"]));
 			break;
 		case 29:	// GetFriendsActivity
 			reply.Add("fb_activity", new List<object>());
+			break;
+		case 30:	// CreditAcknowledge: the device's credits acknowledged are granted once, so they go
+			if (kept.ContainsKey(device))
+			{
+				((List<object>)kept[device]).RemoveAll(credit => ((List<object>)messageData["credit_infos"]).Contains(((Dictionary<string, object>)credit)["iap_id"]));
+				Save(kCreditsFile, kept);
+			}
 			break;
 		case 35:	// RedeemOffer
 			reply.Add("benefits", new List<object>());
@@ -121,9 +162,18 @@ public static class GameServerStandIn
 		}
 
 		byte[] body = Encoding.UTF8.GetBytes(MiniJSON.Json.Serialize(new Dictionary<string, object> { { "message_data", reply } }));
-		if (!compressed)
-			return body;
+		return compressed ? Zip(body) : body;
+	}
 
+	// The levels of a profile's kept progress, or null.
+	static Dictionary<string, object> Levels(Dictionary<string, object> parts)
+	{
+		Dictionary<string, object> progress = parts.ContainsKey("progress_data") ? parts["progress_data"] as Dictionary<string, object> : null;
+		return progress != null && progress.ContainsKey("levelprogress") ? (Dictionary<string, object>)progress["levelprogress"] : null;
+	}
+
+	static byte[] Zip(byte[] body)
+	{
 		using (MemoryStream memory = new MemoryStream())
 		{
 			using (GZipStream gzip = new GZipStream(memory, CompressionMode.Compress, true))
