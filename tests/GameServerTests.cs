@@ -8,8 +8,8 @@ using Zalretra.GamePlayer;
 
 /// <summary>
 /// The game's readers of what the game server keeps: the daily bonus and the days without play
-/// follow the date of the last acknowledged bonus, and a player's uploaded profile comes back on
-/// another device.
+/// follow the date of the last acknowledged bonus, a player's uploaded profile comes back on
+/// another device, and a credit placed for the device is granted.
 /// </summary>
 public class GameServerTests
 {
@@ -101,5 +101,26 @@ public class GameServerTests
 		facebook.login(state => { }, true);
 		Engine.Run(1);
 		Assert.Equal(1, CIGameManager.Instance().getNumberOfLevelsCompleted());
+	}
+
+	/// <summary>
+	/// A credit of bolts placed for the device comes with the next fingerprint and is granted once:
+	/// the fingerprint after it no longer offers it.
+	/// </summary>
+	[Fact]
+	public void ACreditPlacedForTheDeviceIsGrantedOnce()
+	{
+		string server = TestGame.FreshServer();
+		Directory.CreateDirectory(server);
+		File.WriteAllText(Path.Combine(server, "credits.json"), "{\"" + SystemInfo.deviceUniqueIdentifier + "\": [{\"iap_id\": \"com.garvitra.zalretra.bolts_50\", \"value\": 50, \"from\": 0, \"to\": 0}]}");
+		int balance = CIGamePlayer.Instance().GetIntInProgress("cash_balance", 0);
+
+		GameConfigManager.SharedInstance().UpdateGameConfigIfRequired();
+		Engine.Run(2);
+		Assert.Equal(balance + 50, CIGamePlayer.Instance().GetIntInProgress("cash_balance", 0));
+
+		GameConfigManager.SharedInstance().UpdateGameConfigIfRequired();
+		Engine.Run(2);
+		Assert.Equal(balance + 50, CIGamePlayer.Instance().GetIntInProgress("cash_balance", 0));
 	}
 }
