@@ -63,7 +63,7 @@ public static class Scenes
 		{ "mFreeBoltCreditUI", typeof(CIFreeBoltCreditUI) }, { "mFreeBoltsUIDialogue", typeof(CIFreeBoltCreditUI) },
 		{ "mFBSynch", typeof(UIFbSyncScript) }, { "mFbSyncUIObject", typeof(UIFbSyncScript) },
 		{ "mGameScreenObject", "CIGameScreen.mGameScreen" }, { "CITutorialController.mGridObject", "CIGameScreen.mGridObject" },
-		{ "CIPowerupUsageHintController.mGameGrid", "CIGameScreen.mGridObject" },
+		{ "CIPowerupUsageHintController.mGameGrid", "CIGameScreen.mGridObject" }, { "CILevelBeginController.mMiddleBoosterPanel", "CILevelBeginController.mPowerupButtonController" },
 		// The back key sees the objects of its own scene; those of the other scene stay empty.
 		{ "CIMainMenu:CIBackKeyController.mMenuObject", "CIMenuController.mMenuObject" }, { "CIMainMenu:CIBackKeyController.mAboutObject", "CIMenuController.mAboutObject" },
 		{ "CIMainMenu:CIBackKeyController.mTutorialObject", "CIMenuController.mTutorialObject" }, { "CIMainMenu:CIBackKeyController.mSettingsObject", typeof(CISettingsController) },
@@ -107,6 +107,7 @@ public static class Scenes
 	static readonly Dictionary<string, string> sContainers = new Dictionary<string, string>
 	{
 		{ "CIGameScreen", "mGameScreen" }, { "UIBoosterTutorial", "mBoosterContent" }, { "CIPowerupTutorial.mReplaceSelectGrid", "mReplaceSelectGridPanel" },
+		{ "CIPowerupTutorial.mReplaceSelectGridPanel", "mTutorialScreen" },
 	};
 
 	/// <summary>Grids of cells that the code wires once it starts: the cells' name and count, and what
@@ -155,6 +156,8 @@ public static class Scenes
 		};
 		Resources.PrefabBuilder = (path, prefab) =>
 		{
+			// A booster tutorial cell: its picture and its name, no component of its own (its grid's centring is found above it).
+			if (path == "Prefabs/booster_tutorial_cell") { NewPlaceholder("sprite", prefab.transform); NewPlaceholder("name", prefab.transform); return; }
 			prefab.AddComponent<Placeholder>();
 			if (path.StartsWith("ZodiacPrefabs/")) ChapterMap(path.Substring(14), prefab);
 		};
@@ -238,6 +241,8 @@ public static class Scenes
 		}
 		if (c is CIGameScreen screen) Panel(screen.mGameScreen, PowerupConfigType.kPowerupConfigInGame, new[] { screen.mPowerUp1Object, screen.mPowerUp2Object, screen.mPowerUp3Object, screen.mPowerUp4Object, screen.mHintPowerUpObject });
 		if (c is AlertController alert) Alert(alert);
+		// The level-begin panel's combo offer button, for the offer location that the panel stands for.
+		if (c is CILevelBeginController begin) Engine.AddComponent(begin.mCombopackObject, typeof(ComboPackButton), b => { ((ComboPackButton)b).mOfferLocation = OfferLocation.kOfferLocationLevelIntro; Wire(b); });
 	}
 
 	static bool IsHidden(FieldInfo field)
@@ -330,7 +335,8 @@ public static class Scenes
 		Component owner = sRoots.Values.FirstOrDefault(c => c.GetType().Name == parts[0]);
 		if (owner == null) return null;
 		Wire(owner);
-		return owner.GetType().GetField(parts[1]).GetValue(owner) as GameObject;
+		object part = owner.GetType().GetField(parts[1]).GetValue(owner);
+		return part is Component component ? component.gameObject : part as GameObject;
 	}
 
 	/// <summary>A field's placeholder: a hidden one right under its component's object, any other
@@ -462,6 +468,14 @@ public static class Scenes
 				Console.WriteLine("  " + string.Join(" ", Enumerable.Range(row * 7, 7).Select(i => Letter(grid.GetChild(i)))));
 			Console.WriteLine("Score " + Text(screen.mScoreObject) + (screen.mTimeObject.activeInHierarchy ? "  Time " + Text(screen.mTimeObject) : "  Moves " + Text(screen.mMoveObject)) + "  Word " + Text(screen.mWordObject));
 		}
+		// The Replacer's letter picker: each cell's button with its letter; a tap on the centred one takes it.
+		CIPowerupTutorial picker = Object.FindObjectOfType(typeof(CIPowerupTutorial)) as CIPowerupTutorial;
+		if (picker != null && picker.mReplaceSelectGridPanel.activeInHierarchy)
+		{
+			GameObject centred = picker.mReplaceSelectGrid.GetComponent<UICenterOnChild>().centeredObject;
+			Console.WriteLine("Picker: " + string.Join(", ", picker.mReplaceSelectGrid.transform.Cast<Transform>().Select(cell => cell.GetChild(0).name + " "
+				+ cell.GetChild(1).gameObject.GetComponent<UISprite>().spriteName.ToUpperInvariant() + (cell.gameObject == centred ? " (centred)" : ""))));
+		}
 		HashSet<UILabel> told = new HashSet<UILabel>();
 		List<string> buttons = new List<string>();
 		foreach (GameObject go in Object.FindObjectsOfType(typeof(GameObject)).OfType<GameObject>().Where(IsButton))
@@ -484,7 +498,7 @@ public static class Scenes
 		{
 			Object part = f.GetValue(c) as Object;
 			GameObject go = part is Component p ? p.gameObject : part as GameObject;
-			if (IsHidden(f) && go && go.activeSelf) return true;
+			if (IsHidden(f) && go && go.activeInHierarchy) return true;
 		}
 		return false;
 	}
