@@ -519,8 +519,8 @@ public class ServerInterface : MonoBehaviour
 			}
 		}
 		
-		// The handler is called exactly once per request, on every path above.
-		completionHandler(response);
+		// The handler, when one is given, is called once per request, on every path above.
+		if(completionHandler != null) completionHandler(response);
 		yield return null;
 	}
 	

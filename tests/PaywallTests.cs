@@ -83,6 +83,38 @@ public class PaywallTests
 	}
 
 	/// <summary>
+	/// Signed in, the quest's unlock asks the game server to drop the gate's help requests and
+	/// gives no handler for the answer; the answer comes with no fault.
+	/// </summary>
+	[Fact]
+	public void SignedInTheQuestUnlockEndsWithoutAFault()
+	{
+		PaywallManager paywalls = PaywallManager.SharedInstance();
+		PaywallType gate = FreshGate(out int level);
+		GameServerStandIn.Register();
+		new GameObject("Bootstrap").AddComponent<Initializer>();
+		FacebookInterface.SharedInstance().login(state => { }, true);
+		Engine.Run(1);
+		UnlockMoreLevelsUIController panel = Scenes.Add<UnlockMoreLevelsUIController>();
+		panel.mQuestObject = Scenes.Add<CIQuestController>().gameObject;
+		paywalls.setQuestProgress(gate, 3);
+		int faults = Engine.ExceptionCount;
+		try
+		{
+			panel.questButtonAction();
+			// The server's answer, before the dialog's own timers run.
+			Engine.Frame();
+			Engine.Frame();
+		}
+		finally
+		{
+			FacebookInterface.SharedInstance().logout();
+		}
+		Assert.False(paywalls.isLevelLocked(level));
+		Assert.Equal(faults, Engine.ExceptionCount);
+	}
+
+	/// <summary>
 	/// The map puts a gate's buy button where a level's number minus its slot equals the chapter's
 	/// from minus the gates before it: on each level's first slot, never on the doubled one.
 	/// </summary>
