@@ -1,5 +1,5 @@
 // Stand-in for the AdMob plugin (com.microeyes.admob: AdmobManager, InterstitialAd): no ad network
-// here, so no interstitial ever loads; requests are accepted and logged.
+// here, so no interstitial ever loads; requests and the game's asks for a loaded one are logged.
 using System;
 using System.Collections.Generic;
 
@@ -34,7 +34,11 @@ namespace com.microeyes.admob
 
 		public bool IsLoaded
 		{
-			get { return false; }
+			get
+			{
+				UnityEngine.Debug.Log("AdMob: asked for a loaded interstitial, none available");
+				return false;
+			}
 		}
 
 		public void Create()
