@@ -62,7 +62,8 @@ public static class Scenes
 		{ "mMyMessagesObject", typeof(MyMessagesController) }, { "mMyMessagesPanelObject", typeof(MyMessagesController) },
 		{ "mFreeBoltCreditUI", typeof(CIFreeBoltCreditUI) }, { "mFreeBoltsUIDialogue", typeof(CIFreeBoltCreditUI) },
 		{ "mFBSynch", typeof(UIFbSyncScript) }, { "mFbSyncUIObject", typeof(UIFbSyncScript) },
-		{ "mGameScreenObject", "CIGameScreen.mGameScreen" }, { "CITutorialController.mGridObject", "CIGameScreen.mGridObject" },
+		{ "mGameScreenObject", "CIGameScreen.mGameScreen" }, { "MenuFBButtonViewController.m_bonusLabel", "CIMenuController.mBonuslabel" },
+		{ "MenuFBButtonViewController.mSinglePlayerButton", "CIMenuController.mPlayButton" },
 		{ "CIPowerupUsageHintController.mGameGrid", "CIGameScreen.mGridObject" },
 		// The back key sees the objects of its own scene; those of the other scene stay empty.
 		{ "CIMainMenu:CIBackKeyController.mMenuObject", "CIMenuController.mMenuObject" }, { "CIMainMenu:CIBackKeyController.mAboutObject", "CIMenuController.mAboutObject" },
@@ -107,6 +108,7 @@ public static class Scenes
 	static readonly Dictionary<string, string> sContainers = new Dictionary<string, string>
 	{
 		{ "CIGameScreen", "mGameScreen" }, { "UIBoosterTutorial", "mBoosterContent" }, { "CIPowerupTutorial.mReplaceSelectGrid", "mReplaceSelectGridPanel" },
+		{ "CITutorialController", "mTutorialScreen" }, { "CIPowerupUsageHintController", "mTutorialScreen" }, { "VCPDialog", "m_dialogWidget" },
 	};
 
 	/// <summary>Grids of cells that the code wires once it starts: the cells' name and count, and what
@@ -115,6 +117,30 @@ public static class Scenes
 	{
 		{ "CIGameScreen.mGridObject", Tuple.Create("tile", 49, typeof(UIGridButton)) },
 		{ "CIPowerupTutorial.mReplaceSelectGrid", Tuple.Create("letter", 25, typeof(UIGridButton)) },
+		{ "CITutorialController.mGridObject", Tuple.Create("tutorial", 49, typeof(UIGridButton)) },
+	};
+
+	/// <summary>Parts (by "Type.field" or name) that hold a component of the game's besides the one
+	/// their field names: the dim backgrounds of the blurred pop-ups, the menu's Facebook buttons,
+	/// the gift moves list.</summary>
+	static readonly Dictionary<string, Type> sParts = new Dictionary<string, Type>
+	{
+		{ "m_dialogBackground", typeof(CIBackgroundBlur) }, { "m_alertBackground", typeof(CIBackgroundBlur) },
+		{ "CIPowerupUsageHintController.mBoosterIntroContatiner", typeof(CIBackgroundBlur) },
+		{ "CIMenuController.mButtonsContainer", typeof(MenuFBButtonViewController) }, { "GiftMovesController.m_widget", typeof(GiftMovesWidget) },
+	};
+
+	/// <summary>The buttons that a panel ("Type.field", or the component's own object by "Type")
+	/// wires to handlers of its component (or of "Type.handler"): each an object named after its handler.</summary>
+	static readonly Dictionary<string, string[]> sButtons = new Dictionary<string, string[]>
+	{
+		{ "CIMenuController.mButtonsContainer", new[] { "singlePlayerAction" } }, { "MenuFBButtonViewController.m_fbButton", new[] { "CIMenuController.loginToFacebookAction" } },
+		{ "CIMenuController.mBottomButtonsContainer", new[] { "tropiesAction", "settingsAction" } },
+		{ "CIGameScreen.mPauseScreen", new[] { "levelPause", "replayLevel", "onBackClick" } },
+		{ "CILevelCompleteController", new[] { "nextLevelAction", "retryAction" } }, { "CILevelFailController", new[] { "retryAction", "levelFailCloseAction" } },
+		{ "CILevelPreFailureController", new[] { "playOnAction", "endGameAction" } }, { "IAPDialog.m_dialogWidget", new[] { "PurchaseAction", "CloseAction" } },
+		{ "VCPDialog.m_dialogWidget", new[] { "PurchaseAction", "CloseAction" } }, { "BoosterOfferIAPDialog.m_dialogWidget", new[] { "PurchaseAction", "CloseAction" } },
+		{ "UIFbSyncScript", new[] { "loginToFacebookAction", "closeAction" } }, { "CITutorialController.mTutorialScreen", new[] { "tapAnyWhereToSkipTutorial" } },
 	};
 
 	/// <summary>The alert's children by index: its background, and the widget of each AlertType with
@@ -236,6 +262,14 @@ public static class Scenes
 			object blank = Blank(field.FieldType, field, owner);
 			if (blank != null) field.SetValue(c, blank);
 		}
+		foreach (FieldInfo field in fields)
+			if ((sParts.TryGetValue(field.DeclaringType.Name + "." + field.Name, out Type part) || sParts.TryGetValue(field.Name, out part)) && field.GetValue(c) is Object o && o)
+				Engine.AddComponent(o as GameObject ?? ((Component)o).gameObject, part, Wire);
+		foreach (var panel in sButtons.Where(b => b.Key.Split('.')[0] == c.GetType().Name))
+		{
+			object holder = panel.Key.Contains('.') ? c.GetType().GetField(panel.Key.Split('.')[1]).GetValue(c) : c.gameObject;
+			Buttons(holder as GameObject ?? ((Component)holder).gameObject, c, panel.Value);
+		}
 		if (c is CIGameScreen screen) Panel(screen.mGameScreen, PowerupConfigType.kPowerupConfigInGame, new[] { screen.mPowerUp1Object, screen.mPowerUp2Object, screen.mPowerUp3Object, screen.mPowerUp4Object, screen.mHintPowerUpObject });
 		if (c is AlertController alert) Alert(alert);
 	}
@@ -259,6 +293,17 @@ public static class Scenes
 		});
 	}
 
+	/// <summary>A panel's buttons, each wired to its handler.</summary>
+	static void Buttons(GameObject panel, Component owner, string[] handlers)
+	{
+		foreach (string handler in handlers)
+		{
+			string[] parts = handler.Split('.');
+			MonoBehaviour target = (MonoBehaviour)(parts.Length > 1 ? sRoots.Values.First(r => r.GetType().Name == parts[0]) : owner);
+			Engine.AddComponent(NewPlaceholder(parts.Last(), panel.transform), typeof(UIButton), b => ((UIButton)b).onClick.Add(new EventDelegate(target, parts.Last())));
+		}
+	}
+
 	/// <summary>Lays the alert's widgets out at the child indexes the code names, hidden until shown.</summary>
 	static void Alert(AlertController alert)
 	{
@@ -271,6 +316,7 @@ public static class Scenes
 			go.transform.parent = alert.transform;
 			if (slot != null) go.SetActive(false);
 			if (slot is AlertType t && sAlertComponents.TryGetValue(t, out Type extra)) Engine.AddComponent(go, extra, Wire);
+			if (slot is AlertType) Buttons(go, alert, new[] { "OtherAction", "CancelAction" });
 		}
 		foreach (Transform holder in holders) Object.DestroyImmediate(holder.gameObject);
 	}
@@ -355,12 +401,13 @@ public static class Scenes
 	}
 
 	/// <summary>A chapter's map prefab: two anchors, then the holder of the level grid (a cell for
-	/// each slot that generateLevelNumber lays out), the joins, the next chapter and the sticky notes.</summary>
+	/// each of its levels and gates, and the next chapter's first level, as generateLevelNumber lays them out), the joins, the next chapter and the sticky notes.</summary>
 	static void ChapterMap(string chapter, GameObject prefab)
 	{
 		Dictionary<string, object> info = CIGameEngine.Instance().mZodiacConfig.OfType<Dictionary<string, object>>().FirstOrDefault(z => chapter.Equals(z["name"]));
 		if (info == null) return;
-		Cells(prefab.transform.GetChild(2).GetChild(0).gameObject, "cell", Convert.ToInt32(info["to"]) - Convert.ToInt32(info["from"]) + 3, null);
+		int from = Convert.ToInt32(info["from"]), to = Convert.ToInt32(info["to"]);
+		Cells(prefab.transform.GetChild(2).GetChild(0).gameObject, "cell", to - from + 1 + PaywallManager.SharedInstance().GetNumberOfPaywallBefore(from, to, to), null);
 	}
 
 	static GameObject NewPlaceholder(string name, Component parent)
@@ -417,6 +464,13 @@ public static class Scenes
 			Console.WriteLine("Nothing named " + name);
 			return false;
 		}
+		// The tutorial's screen covers the board: the step's cells are its own.
+		if (sRoots.TryGetValue(typeof(CITutorialController), out Component tutorial) && ((CITutorialController)tutorial).mTutorialScreen.activeInHierarchy
+			&& go.transform.parent != null && go.transform.parent.parent == ((CIGameScreen)sRoots[typeof(CIGameScreen)]).mGridObject.transform)
+		{
+			Console.WriteLine("Under the tutorial: " + name);
+			return false;
+		}
 		Touch(go, () =>
 		{
 			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
@@ -458,8 +512,11 @@ public static class Scenes
 		{
 			Console.WriteLine("Level " + Zalretra.GamePlayer.CIGamePlayer.Instance().mCurrentLevel);
 			Transform grid = screen.mGridObject.transform;
+			// Where the tutorial hides a letter of the board, its own grid shows it.
+			CITutorialController tutorial = (CITutorialController)sRoots[typeof(CITutorialController)];
+			Transform overlay = tutorial.mTutorialScreen.activeInHierarchy ? tutorial.mGridObject.transform : null;
 			for (int row = 0; row < 7; row++)
-				Console.WriteLine("  " + string.Join(" ", Enumerable.Range(row * 7, 7).Select(i => Letter(grid.GetChild(i)))));
+				Console.WriteLine("  " + string.Join(" ", Enumerable.Range(row * 7, 7).Select(i => Letter(grid.GetChild(i)) is string l && l[0] == '.' && overlay != null && overlay.GetChild(i).GetChild(0).gameObject.activeSelf ? Letter(overlay.GetChild(i)) : Letter(grid.GetChild(i)))));
 			Console.WriteLine("Score " + Text(screen.mScoreObject) + (screen.mTimeObject.activeInHierarchy ? "  Time " + Text(screen.mTimeObject) : "  Moves " + Text(screen.mMoveObject)) + "  Word " + Text(screen.mWordObject));
 		}
 		HashSet<UILabel> told = new HashSet<UILabel>();
@@ -468,9 +525,12 @@ public static class Scenes
 		{
 			if (screen != null && go.transform.parent != null && go.transform.parent.parent == screen.mGridObject.transform) continue;
 			IEnumerable<Transform> siblings = go.transform.parent != null ? go.transform.parent.Cast<Transform>().Where(t => t != go.transform && t.gameObject.activeSelf) : Enumerable.Empty<Transform>();
-			List<UILabel> labels = Labels(go.transform).Concat(siblings.SelectMany(t => t.gameObject.GetComponents<UILabel>())).Where(l => l.text.Length > 0).ToList();
+			List<UILabel> labels = Labels(go.transform).Concat(siblings.SelectMany(t => t.gameObject.GetComponents<UILabel>())).Where(l => l.enabled && l.text.Length > 0).ToList();
 			told.UnionWith(labels);
-			buttons.Add(go.name + (labels.Count > 0 ? " (" + string.Join(", ", labels.Select(l => l.text)) + ")" : ""));
+			// A level's stars are sprites beside its button.
+			int stars = siblings.SelectMany(t => t.gameObject.GetComponents<UISprite>()).Count(x => x.enabled && x.spriteName == "star_normal");
+			List<string> texts = labels.Select(l => l.text).Concat(stars > 0 ? new[] { stars + (stars > 1 ? " stars" : " star") } : new string[0]).ToList();
+			buttons.Add(go.name + (texts.Count > 0 ? " (" + string.Join(", ", texts) + ")" : ""));
 		}
 		Console.WriteLine("Buttons: " + string.Join("; ", buttons));
 		Console.WriteLine("Texts: " + string.Join(" | ", Object.FindObjectsOfType(typeof(UILabel)).OfType<UILabel>().Where(l => l.enabled && l.text.Length > 0 && !told.Contains(l)).Select(l => l.text)));
@@ -500,11 +560,17 @@ public static class Scenes
 		return go.GetComponents<UILabel>().Select(l => l.text).FirstOrDefault() ?? "";
 	}
 
+	/// <summary>The marks of the tiles whose sprite (CIGameManager.getGraphicsForCellType) is not a
+	/// plain one, by the start of the sprite's name or its end.</summary>
+	static readonly string[][] sMarks = { new[] { "green_cell", "+" }, new[] { "gold_cell", "$" }, new[] { "super_cell", "!" }, new[] { "timed_cell", "~" }, new[] { "_blocker", "#" }, new[] { "ingredient_", "@" } };
+
 	static string Letter(Transform cell)
 	{
 		UISprite letter = cell.childCount > 2 ? cell.GetChild(2).gameObject.GetComponents<UISprite>().FirstOrDefault() : null;
 		UISprite tile = cell.childCount > 0 ? cell.GetChild(0).gameObject.GetComponents<UISprite>().FirstOrDefault() : null;
 		if (tile != null && tile.spriteName == "wild_cell") return "*";	// CIGameManager's sprite of a wildcard tile
-		return letter == null || letter.alpha <= 0f || string.IsNullOrEmpty(letter.spriteName) ? "." : letter.spriteName.ToUpperInvariant();
+		string sprite = tile != null ? tile.spriteName ?? "" : "";
+		string[] mark = sMarks.FirstOrDefault(m => sprite.StartsWith(m[0]) || sprite.EndsWith(m[0]));
+		return (letter == null || letter.alpha <= 0f || string.IsNullOrEmpty(letter.spriteName) ? "." : letter.spriteName.ToUpperInvariant()) + (mark != null ? mark[1] : "");
 	}
 }
