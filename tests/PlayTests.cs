@@ -346,7 +346,7 @@ public class PlayTests
 		using (System.Diagnostics.Process host = StartTests.Launch(dataPath))
 		{
 			string[] output = type(host, "wait 10\nPushNotificationAnimation closeNotificationAction\nwait 3\nCIMenuController singlePlayerAction\nwait 10\n"
-				+ "tap tile22.0\ntap tile23.0\ntap tile24.0\ntap tile25.0\nwait 3");
+				+ "tap tutorial22.0\ntap tutorial23.0\ntap tutorial24.0\ntap tutorial25.0\nwait 3\ntap tapAnyWhereToSkipTutorial");
 			Assert.Contains(output, line => line.StartsWith("Flurry event: [Levels 001 to 015] VC Games Played "));
 			for (int move = 0; move < 9; move++)
 			{
@@ -362,6 +362,46 @@ public class PlayTests
 			Assert.Equal("Open: CILevelPreFailureController", output.Last(line => line.StartsWith("Open: ")));
 			host.StandardInput.Close();
 			host.WaitForExit();
+		}
+	}
+
+	/// <summary>
+	/// Timed level 3 in the game scene as the host builds it: the Shuffle introduction pauses the
+	/// game behind its blurred screen, and once it is closed the clock runs again.
+	/// </summary>
+	[Fact]
+	public void TheClockRunsAgainOnceTheBlurredShuffleTipIsClosed()
+	{
+		PlayerPrefs.SetInt("weatherAlertShowed", 1);
+		PlayerPrefs.SetInt("enableRemoteNotification", 1);
+		try
+		{
+			Scenes.Start(Application.persistentDataPath);
+			Engine.Run(10);
+			start(3);
+			CIGameScreen game = UICamera.mainCamera.GetComponent<CIGameScreen>();
+			game.levelBegin();
+			Engine.Run(15);
+			// The level's first lesson waits for a tap.
+			CITutorialController.Instance().tapAnyWhereToSkipTutorial();
+			Engine.Run(1);
+			CIPowerupUsageHintController tip = CIPowerupUsageHintController.Instance();
+			Assert.True(tip.showShuffleTutorial());
+			Engine.Run(3);
+			Assert.True(Player.mGamePaused);
+			tip.endTutorial();
+			Engine.Run(3);
+			UILabel time = game.mTimeObject.GetComponent<UILabel>();
+			string shown = time.text;
+			// The clock counts the seconds of the wall clock.
+			Engine.Run(3, true);
+			Assert.False(Player.mGamePaused);
+			Assert.NotEqual(shown, time.text);
+		}
+		finally
+		{
+			Engine.Reset();
+			Scenes.Stop();
 		}
 	}
 

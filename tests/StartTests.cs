@@ -66,7 +66,7 @@ public class StartTests
 	{
 		string dataPath = Path.Combine(Path.GetTempPath(), "zalretra-start-" + Guid.NewGuid().ToString("N"));
 		string[] output = Lines(Run(dataPath, "wait 10\nPushNotificationAnimation closeNotificationAction\nwait 3\nCIMenuController singlePlayerAction\nwait 10\nshow\n"
-			+ "tap tile22.0\ntap tile23.0\ntap tile24.0\ntap tile25.0\nwait 3\nshow"));
+			+ "tap tutorial22.0\ntap tutorial23.0\ntap tutorial24.0\ntap tutorial25.0\nwait 3\nshow"));
 		// Row 3 of the board, the fourth line after the level's.
 		Assert.Matches("^  [A-Z] W O R D [A-Z] [A-Z]$", output[Array.IndexOf(output, "Level 1") + 4]);
 		string[] scores = output.Where(line => line.StartsWith("Score ")).ToArray();
