@@ -105,13 +105,16 @@ public class PaywallTests
 			// The server's answer, before the dialog's own timers run.
 			Engine.Frame();
 			Engine.Frame();
+			Assert.False(paywalls.isLevelLocked(level));
+			Assert.Equal(faults, Engine.ExceptionCount);
 		}
 		finally
 		{
 			FacebookInterface.SharedInstance().logout();
+			// The dialog's timers are not left for the next test.
+			Engine.Reset();
+			Scenes.Stop();
 		}
-		Assert.False(paywalls.isLevelLocked(level));
-		Assert.Equal(faults, Engine.ExceptionCount);
 	}
 
 	/// <summary>
