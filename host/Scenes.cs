@@ -111,6 +111,7 @@ public static class Scenes
 		{ "CIGameScreen", "mGameScreen" }, { "UIBoosterTutorial", "mBoosterContent" }, { "CIPowerupTutorial.mReplaceSelectGrid", "mReplaceSelectGridPanel" },
 		{ "CIPowerupTutorial.mReplaceSelectGridPanel", "mTutorialScreen" },
 		{ "CITutorialController", "mTutorialScreen" }, { "CIPowerupUsageHintController", "mTutorialScreen" }, { "VCPDialog", "m_dialogWidget" },
+		{ "CIPowerupTutorial", "mTutorialScreen" }, { "BoosterOfferIAPDialog", "m_dialogWidget" }, { "VCStoreController", "m_widget" }, { "CIFreeBoltCreditUI", "m_dialogWidget" },
 	};
 
 	/// <summary>Grids of cells that the code wires once it starts: the cells' name and count, and what
@@ -586,6 +587,7 @@ public static class Scenes
 		if (tile != null && tile.spriteName == "wild_cell") return "*";	// CIGameManager's sprite of a wildcard tile
 		string sprite = tile != null ? tile.spriteName ?? "" : "";
 		string[] mark = sMarks.FirstOrDefault(m => sprite.StartsWith(m[0]) || sprite.EndsWith(m[0]));
-		return (letter == null || letter.alpha <= 0f || string.IsNullOrEmpty(letter.spriteName) ? "." : letter.spriteName.ToUpperInvariant()) + (mark != null ? mark[1] : "");
+		bool glazed = cell.childCount > 6 && cell.GetChild(6).gameObject.activeSelf;	// CIGameScreen's glaze over the cell
+		return (letter == null || letter.alpha <= 0f || string.IsNullOrEmpty(letter.spriteName) ? "." : letter.spriteName.ToUpperInvariant()) + (mark != null ? mark[1] : "") + (glazed ? "=" : "");
 	}
 }
