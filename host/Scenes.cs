@@ -524,7 +524,11 @@ public static class Scenes
 			CITutorialController tutorial = (CITutorialController)sRoots[typeof(CITutorialController)];
 			Transform overlay = tutorial.mTutorialScreen.activeInHierarchy ? tutorial.mGridObject.transform : null;
 			for (int row = 0; row < 7; row++)
-				Console.WriteLine("  " + string.Join(" ", Enumerable.Range(row * 7, 7).Select(i => Letter(grid.GetChild(i)) is string l && l[0] == '.' && overlay != null && overlay.GetChild(i).GetChild(0).gameObject.activeSelf ? Letter(overlay.GetChild(i)) : Letter(grid.GetChild(i)))));
+				Console.WriteLine("  " + string.Join(" ", Enumerable.Range(row * 7, 7).Select(i =>
+				{
+					string letter = Letter(grid.GetChild(i));
+					return letter[0] == '.' && overlay != null && overlay.GetChild(i).GetChild(0).gameObject.activeSelf ? Letter(overlay.GetChild(i)) : letter;
+				})));
 			Console.WriteLine("Score " + Text(screen.mScoreObject) + (screen.mTimeObject.activeInHierarchy ? "  Time " + Text(screen.mTimeObject) : "  Moves " + Text(screen.mMoveObject)) + "  Word " + Text(screen.mWordObject));
 		}
 		// The Replacer's letter picker: each cell's button with its letter; a tap on the centred one takes it.

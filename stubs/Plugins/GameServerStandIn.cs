@@ -66,9 +66,9 @@ public static class GameServerStandIn
 			{
 				Dictionary<string, object> other = kept.ContainsKey(id) ? (Dictionary<string, object>)kept[id] : null;
 				Dictionary<string, object> levels = other != null ? Levels((Dictionary<string, object>)other["profile_data"]) : null;
-				if (levels != null && levels.ContainsKey("level" + messageData["level"]))
+				if (levels != null && levels.TryGetValue("level" + messageData["level"], out object level))
 					scores.Add(new Dictionary<string, object> { { "fbid", id }, { "name", other.ContainsKey("name") ? other["name"] : "" },
-						{ "score", ((Dictionary<string, object>)levels["level" + messageData["level"]])["Score"] }, { "follower", 0 } });
+						{ "score", ((Dictionary<string, object>)level)["Score"] }, { "follower", 0 } });
 			}
 			reply.Add("scores", scores);
 			break;
@@ -95,9 +95,12 @@ public static class GameServerStandIn
 			if (messageData != null && messageData.ContainsKey("required_configs"))
 			{
 				Dictionary<string, object> download = new Dictionary<string, object>();
-				foreach (object key in (List<object>)messageData["required_configs"])
-					if (File.Exists(Path.Combine(configs, key + ".json")))
-						download.Add((string)key, Convert.ToBase64String(Zip(File.ReadAllBytes(Path.Combine(configs, key + ".json")))));
+				foreach (string key in (List<object>)messageData["required_configs"])
+				{
+					string file = Path.Combine(configs, key + ".json");
+					if (File.Exists(file))
+						download.Add(key, Convert.ToBase64String(Zip(File.ReadAllBytes(file))));
+				}
 				reply.Add("game_config", download);
 			}
 			else
@@ -143,7 +146,7 @@ public static class GameServerStandIn
 					// device saved it last
 			reply.Add("ietms_count", 0);
 			reply.Add("paywall_helps", 0);
-			reply.Add("max_level", Levels(parts) != null ? Levels(parts).Count : 0);
+			reply.Add("max_level", Levels(parts)?.Count ?? 0);
 			reply.Add("same_device", profile == null || device.Equals(profile["device"]));
 			break;
 		case 29:	// GetFriendsActivity
