@@ -26,6 +26,7 @@ static class Program
 			else if (words[0] == "shake") Engine.Shake();
 			else if (words[0] == "tap" && words.Length > 1 ? Scenes.Tap(line.Trim().Substring(4).Trim()) : Scenes.Tap(words[0], words.Length > 1 ? words[1] : null, words.Length > 2 ? words[2] : null)) Engine.Run(0.5f, true);
 		}
+		Engine.Pause(true);	// a phone's app goes to the background before it is closed
 		Engine.Quit();
 		Console.WriteLine("Exceptions: " + Engine.ExceptionCount);
 		return 0;

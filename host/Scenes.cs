@@ -144,6 +144,8 @@ public static class Scenes
 		{ "CILevelPreFailureController", new[] { "playOnAction", "endGameAction" } }, { "IAPDialog.m_dialogWidget", new[] { "PurchaseAction", "CloseAction" } },
 		{ "VCPDialog.m_dialogWidget", new[] { "PurchaseAction", "CloseAction" } }, { "BoosterOfferIAPDialog.m_dialogWidget", new[] { "PurchaseAction", "CloseAction" } },
 		{ "UIFbSyncScript", new[] { "loginToFacebookAction", "closeAction" } }, { "CITutorialController.mTutorialScreen", new[] { "tapAnyWhereToSkipTutorial" } },
+		{ "UnlockMoreLevelsUIController", new[] { "questButtonAction", "askFriendsAction", "purchaseAction", "Close" } },
+		{ "CIQuestController.mContinue", new[] { "levelBeginAction" } }, { "CIQuestController", new[] { "questCloseAction" } },
 	};
 
 	/// <summary>The alert's children by index: its background, and the widget of each AlertType with
