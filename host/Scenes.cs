@@ -476,7 +476,7 @@ public static class Scenes
 		}
 		// The tutorial's screen covers the board: the step's cells are its own.
 		if (sRoots.TryGetValue(typeof(CITutorialController), out Component tutorial) && ((CITutorialController)tutorial).mTutorialScreen.activeInHierarchy
-			&& go.transform.parent != null && go.transform.parent.parent == ((CIGameScreen)sRoots[typeof(CIGameScreen)]).mGridObject.transform)
+			&& OnBoard(go, (CIGameScreen)sRoots[typeof(CIGameScreen)]))
 		{
 			Console.WriteLine("Under the tutorial: " + name);
 			return false;
@@ -545,7 +545,7 @@ public static class Scenes
 		List<string> buttons = new List<string>();
 		foreach (GameObject go in Object.FindObjectsOfType(typeof(GameObject)).OfType<GameObject>().Where(IsButton))
 		{
-			if (screen != null && go.transform.parent != null && go.transform.parent.parent == screen.mGridObject.transform) continue;
+			if (OnBoard(go, screen)) continue;
 			IEnumerable<Transform> siblings = go.transform.parent != null ? go.transform.parent.Cast<Transform>().Where(t => t != go.transform && t.gameObject.activeSelf) : Enumerable.Empty<Transform>();
 			List<UILabel> labels = Labels(go.transform).Concat(siblings.SelectMany(t => t.gameObject.GetComponents<UILabel>())).Where(l => l.enabled && l.text.Length > 0).ToList();
 			told.UnionWith(labels);
@@ -580,6 +580,12 @@ public static class Scenes
 	static string Text(GameObject go)
 	{
 		return go.GetComponents<UILabel>().Select(l => l.text).FirstOrDefault() ?? "";
+	}
+
+	/// <summary>True for a part of one of the board's cells (a cell's children are what a tap reaches).</summary>
+	static bool OnBoard(GameObject go, CIGameScreen screen)
+	{
+		return screen != null && go.transform.parent != null && go.transform.parent.parent == screen.mGridObject.transform;
 	}
 
 	/// <summary>The marks of the tiles whose sprite (CIGameManager.getGraphicsForCellType) is not a
