@@ -759,7 +759,6 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
 	{
 		mReinforcementText.SetActive(false);
 		mReinforcementText.transform.position = Vector3.zero;
-		CIGamePlayer.Instance().setAnimating(false);
 	}
 	private void updateMovesDisplay(int inNumber)
 	{

@@ -620,3 +620,73 @@ public class PlayTests
 		Assert.False(nextRun.isLevelExistInCrownList(2));
 	}
 }
+
+/// <summary>
+/// A word through a super tile, played on the game screen as the host builds it: its rows clear
+/// one after the other while the praise text comes and goes.
+/// </summary>
+public class SuperTileWordTests
+{
+	static SuperTileWordTests()
+	{
+		TestGame.Load();
+	}
+
+	/// <summary>
+	/// The player taps on at a player's pace while the rows clear: no tap is taken before the move
+	/// is done, and the board is refilled with no fault.
+	/// </summary>
+	[Fact]
+	public void TapsDuringTheRowClearWaitForTheMoveToEnd()
+	{
+		PlayerPrefs.SetInt("weatherAlertShowed", 1);
+		PlayerPrefs.SetInt("LifeGifted", 1);
+		PlayerPrefs.SetInt("enableRemoteNotification", 1);
+		PlayerPrefs.SetInt("skip_tutorial7", 1);
+		CIGamePlayer.Instance().mLevelProgress["levelprogress"] = new Dictionary<string, object>();
+		CIGamePlayer.Instance().unlockLevelsFromTo(1, 6);
+		try
+		{
+			Scenes.Start(Application.persistentDataPath);
+			Engine.Run(10);
+			CIGamePlayer.Instance().mCurrentLevel = 7;
+			CIGameScreen game = UICamera.mainCamera.GetComponent<CIGameScreen>();
+			game.levelBegin();
+			Engine.Run(1);
+			Scenes.Tap("CILevelBeginController", "playAction", null);
+			Engine.Run(8);
+			int faults = Engine.ExceptionCount;
+			// P-L-A across row 1, N-E-T across row 2, the L a super tile; a gold tile in row 1 and a
+			// green one in row 2 score bonuses while their rows clear.
+			CIGameManager board = CIGameManager.Instance();
+			int[] path = { 7, 8, 9, 16, 17, 18 };
+			for (int i = 0; i < path.Length; i++)
+			{
+				board.mCellData[path[i]].mChar = "PLANET"[i];
+				board.mCellData[path[i]].mType = i == 1 ? CICellType.eSuperTile : CICellType.eNormalTile;
+			}
+			board.mCellData[12].mType = CICellType.eGoldTile;
+			board.mCellData[20].mType = CICellType.eGreenTile;
+			game.refreshAllCells();
+			foreach (int cell in path)
+			{
+				Assert.True(Scenes.Tap("tile" + cell + ".0"));
+			}
+			Assert.Equal("PLANET", board.mCurrentWord);
+			game.onSubmitClick();
+			for (int tap = 0; tap < 12; tap++)
+			{
+				Engine.Run(0.5f);
+				Scenes.Tap("tile45.0");
+			}
+			Assert.Equal(faults, Engine.ExceptionCount);
+			Assert.Equal(1, CIGamePlayer.Instance().mMoveCount);
+			Assert.All(board.mCellData, cell => Assert.True(char.IsLetter(cell.mChar) || cell.mChar == '*'));
+		}
+		finally
+		{
+			Engine.Reset();
+			Scenes.Stop();
+		}
+	}
+}
