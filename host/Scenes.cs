@@ -481,6 +481,14 @@ public static class Scenes
 			Console.WriteLine("Under the tutorial: " + name);
 			return false;
 		}
+		// The Replacer's picker scrolls: a tap on a cell that is not centred centres it, as a drag that ends on it would.
+		GameObject grid = go.transform.parent != null && go.transform.parent.parent != null ? go.transform.parent.parent.gameObject : null;
+		if (sRoots.TryGetValue(typeof(CIPowerupTutorial), out Component picker) && grid == ((CIPowerupTutorial)picker).mReplaceSelectGrid
+			&& grid.GetComponent<UICenterOnChild>().centeredObject != go.transform.parent.gameObject)
+		{
+			grid.GetComponent<UICenterOnChild>().CenterOn(go.transform.parent);
+			return true;
+		}
 		Touch(go, () =>
 		{
 			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
