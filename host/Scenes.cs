@@ -476,18 +476,20 @@ public static class Scenes
 		}
 		// The tutorial's screen covers the board: the step's cells are its own.
 		if (sRoots.TryGetValue(typeof(CITutorialController), out Component tutorial) && ((CITutorialController)tutorial).mTutorialScreen.activeInHierarchy
-			&& OnBoard(go, (CIGameScreen)sRoots[typeof(CIGameScreen)]))
+			&& InGrid(go, ((CIGameScreen)sRoots[typeof(CIGameScreen)]).mGridObject))
 		{
 			Console.WriteLine("Under the tutorial: " + name);
 			return false;
 		}
 		// The Replacer's picker scrolls: a tap on a cell that is not centred centres it, as a drag that ends on it would.
-		GameObject grid = go.transform.parent != null && go.transform.parent.parent != null ? go.transform.parent.parent.gameObject : null;
-		if (sRoots.TryGetValue(typeof(CIPowerupTutorial), out Component picker) && grid == ((CIPowerupTutorial)picker).mReplaceSelectGrid
-			&& grid.GetComponent<UICenterOnChild>().centeredObject != go.transform.parent.gameObject)
+		if (sRoots.TryGetValue(typeof(CIPowerupTutorial), out Component picker) && InGrid(go, ((CIPowerupTutorial)picker).mReplaceSelectGrid))
 		{
-			grid.GetComponent<UICenterOnChild>().CenterOn(go.transform.parent);
-			return true;
+			UICenterOnChild centring = ((CIPowerupTutorial)picker).mReplaceSelectGrid.GetComponent<UICenterOnChild>();
+			if (centring.centeredObject != go.transform.parent.gameObject)
+			{
+				centring.CenterOn(go.transform.parent);
+				return true;
+			}
 		}
 		Touch(go, () =>
 		{
@@ -553,7 +555,7 @@ public static class Scenes
 		List<string> buttons = new List<string>();
 		foreach (GameObject go in Object.FindObjectsOfType(typeof(GameObject)).OfType<GameObject>().Where(IsButton))
 		{
-			if (OnBoard(go, screen)) continue;
+			if (screen != null && InGrid(go, screen.mGridObject)) continue;
 			IEnumerable<Transform> siblings = go.transform.parent != null ? go.transform.parent.Cast<Transform>().Where(t => t != go.transform && t.gameObject.activeSelf) : Enumerable.Empty<Transform>();
 			List<UILabel> labels = Labels(go.transform).Concat(siblings.SelectMany(t => t.gameObject.GetComponents<UILabel>())).Where(l => l.enabled && l.text.Length > 0).ToList();
 			told.UnionWith(labels);
@@ -590,10 +592,11 @@ public static class Scenes
 		return go.GetComponents<UILabel>().Select(l => l.text).FirstOrDefault() ?? "";
 	}
 
-	/// <summary>True for a part of one of the board's cells (a cell's children are what a tap reaches).</summary>
-	static bool OnBoard(GameObject go, CIGameScreen screen)
+	/// <summary>True for a part of one of a grid's cells (a cell's children are what a tap reaches), as
+	/// of the board or the Replacer's picker.</summary>
+	static bool InGrid(GameObject go, GameObject grid)
 	{
-		return screen != null && go.transform.parent != null && go.transform.parent.parent == screen.mGridObject.transform;
+		return go.transform.parent != null && go.transform.parent.parent == grid.transform;
 	}
 
 	/// <summary>The marks of the tiles whose sprite (CIGameManager.getGraphicsForCellType) is not a
