@@ -159,13 +159,9 @@ public class OutOfLivesTests
 	[Fact]
 	public void RetryWithNoLivesOpensTheDialogWhereLivesCostBoltsNotUnpaidMoney()
 	{
-		PlayerPrefs.SetInt("weatherAlertShowed", 1);
-		PlayerPrefs.SetInt("LifeGifted", 1);
-		PlayerPrefs.SetInt("enableRemoteNotification", 1);
 		try
 		{
-			Scenes.Start(Application.persistentDataPath);
-			Engine.Run(10);
+			TestGame.StartGameScreen();
 			Assert.Equal("CIGameScreen", Application.loadedLevelName);
 			int faults = Engine.ExceptionCount;
 			PowerupManager powerups = PowerupManager.SharedInstance();

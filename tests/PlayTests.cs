@@ -639,16 +639,12 @@ public class SuperTileWordTests
 	[Fact]
 	public void TapsDuringTheRowClearWaitForTheMoveToEnd()
 	{
-		PlayerPrefs.SetInt("weatherAlertShowed", 1);
-		PlayerPrefs.SetInt("LifeGifted", 1);
-		PlayerPrefs.SetInt("enableRemoteNotification", 1);
 		PlayerPrefs.SetInt("skip_tutorial7", 1);
 		CIGamePlayer.Instance().mLevelProgress["levelprogress"] = new Dictionary<string, object>();
 		CIGamePlayer.Instance().unlockLevelsFromTo(1, 6);
 		try
 		{
-			Scenes.Start(Application.persistentDataPath);
-			Engine.Run(10);
+			TestGame.StartGameScreen();
 			CIGamePlayer.Instance().mCurrentLevel = 7;
 			CIGameScreen game = UICamera.mainCamera.GetComponent<CIGameScreen>();
 			game.levelBegin();

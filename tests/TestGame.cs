@@ -36,6 +36,21 @@ static class TestGame
 		return folder;
 	}
 
+	/// <summary>
+	/// A launch of the game on the test data folder, run until the level map's scene is up, with the
+	/// first launch's weather alert, gift of lives and push prompt already seen.
+	/// </summary>
+	public static void StartGameScreen()
+	{
+		// Each launch shows its launch image again, and only then leaves the loading scene.
+		CIGamePlayer.Instance().mIsLaunchImageLoaded = false;
+		PlayerPrefs.SetInt("weatherAlertShowed", 1);
+		PlayerPrefs.SetInt("LifeGifted", 1);
+		PlayerPrefs.SetInt("enableRemoteNotification", 1);
+		Scenes.Start(Application.persistentDataPath);
+		Engine.Run(10);
+	}
+
 	static string ThisFile([CallerFilePath] string path = "")
 	{
 		return path;
