@@ -295,8 +295,19 @@ public class BoosterCenterOn : MonoBehaviour
 
 	public void CenterOn (Transform target)
 	{
-		// Looks up the scroll view every call because this can run before Recenter has cached it.
-		mScrollView = NGUITools.FindInParents<UIScrollView>(gameObject);
+		// Finds and hooks the scroll view here because this can run before Recenter has cached it.
+		if (mScrollView == null)
+		{
+			mScrollView = NGUITools.FindInParents<UIScrollView>(gameObject);
+
+			if (mScrollView != null)
+			{
+				mScrollView.centerOnBooster = this;
+				mScrollView.onDragFinished += OnDragFinished;
+				if (mScrollView.horizontalScrollBar != null) mScrollView.horizontalScrollBar.onDragFinished += OnDragFinished;
+				if (mScrollView.verticalScrollBar != null) mScrollView.verticalScrollBar.onDragFinished += OnDragFinished;
+			}
+		}
 
 		if (mScrollView != null && mScrollView.panel != null)
 		{
