@@ -21,8 +21,8 @@ public class BoosterCenterOnClick : MonoBehaviour
 			UIScrollView sv = panel.GetComponent<UIScrollView>();
 			Vector3 offset = -panel.cachedTransform.InverseTransformPoint(transform.position);
 			// Locked axes keep the panel's current position.
-			if (!sv.canMoveHorizontally) offset.x = panel.cachedTransform.localPosition.x;
-			if (!sv.canMoveVertically) offset.y = panel.cachedTransform.localPosition.y;
+			if (sv != null && !sv.canMoveHorizontally) offset.x = panel.cachedTransform.localPosition.x;
+			if (sv != null && !sv.canMoveVertically) offset.y = panel.cachedTransform.localPosition.y;
 			SpringPanel.Begin(panel.cachedGameObject, offset, 6f, true);
 		}
 	}
