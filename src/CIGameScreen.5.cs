@@ -49,14 +49,14 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
 				case CICellType.eMutantTile :
 					CIGameManager.Instance().mCellData [CIGameManager.Instance().mSpecialTileConversions [i].mPos].mType= CIGameManager.Instance().mSpecialTileConversions [i].mType ;
 					lMutantCloneSFX = true ;
-					// Child 8 is the overlay sprite; it grows from zero scale to full over 0.8
+					// Child 8 is the overlay sprite; it grows from zero scale to full over 0.6
 					// seconds, and specialTileConversions hides it again and restores its scale to
 					// one.
 					UISprite lSprite = mGridObject.transform.GetChild(CIGameManager.Instance().mSpecialTileConversions [i].mPos).GetChild(8).gameObject.GetComponent<UISprite>();
 					lSprite.gameObject.SetActive (true);
 					lSprite.spriteName="mutant_cell"; 
 					lSprite.gameObject.transform.localScale = new Vector3(0,0,0);
-					iTween.ScaleTo(lSprite.gameObject, iTween.Hash("x",1,"y",1,"time",0.8,"easetype",
+					iTween.ScaleTo(lSprite.gameObject, iTween.Hash("x",1,"y",1,"time",0.6,"easetype",
 		                   iTween.EaseType.linear,"oncomplete","specialTileConversions","oncompletetarget",this.gameObject));
 					UISprite lTile = mGridObject.transform.GetChild(CIGameManager.Instance().mSpecialTileConversions [i].mPos).GetChild(2).gameObject.GetComponent<UISprite>();
 					// The letter sprite (child 2) is hidden while the mutant overlay plays;
