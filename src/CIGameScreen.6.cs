@@ -387,8 +387,8 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
 						// diagonal step is taken, so later rows are read from the new column.
 						k = (col%the_GridSize)+l*the_GridSize;
 						if(CIGameManager.Instance().isEmptyTile(k) ){
-							int topLeft = CIGameEngine.Instance().getTopLeft(k,the_GridSize);
-							int topRight = CIGameEngine.Instance().getTopRight(k,the_GridSize);
+							int topLeft = CIGameEngine.Instance().getBottomLeft(k,the_GridSize);
+							int topRight = CIGameEngine.Instance().getBottomRight(k,the_GridSize);
 							if(topLeft>=0 && CIGameManager.Instance().shouldPassthroughCell(topLeft)){
 								k=topLeft;
 							}else if(topRight>=0 && CIGameManager.Instance().shouldPassthroughCell(topRight)){

@@ -639,18 +639,9 @@ public class SuperTileWordTests
 	[Fact]
 	public void TapsDuringTheRowClearWaitForTheMoveToEnd()
 	{
-		PlayerPrefs.SetInt("skip_tutorial7", 1);
-		CIGamePlayer.Instance().mLevelProgress["levelprogress"] = new Dictionary<string, object>();
-		CIGamePlayer.Instance().unlockLevelsFromTo(1, 6);
 		try
 		{
-			TestGame.StartGameScreen();
-			CIGamePlayer.Instance().mCurrentLevel = 7;
-			CIGameScreen game = UICamera.mainCamera.GetComponent<CIGameScreen>();
-			game.levelBegin();
-			Engine.Run(1);
-			Scenes.Tap("CILevelBeginController", "playAction", null);
-			Engine.Run(8);
+			CIGameScreen game = TestGame.BeginLevel(7);
 			int faults = Engine.ExceptionCount;
 			// P-L-A across row 1, N-E-T across row 2, the L a super tile; a gold tile in row 1 and a
 			// green one in row 2 score bonuses while their rows clear.
@@ -681,6 +672,54 @@ public class SuperTileWordTests
 		}
 		finally
 		{
+			Engine.Reset();
+			Scenes.Stop();
+		}
+	}
+}
+
+/// <summary>
+/// The board turned upside down on the game screen as the host builds it: letters fall toward the
+/// top edge.
+/// </summary>
+public class InvertedBoardTests
+{
+	static InvertedBoardTests()
+	{
+		TestGame.Load();
+	}
+
+	/// <summary>
+	/// A hole right below an empty cell is passed as on an upright board: the letter comes from
+	/// beyond the hole, its bottom-left neighbour, not from beside the empty cell.
+	/// </summary>
+	[Fact]
+	public void LetterReachesAnEmptyCellAroundAHoleFromBeyondIt()
+	{
+		try
+		{
+			TestGame.BeginLevel(7);
+			PlayerPrefs.SetInt("enableInverteBoard", 1);
+			CIGameManager board = CIGameManager.Instance();
+			for (int i = 0; i < board.mCellData.Count; i++)
+			{
+				board.mCellData[i].mType = CICellType.eNormalTile;
+				board.mCellData[i].mChar = (char)('A' + i % 26);
+			}
+			board.mCellData[17].mType = CICellType.eTumbleVacantCell;
+			board.mCellData[24].mType = CICellType.eNoTile;
+			char beyond = board.mCellData[CIGameEngine.Instance().getBottomLeft(24, board.mGridSize)].mChar;
+			int faults = Engine.ExceptionCount;
+
+			Engine.Turn(DeviceOrientation.PortraitUpsideDown);
+			Engine.Run(2);
+			Assert.Equal(beyond, board.mCellData[17].mChar);
+			Assert.Equal(faults, Engine.ExceptionCount);
+		}
+		finally
+		{
+			Engine.Turn(DeviceOrientation.Portrait);
+			PlayerPrefs.DeleteKey("enableInverteBoard");
 			Engine.Reset();
 			Scenes.Stop();
 		}

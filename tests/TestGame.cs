@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -49,6 +50,25 @@ static class TestGame
 		PlayerPrefs.SetInt("enableRemoteNotification", 1);
 		Scenes.Start(Application.persistentDataPath);
 		Engine.Run(10);
+	}
+
+	/// <summary>
+	/// The game screen as StartGameScreen brings it up, with the level begun from its level-begin
+	/// panel and its tutorial skipped, for a player who has won the levels before it.
+	/// </summary>
+	public static CIGameScreen BeginLevel(int level)
+	{
+		PlayerPrefs.SetInt("skip_tutorial" + level, 1);
+		CIGamePlayer.Instance().mLevelProgress["levelprogress"] = new Dictionary<string, object>();
+		CIGamePlayer.Instance().unlockLevelsFromTo(1, level - 1);
+		StartGameScreen();
+		CIGamePlayer.Instance().mCurrentLevel = level;
+		CIGameScreen game = UICamera.mainCamera.GetComponent<CIGameScreen>();
+		game.levelBegin();
+		Engine.Run(1);
+		Scenes.Tap("CILevelBeginController", "playAction", null);
+		Engine.Run(8);
+		return game;
 	}
 
 	static string ThisFile([CallerFilePath] string path = "")
