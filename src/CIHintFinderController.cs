@@ -13,6 +13,7 @@ public class CIHintFinderController : System.IDisposable
 	public List<int>	mFinderWordIndex;
 	Thread				mFinderThread;
 	bool				mFinderActionComplete;
+	private readonly object mFinderLock = new object();
 	private static CIHintFinderController instance;
 	
 	private CIHintFinderController()
@@ -63,23 +64,32 @@ public class CIHintFinderController : System.IDisposable
 		bool isHighestScoringFind = CIGamePlayer.Instance().mCurrentLevel <= maxCharLength;
 
 		List<int> indexList = CIValidWordGenerator.Instance2().generateValidWords(str.ToLowerInvariant(), 4, isHighestScoringFind);
-		// A null result leaves the earlier, cleared list in place.
-		if (indexList != null)
-			mFinderWordIndex = indexList;
-		
-		// Set last so that a reader who sees it complete also sees the new word list.
-		mFinderActionComplete = true;
+		lock (mFinderLock)
+		{
+			// A search that has since been replaced or stopped publishes nothing.
+			if (Thread.CurrentThread != mFinderThread)
+				return;
+			// A null result leaves the earlier, cleared list in place.
+			if (indexList != null)
+				mFinderWordIndex = indexList;
+			
+			// Set last so that a reader who sees it complete also sees the new word list.
+			mFinderActionComplete = true;
+		}
 	}
 	
 	public void stopEarlierThread()
 	{
-		if (mFinderThread != null)
+		lock (mFinderLock)
 		{
-			mFinderThread.Interrupt();
-			mFinderThread = null;
+			if (mFinderThread != null)
+			{
+				mFinderThread.Interrupt();
+				mFinderThread = null;
+			}
+			mFinderWordIndex.Clear();
+			mFinderActionComplete = false;
 		}
-		mFinderWordIndex.Clear();
-		mFinderActionComplete = false;
 	}
 	
 	public bool isFoundASimpleHint()
