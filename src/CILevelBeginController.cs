@@ -152,8 +152,9 @@ public class CILevelBeginController : MonoBehaviour
 	
 	private void giftBoxDisplayLogic ()
 	{
-		// This adds the handler again on every call, and it is removed only once a matching
-		// picture arrives.
+		// Removes the handler before adding it, so it is registered once; it is removed once a
+		// matching picture arrives or the screen is disabled.
+		FBProfilePicTextureCache.OnFBProfilePicDownloded -= FBProfilePicDownlodHandler;
 		FBProfilePicTextureCache.OnFBProfilePicDownloded += FBProfilePicDownlodHandler;
 		//Reset gift object before starting
 		mGiftObject.SetActive (false);
@@ -494,6 +495,7 @@ public class CILevelBeginController : MonoBehaviour
 		mMiddleBoosterPanel.transform.localPosition = oldPosBoosterPanel;
 		mTarget1Object.transform.localPosition = oldPosTarget1;
 		BoosterOfferIAPDialog.ComboOfferDialogVisibilityChanged -= BoosterOfferDialogueVisibilityChanged;
+		FBProfilePicTextureCache.OnFBProfilePicDownloded -= FBProfilePicDownlodHandler;
 	}
 	
 	private void BoosterOfferDialogueVisibilityChanged (bool isVisible)
