@@ -1260,7 +1260,7 @@ public class CILevelFailController : MonoBehaviour
         {
             Dictionary<string, object> levelDict = (Dictionary<string, object>)CIGameEngine.Instance().mLevelDetails["level_" + levelId];
             List<object> targetScore = (List<object>)levelDict["target_score"];
-            int scoreTarget =  Convert.ToInt16(targetScore[0]);
+            int scoreTarget =  Convert.ToInt32(targetScore[0]);
             int scoreCurrent = CIGamePlayer.Instance().mTotalScore;
 
             if(scoreCurrent < scoreTarget)

@@ -178,7 +178,7 @@ public class CIPowerupUsageHintController : MonoBehaviour {
         List<object> targetScoreList = (List<object>)levelDetails["target_score"];
         // Points still needed for the first score target. It is zero or negative once the target
         // is reached. Example: a target of 500 with 380 scored gives 120.
-        int targetScore = Convert.ToInt16(targetScoreList[0]) - CIGamePlayer.Instance().mTotalScore;
+        int targetScore = Convert.ToInt32(targetScoreList[0]) - CIGamePlayer.Instance().mTotalScore;
         
         List<object> targetTileList = (List<object>)levelDetails["target_tiles"];
         int targetTile = CIGameManager.Instance().numberOfGlazes();
@@ -1513,7 +1513,7 @@ public class CIPowerupUsageHintController : MonoBehaviour {
 		
 		
 		List<object> targetScoreList = (List<object>)levelsDetails["target_score"];
-		int targetScore = Convert.ToInt16(targetScoreList[0]) - CIGamePlayer.Instance().mTotalScore;
+		int targetScore = Convert.ToInt32(targetScoreList[0]) - CIGamePlayer.Instance().mTotalScore;
 		
 		string key = ((int)mTutorialState).ToString();
 		
