@@ -452,6 +452,7 @@ public class CILevelMapController : MonoBehaviour {
 				else
 				{
 					mNextZodiac.GetComponent<UISprite>().spriteName = getZodiacNameFromLevel(to).ToLower() + "_unlocked_icon";
+					EventDelegate.Remove(mNextZodiac.GetComponent<UIButton>().onClick, clickedZodiac);
 					EventDelegate.Add(mNextZodiac.GetComponent<UIButton>().onClick, nextZodiac);
 					cell.transform.GetChild(13).gameObject.SetActive(true);
 					cell.transform.GetChild(13).gameObject.GetComponent<UISprite>().spriteName = "ticket_unlock_icon_normal";
@@ -2332,8 +2333,9 @@ public class CILevelMapController : MonoBehaviour {
 	{
 		if(gameObject.activeSelf)
 		{
-			// This has no matching -= before it, so each call adds another ShowGiftMoves handler
+			// The handler is removed before being added, so repeated calls subscribe it only once
 			// until OnDisable.
+			GiftMovesController.CanShowGiftMovesEvent -= ShowGiftMoves;
 			GiftMovesController.CanShowGiftMovesEvent += ShowGiftMoves;
 			mGiftMovesController.CanShowGiftMoves();
 		}

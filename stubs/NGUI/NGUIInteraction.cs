@@ -57,6 +57,12 @@ public class EventDelegate
 		return ed;
 	}
 
+	/// <summary>Removes the callback; true if the list held it.</summary>
+	public static bool Remove(List<EventDelegate> list, Callback callback)
+	{
+		return list != null && list.Remove(new EventDelegate(callback));
+	}
+
 	/// <summary>Calls every entry, in order; entries added or removed meanwhile wait for the next run.</summary>
 	public static void Execute(List<EventDelegate> list)
 	{
