@@ -144,11 +144,7 @@ public class CILevelZodiacsView : MonoBehaviour {
 					
 				}
 				UIButton tempButtonComp = child.transform.GetChild(0).GetComponent<UIButton>();
-				// Only the first seven cells (indices 0..6) get a tap handler; later cells never
-				// respond to taps.
-				if(itemCounter <= 6){
-					EventDelegate.Add(tempButtonComp.onClick,selectTheZodiac);
-				}
+				EventDelegate.Add(tempButtonComp.onClick,selectTheZodiac);
 				child.SetActive(true);
 				itemCounter += 1;
 			}
