@@ -33,6 +33,7 @@ public class CIMainController : MonoBehaviour
 	private SceneState sceneState = SceneState.Reset;
 	private delegate void UpdateDelegate();
 	private UpdateDelegate[] updateDelegates = null;
+	private bool hasStarted = false;
 
 	public GameObject mBackgroundMusic = null;
 	public UIAtlas mBackgroundReferenceAtlas = null;
@@ -206,7 +207,7 @@ public class CIMainController : MonoBehaviour
 		PowerupManager.LifeCountReduced += new PowerupManager.OnLifeCountReduced(this.OnLifeCountReduced);	
 
 		// Show add
-		if (PlayerPrefs.GetInt("isFirstLaunch", 0) == 1)
+		if (hasStarted && PlayerPrefs.GetInt("isFirstLaunch", 0) == 1)
 		{
 			if (CIAdManager.SharedInstance().canShowAdd(CIAdManager.GameAddLocation.eOnLaunch) && CIAdManager.SharedInstance().isAddAvailable())
 			{
@@ -222,6 +223,7 @@ public class CIMainController : MonoBehaviour
 	protected void Start()
 	{
 		Application.targetFrameRate = 30;
+		hasStarted = true;
 
 		// Show AddView if the app is played for the first time
 		if (PlayerPrefs.GetInt("isFirstLaunch", 0) == 1)

@@ -76,7 +76,7 @@ public class ServicesTests
 		CIMainController main = Scenes.Add<CIMainController>();
 		Assert.True(CIAdManager.SharedInstance().canShowAdd(CIAdManager.GameAddLocation.eOnLaunch));
 		Assert.False(CIAdManager.SharedInstance().isAddAvailable());
-		Assert.Equal(2, PlayerPrefs.GetInt("addLocationCount_onLaunch"));
+		Assert.Equal(1, PlayerPrefs.GetInt("addLocationCount_onLaunch"));
 
 		settings.Remove("ad_settings");
 		UnityEngine.Object.Destroy(main.gameObject);
