@@ -43,6 +43,7 @@ public class CIMarqueeEffect : MonoBehaviour
 				/// Hence update ot on each frame.
 				numberOfVisibleChar = mLabel.width / mLabel.fontSize;
 				numberOfVisibleChar = (int)((float)numberOfVisibleChar * 2f); //Took this calc from the Unity where they assume Font 13 pt will have ~20 chars, setting font too 26 pts
+				mOffset = Mathf.Max(mOffset, numberOfVisibleChar);
 			}
 
 			int length = mText.Length;
