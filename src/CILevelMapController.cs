@@ -3955,6 +3955,10 @@ public class CILevelMapController : MonoBehaviour {
 	
 	public void DailyBonusAction()
 	{	
+		if(CIGamePlayer.Instance().isAnimating())
+		{
+			return;
+		}
 		LogDailyBonusButtonTapsEvent();
         ResolutionSwitchController.CIResolutionSwitchController.SharedInstance().loadUnloadDailyBonusAtlas(false);
         CIScreenshotGrab.SharedInstance().addBlurBackground(postDailyBonusPanelDisplay, -100);

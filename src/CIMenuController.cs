@@ -614,9 +614,13 @@ public class CIMenuController : MonoBehaviour, AlertBackgroundSpriteProvider,Zal
     
     public void tropiesAction()
     {
+        if (CIGamePlayer.Instance().isAnimating())
+        {
+            return;
+        }
 		CIResolutionSwitchController.SharedInstance().loadAchievementAtlas(false);
-		// The trophy atlas loads before the blur, and the panel opens in the blur callback. The
-		// animating check there runs only after the blur.
+		// The trophy atlas loads before the blur, and the panel opens in the blur callback. Taps
+		// while animating are ignored before the blur is added.
 		CIScreenshotGrab.SharedInstance().addBlurBackground(postTropiesPanelDisplay, -100);
     }
 
@@ -768,6 +772,10 @@ public class CIMenuController : MonoBehaviour, AlertBackgroundSpriteProvider,Zal
 
     public void aboutAction()
     {
+        if (CIGamePlayer.Instance().isAnimating())
+        {
+            return;
+        }
         CIScreenshotGrab.SharedInstance().addBlurBackground(postAboutAction, -100);
     }
 
@@ -810,13 +818,13 @@ public class CIMenuController : MonoBehaviour, AlertBackgroundSpriteProvider,Zal
         CIUtilities.PlaySound(mClickSound);
         
         // Cleanup runs in postAboutCloseAction when the close tween completes. It activates the
-        // settings object, not the menu object, and restores the blur depth.
+        // menu object and restores the blur depth.
         CIGameManager.Instance().animateCloseDialog(mAboutObject, iTween.Hash("x", 1, "time", 0.8, "oncomplete", "postAboutCloseAction", "oncompletetarget", gameObject));
     }
 
     private void postAboutCloseAction()
     {
-        NGUITools.SetActive(mSettingsObject, true);
+        NGUITools.SetActive(mMenuObject, true);
         NGUITools.SetActive(mAboutObject, false);
         CIScreenshotGrab.SharedInstance().revertBlurBackgroundDepth();
     }
@@ -1307,9 +1315,9 @@ public class CIMenuController : MonoBehaviour, AlertBackgroundSpriteProvider,Zal
         aFlurryDict.Clear ();
         string level = "Level " + aCurrentLevel.ToString("000");
         string powerup = PowerupManager.SharedInstance().GetPowerupValue(puId, PowerupParam.kPowerupParamName) as string;
-        // The level is the key and the powerup name the value. A powerup id with no name gives
-        // null here, and ToLower then throws.
-        powerup = powerup.ToLower();
+        // The level is the key and the powerup name the value. A powerup id with no name logs an
+        // empty value.
+        powerup = (powerup ?? string.Empty).ToLower();
         aFlurryDict.Add(level, powerup);
         anInterface.LogLevelBasedEvent (FlurryEventType.kFlurryEventWithParameter,FlurryEvent.kFEFacebookLoginBonus, aCurrentLevel, false);
     }

@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using UnityEngine;
+using Zalretra.GamePlayer;
 using Xunit;
 
 /// <summary>
@@ -74,5 +76,49 @@ public class StartTests
 		Assert.Contains("Moves 10", scores[0]);
 		Assert.Contains("Moves 9", scores[1]);
 		Assert.Contains("Exceptions: 0", output);
+	}
+}
+
+/// <summary>
+/// The main menu as a launch builds it, its buttons tapped in the game's own process.
+/// </summary>
+public class MenuTests
+{
+	static MenuTests()
+	{
+		TestGame.Load();
+	}
+
+	/// <summary>
+	/// The About page, opened from the menu, closes back to the menu.
+	/// </summary>
+	[Fact]
+	public void AboutClosesBackToTheMenu()
+	{
+		// A launch with no unfinished game and no weather alert seen opens the menu.
+		CIGamePlayer.Instance().deleteGame();
+		CIGamePlayer.Instance().mIsLaunchImageLoaded = false;
+		PlayerPrefs.DeleteKey("weatherAlertShowed");
+		PlayerPrefs.SetInt("enableRemoteNotification", 1);
+		try
+		{
+			Scenes.Start(Application.persistentDataPath);
+			Engine.Run(10);
+			CIMenuController menu = UnityEngine.Object.FindObjectOfType<CIMenuController>();
+			int faults = Engine.ExceptionCount;
+			menu.aboutAction();
+			Engine.Run(2);
+			Assert.True(menu.mAboutObject.activeSelf);
+			menu.aboutCloseAction();
+			Engine.Run(2);
+			Assert.True(menu.mMenuObject.activeSelf);
+			Assert.False(menu.mSettingsObject.activeSelf);
+			Assert.Equal(faults, Engine.ExceptionCount);
+		}
+		finally
+		{
+			Engine.Reset();
+			Scenes.Stop();
+		}
 	}
 }
