@@ -36,13 +36,13 @@ public class CIPowerupTutorial: MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Awake sets the instance. If no component is awake, this falls back to creating one with new,
-	/// which has no serialized references.
+	/// Awake sets the instance. If no component is awake yet, this looks up the component in the
+	/// scene, which keeps its serialized references.
 	/// </summary>
 	public static CIPowerupTutorial Instance() {
 		
 		if(tutorialController == null) {
-			tutorialController = new CIPowerupTutorial();
+			tutorialController = FindObjectOfType<CIPowerupTutorial>();
 		}
 		
 		return tutorialController;
