@@ -81,9 +81,9 @@ public class CIRateUSAnimation : MonoBehaviour {
 			rateUsStar2.GetComponent<UISprite>().alpha = 1.0f;
 			rateUsStar4.GetComponent<UISprite>().alpha = 1.0f;
 			tweenScale(rateUsStar2);
-			// Each punch calls animateStars when it completes, so this pair triggers two further
-			// calls.
-			tweenScale(rateUsStar4);
+			// Only star 2's punch calls animateStars when it completes, so this pair triggers one
+			// further call.
+			iTween.PunchScale(rateUsStar4, iTween.Hash("x", 1.2f, "y", 1.2f, "time", 1.0f, "easetype", iTween.EaseType.linear));
 			animationState = eStarAnimations.eAnimateStar1n3;
 			Zalretra.Utilities.CIUtilities.PlaySound(mStar2SFX);
 			break;
