@@ -505,6 +505,9 @@ public class CITutorialController : MonoBehaviour {
 				removeTutorial();
 			}else{
 				showNextTutorial();
+				if(!isShowingTutorial()){
+					removeTutorial();
+				}
 			}
 			mPauseButton.color = new Color(255,255,255);
 		}
