@@ -130,10 +130,8 @@ public class CompetitiveFriend : MonoBehaviour {
                                         Dictionary<string, object> responseDictionary = response.m_data as Dictionary<string, object>;
                                         m_friendsHighScoreList = responseDictionary["scores"] as List<object>;
                                         if (m_friendsHighScoreList != null && m_friendsHighScoreList.Count > 0) {
-                                            // Sorts scores in descending order, so index 0 is rank
-                                            // 1. Convert.ToInt16 throws OverflowException for
-                                            // scores above 32767.
-                                            m_friendsHighScoreList.Sort((object p1, object p2) => { Dictionary<string, object> p1Temp = (Dictionary<string, object>)p1; Dictionary<string, object> p2Temp = (Dictionary<string, object>)p2; return Convert.ToInt16(p2Temp["score"]).CompareTo(Convert.ToInt16(p1Temp["score"])); });
+                                            // Sorts scores in descending order, so index 0 is rank 1.
+                                            m_friendsHighScoreList.Sort((object p1, object p2) => { Dictionary<string, object> p1Temp = (Dictionary<string, object>)p1; Dictionary<string, object> p2Temp = (Dictionary<string, object>)p2; return Convert.ToInt32(p2Temp["score"]).CompareTo(Convert.ToInt32(p1Temp["score"])); });
                                         }
                                         m_friendsHighScoreList =  mLevelBeginLeaderBoard.filterFriendsHighScore(m_friendsHighScoreList, CIGamePlayer.Instance().getFollowersLeaderBoardLimit());
                                         mFriendsDetailsList = m_friendsHighScoreList;
@@ -168,7 +166,7 @@ public class CompetitiveFriend : MonoBehaviour {
                     m_friendsHighScoreList = responseDictionary["scores"] as List<object>;
                     if (m_friendsHighScoreList != null && m_friendsHighScoreList.Count > 0)
                     {
-                        m_friendsHighScoreList.Sort((object p1, object p2) => { Dictionary<string, object> p1Temp = (Dictionary<string, object>)p1; Dictionary<string, object> p2Temp = (Dictionary<string, object>)p2; return Convert.ToInt16(p2Temp["score"]).CompareTo(Convert.ToInt16(p1Temp["score"])); });
+                        m_friendsHighScoreList.Sort((object p1, object p2) => { Dictionary<string, object> p1Temp = (Dictionary<string, object>)p1; Dictionary<string, object> p2Temp = (Dictionary<string, object>)p2; return Convert.ToInt32(p2Temp["score"]).CompareTo(Convert.ToInt32(p1Temp["score"])); });
                     }
                     m_friendsHighScoreList = mLevelBeginLeaderBoard.filterFriendsHighScore(m_friendsHighScoreList, CIGamePlayer.Instance().getFollowersLeaderBoardLimit());
                     mFriendsDetailsList = m_friendsHighScoreList;
@@ -344,6 +342,8 @@ public class CompetitiveFriend : MonoBehaviour {
 		Texture2D fbPicTexture = FBProfilePicTextureCache.SharedInstance().GetTextureInCache(userId);
 		if(null == fbPicTexture)
 		{
+			FBProfilePicTextureCache.OnFBProfilePicDownloded -= FBProfilePicDownlodHandler;
+			FBProfilePicTextureCache.OnFBProfilePicDownloded += FBProfilePicDownlodHandler;
 			FBProfilePicTextureCache.SharedInstance().AddTextureToCache(userId);
 		}
 		else
@@ -414,7 +414,7 @@ public class CompetitiveFriend : MonoBehaviour {
 	{
 		Hashtable args = new Hashtable();
 		args["time"] = 0.4f;
-		args["x"] = 180f;
+		args["x"] = 0f;
 		args["islocal"] = true;
 		args["easetype"] = iTween.EaseType.linear;
 		iTween.RotateTo(mNameObject, args);
