@@ -593,7 +593,7 @@ public class FacebookInterface : MonoBehaviour
 				{ "link", "https://play.google.com/store/apps/details?id=com.ZaldaLia.zalretra" },
 				{ "name", "SpellUp" },
 				{ "picture", picture },
-				{ "caption", "the caption for the image is here" },
+				{ "caption", caption },
 				{ "description",postMsg}
 			};
 			FacebookCombo.showFacebookShareDialog(photoParams);
