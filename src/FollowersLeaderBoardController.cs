@@ -10,7 +10,7 @@ public class FollowersLeaderBoardController : UnityEngine.MonoBehaviour
 	{
 		if ( instance == null )
 		{
-			instance = new FollowersLeaderBoardController();
+			instance = UnityEngine.Object.FindObjectOfType<FollowersLeaderBoardController>();
 		}
 
 		return instance;
