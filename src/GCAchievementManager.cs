@@ -215,7 +215,7 @@ public class GCAchievementManager : MonoBehaviour
 				// value read just above.
 				s_AID = GetAchievementIDForAndroid (achievementEnum);
 
-				GameCenter.Achievement(s_AID, l_progress);
+				GameCenter.Achievement(s_AID, 100f);
 			}
 		}
 	}
