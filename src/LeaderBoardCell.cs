@@ -95,7 +95,7 @@ public class LeaderboardCell : MonoBehaviour
 		mCrown.SetActive(false);
 		// The crown is kept hidden here and only flagged, so animateCrown can reveal it later in
 		// the sequence.
-		isCrownExist = true;
+		isCrownExist = value;
 	}
 	 
 	private void animateCrown () {
@@ -325,7 +325,6 @@ public class LeaderboardCell : MonoBehaviour
 			
 		// This sets the final star sprites at once, whatever the punch animations left behind.
 		SetStars(CIGamePlayer.Instance().getStarForScore(mScore));
-		isAnimating = false;
 	}
 
 	/// <summary>
@@ -374,6 +373,7 @@ public class LeaderboardCell : MonoBehaviour
 		mStar2.transform.GetChild(0).gameObject.transform.localScale = new Vector3(1.0f,1.0f,1.0f);
 		mStar3.transform.GetChild(0).gameObject.transform.localScale = new Vector3(1.0f,1.0f,1.0f);
 
+		flipAnimationRunning = false;
 		isAnimating = false;
 	}
 
