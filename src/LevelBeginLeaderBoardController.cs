@@ -894,7 +894,7 @@ public class LevelBeginLeaderBoardController : MonoBehaviour {
 
         // The crown object is the fifth child of a cell. It is shown on the user's cell and then
         // animated to the top cell's crown position.
-        m_scrollviewGrid.gameObject.transform.GetChild(mUserIndex).gameObject.transform.GetChild(4).gameObject.SetActive(true);
+        m_scrollviewGrid.gameObject.transform.GetChild(mUserIndex + idx).gameObject.transform.GetChild(4).gameObject.SetActive(true);
 
 
         Hashtable moveCrown                 =   new Hashtable();
@@ -904,7 +904,7 @@ public class LevelBeginLeaderBoardController : MonoBehaviour {
         moveCrown["time"]                   =   2.0f;
         moveCrown["oncomplete"]             =   "moveCrownAnimationEnded";
         moveCrown["oncompletetarget"]       =   this.gameObject;
-        iTween.MoveTo(m_scrollviewGrid.gameObject.transform.GetChild(mUserIndex).gameObject.transform.GetChild(4).gameObject, moveCrown);
+        iTween.MoveTo(m_scrollviewGrid.gameObject.transform.GetChild(mUserIndex + idx).gameObject.transform.GetChild(4).gameObject, moveCrown);
     }
 
     private void moveCrownAnimationEnded()
@@ -921,7 +921,7 @@ public class LevelBeginLeaderBoardController : MonoBehaviour {
             // The user's cell index can be out of range after the grid is rebuilt, so failures are
             // swallowed.
             m_scrollviewGrid.gameObject.transform.GetChild(idx).gameObject.transform.GetChild(4).gameObject.SetActive(true);
-            m_scrollviewGrid.gameObject.transform.GetChild(mUserIndex).gameObject.transform.GetChild(4).gameObject.SetActive(false);
+            m_scrollviewGrid.gameObject.transform.GetChild(mUserIndex + idx).gameObject.transform.GetChild(4).gameObject.SetActive(false);
         }
         catch
         {
@@ -1154,7 +1154,7 @@ public class LevelBeginLeaderBoardController : MonoBehaviour {
                 {
                     Dictionary<string, object> p1Dict       =   (Dictionary<string, object>)p1;
                     Dictionary<string, object> p2Dict       =   (Dictionary<string, object>)p2;
-                    return Convert.ToInt16(p2Dict["score"]).CompareTo(Convert.ToInt16(p1Dict["score"]));
+                    return Convert.ToDecimal(p2Dict["score"]).CompareTo(Convert.ToDecimal(p1Dict["score"]));
                 }
                 );
 
@@ -1338,7 +1338,7 @@ public class LevelBeginLeaderBoardController : MonoBehaviour {
                     {
                         Dictionary<string, object>      p1Dict = (Dictionary<string, object>)p1;
                         Dictionary<string, object>      p2Dict = (Dictionary<string, object>)p2;
-                        return Convert.ToInt16(p2Dict["score"]).CompareTo(Convert.ToInt16(p1Dict["score"]));
+                        return Convert.ToDecimal(p2Dict["score"]).CompareTo(Convert.ToDecimal(p1Dict["score"]));
                     }
                 );
             }

@@ -85,7 +85,7 @@ public class LevelCompleteLeaderboardController : MonoBehaviour
                                                 { 
                                                     Dictionary <string, object> priorhighscore = (Dictionary <string, object>)p1;
                                                     Dictionary <string, object> futurehighscore = (Dictionary <string, object>)p2;
-                                                    return Convert.ToInt16(futurehighscore["score"]).CompareTo(Convert.ToInt16(priorhighscore["score"]));
+                                                    return Convert.ToDecimal(futurehighscore["score"]).CompareTo(Convert.ToDecimal(priorhighscore["score"]));
                                                 });
                                         }
                                     }
@@ -95,7 +95,7 @@ public class LevelCompleteLeaderboardController : MonoBehaviour
                                             { 
                                                 Dictionary <string, object> priorhighscore = (Dictionary <string, object>)p1;
                                                 Dictionary <string, object> futurehighscore = (Dictionary <string, object>)p2;
-                                                return Convert.ToInt16(futurehighscore["score"]).CompareTo(Convert.ToInt16(priorhighscore["score"]));
+                                                return Convert.ToDecimal(futurehighscore["score"]).CompareTo(Convert.ToDecimal(priorhighscore["score"]));
                                             });
                                     }
                                 }, true);
@@ -107,7 +107,7 @@ public class LevelCompleteLeaderboardController : MonoBehaviour
                             { 
                                 Dictionary <string, object> priorhighscore = (Dictionary <string, object>)p1;
                                 Dictionary <string, object> futurehighscore = (Dictionary <string, object>)p2;
-                                return Convert.ToInt16(futurehighscore["score"]).CompareTo(Convert.ToInt16(priorhighscore["score"]));
+                                return Convert.ToDecimal(futurehighscore["score"]).CompareTo(Convert.ToDecimal(priorhighscore["score"]));
                             });
                     }
                 });
@@ -127,7 +127,7 @@ public class LevelCompleteLeaderboardController : MonoBehaviour
                                 { 
                                     Dictionary <string, object> priorhighscore = (Dictionary <string, object>)p1;
                                     Dictionary <string, object> futurehighscore = (Dictionary <string, object>)p2;
-                                    return Convert.ToInt16(futurehighscore["score"]).CompareTo(Convert.ToInt16(priorhighscore["score"]));
+                                    return Convert.ToDecimal(futurehighscore["score"]).CompareTo(Convert.ToDecimal(priorhighscore["score"]));
                                 });
                         }
                     }
@@ -137,7 +137,7 @@ public class LevelCompleteLeaderboardController : MonoBehaviour
                             { 
                                 Dictionary <string, object> priorhighscore = (Dictionary <string, object>)p1;
                                 Dictionary <string, object> futurehighscore = (Dictionary <string, object>)p2;
-                                return Convert.ToInt16(futurehighscore["score"]).CompareTo(Convert.ToInt16(priorhighscore["score"]));
+                                return Convert.ToDecimal(futurehighscore["score"]).CompareTo(Convert.ToDecimal(priorhighscore["score"]));
                             });
                     }
                 }, true);
