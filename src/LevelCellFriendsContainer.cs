@@ -22,6 +22,7 @@ public class LevelCellFriendsContainer : MonoBehaviour {
 
 	private List<string>	m_friendsId;
 	private bool	m_isExpanding;
+	private Vector3[]	m_expandOriginalPositions;
 
 	// =============================
 	// Private Types
@@ -46,6 +47,14 @@ public class LevelCellFriendsContainer : MonoBehaviour {
 
 	private void OnEnable()
 	{
+		if (m_isExpanding)
+		{
+			for (int i = 0; i < m_expandOriginalPositions.Length; ++i)
+			{
+				m_friendsTex[i + 1].transform.localPosition = m_expandOriginalPositions[i];
+			}
+			m_isExpanding = false;
+		}
 		ResetFriends();
 	}
 
@@ -120,6 +129,7 @@ public class LevelCellFriendsContainer : MonoBehaviour {
 		Vector3 movedPos2 = originalPos + Vector3.up * m_friendsTex[1].height;
 		Vector3 movedPos3 = originalPos + Vector3.right * m_friendsTex[1].width + Vector3.up * m_friendsTex[1].height;
 
+		m_expandOriginalPositions = new Vector3[] { originalPos1, originalPos2, originalPos3 };
 		m_isExpanding = true;
 		StartCoroutine(MoveObject(friendTrans1, originalPos1, movedPos1, 0.5f));
 		StartCoroutine(MoveObject(friendTrans2, originalPos2, movedPos2, 0.5f));
