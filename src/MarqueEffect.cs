@@ -34,7 +34,7 @@ public class MarqueEffect : MonoBehaviour {
 	{
 		iTween.ValueTo(gameObject, iTween.Hash("from", 1,"to", 0f,"time", 2,"onUpdate", "changeAlphaValue"));
 		
-		iTween.ValueTo(gameObject, iTween.Hash("from", 0,"to", 1f,"time", 2,"onUpdate", "changeAlphaValue"));	
+		iTween.ValueTo(gameObject, iTween.Hash("from", 0,"to", 1f,"time", 2,"delay", 2,"onUpdate", "changeAlphaValue"));	
 	}
 
     void changeAlphaValue(float alpha)
