@@ -73,7 +73,7 @@ public class MessageCell : MonoBehaviour
 
 	void updateCellUI(FollowerCellStatus status)
 	{
-		// Every status hides the follower icon; only kNone shows the Facebook badge.
+		// Only follow and unfollow show the follower icon; only kNone shows the Facebook badge.
 		switch(status)
 		{
 		case FollowerCellStatus.kNone:
@@ -81,12 +81,12 @@ public class MessageCell : MonoBehaviour
 			mFacebookIcon.SetActive(true);
 			break;
 		case FollowerCellStatus.kFollow:
-			mFollowerIcon.SetActive(false);
+			mFollowerIcon.SetActive(true);
 			mFacebookIcon.SetActive(false);
 			mFollowerIcon.GetComponent<UISprite>().spriteName = "follow_icon";
 			break;
 		case FollowerCellStatus.kUnFollow:
-			mFollowerIcon.SetActive(false);
+			mFollowerIcon.SetActive(true);
 			mFacebookIcon.SetActive(false);
 			mFollowerIcon.GetComponent<UISprite>().spriteName = "following_icon";
 			break;
