@@ -133,11 +133,11 @@ public class PowerupManager : MonoBehaviour
 			//local hints list is null fetch from server
 			if(FacebookInterface.SharedInstance().isSessionValid()){
 				//user has logged in to facebook so lets show the friends hint list
-				fetchFriendsHintListFromServer(FacebookInterface.SharedInstance().getInstalledFriendsIds(),(List<object> obj)=>{ retVal=obj;});
+				fetchFriendsHintListFromServer(FacebookInterface.SharedInstance().getInstalledFriendsIds(),(List<object> obj)=>{ if(obj!=null){ retVal.AddRange(obj); } });
 			
 			}else if(FollowersManager.SharedInstance().getTotalNumberOfFollowers() > 0){
 			//user has not logged in to facebook. show followers hint list.
-				fetchFollowersHintListFromServer(FollowersManager.SharedInstance().getCurrentFollowersId(),(List<object> obj)=>{ retVal=obj;});
+				fetchFollowersHintListFromServer(FollowersManager.SharedInstance().getCurrentFollowersId(),(List<object> obj)=>{ if(obj!=null){ retVal.AddRange(obj); } });
 			}
 		}else{
 			retVal=m_friendsHintList;
@@ -176,7 +176,8 @@ public class PowerupManager : MonoBehaviour
 				}
 				}
 				if(m_friendsHintList!=null){
-				retVal=m_friendsHintList;
+				retVal.Clear();
+				retVal.AddRange(m_friendsHintList);
 				}
 			
 			});
@@ -195,7 +196,8 @@ public class PowerupManager : MonoBehaviour
 					}
 					}
 					if(m_friendsHintList!=null){
-					retVal=m_friendsHintList;
+					retVal.Clear();
+					retVal.AddRange(m_friendsHintList);
 					}
 				});
 			}
