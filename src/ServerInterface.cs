@@ -512,9 +512,16 @@ public class ServerInterface : MonoBehaviour
 					
 					// Expects a top-level "message_data" dictionary holding an integer "status"
 					// that maps to eResponseStatus.
-					Dictionary<string,object> responseData = responseDictionary["message_data"] as Dictionary<string,object>;
+					Dictionary<string,object> responseData = null;
+					if(responseDictionary != null && responseDictionary.ContainsKey("message_data"))
+					{
+						responseData = responseDictionary["message_data"] as Dictionary<string,object>;
+					}
 					response.m_data = responseData;
-					response.m_status = (eResponseStatus)System.Convert.ToInt32(responseData["status"]);
+					if(responseData != null && responseData.ContainsKey("status"))
+					{
+						response.m_status = (eResponseStatus)System.Convert.ToInt32(responseData["status"]);
+					}
 				}
 			}
 		}

@@ -69,6 +69,27 @@ public class SlipTests
 	}
 
 	/// <summary>
+	/// A reply that is not the server's JSON still answers the caller, as an empty one does.
+	/// </summary>
+	[Fact]
+	public void ReplyThatIsNotTheServersJsonStillAnswersTheCaller()
+	{
+		ServerResponse answer = null;
+		WWW.RegisterHandler("game-server.example", (url, form) => Encoding.UTF8.GetBytes("<html>Service Unavailable</html>"));
+		try
+		{
+			ServerInterface.SharedInstance().GetLeaderBoard(2, new List<string>(), response => answer = response);
+			Engine.Frame();
+		}
+		finally
+		{
+			GameServerStandIn.Register();
+		}
+		Assert.NotNull(answer);
+		Assert.NotEqual(eResponseStatus.Success, answer.m_status);
+	}
+
+	/// <summary>
 	/// The fingerprint reply lists an unknown product before a known powerup; once the server takes
 	/// the acknowledgement, the powerup is granted once.
 	/// </summary>
