@@ -140,8 +140,10 @@ public class TwitterInterface : MonoBehaviour
 			if( isLoggedIn )
 			{
 				
-				// The byte array is passed as its ToString() text, not as image content.
-				Prime31.TwitterCombo.postStatusUpdate( message, imageData.ToString() );
+				// The image bytes are written to a cache file whose path is passed with the message.
+				string imagePath = System.IO.Path.Combine( Application.temporaryCachePath, "TwitterInterfaceImage" );
+				System.IO.File.WriteAllBytes( imagePath, imageData );
+				Prime31.TwitterCombo.postStatusUpdate( message, imagePath );
 				return;
 			}
 		});

@@ -33,6 +33,9 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>The system's temp folder, where a phone keeps its app cache.</summary>
+		public static string temporaryCachePath { get { return Path.GetTempPath(); } }
+
 		/// <summary>Set by the host: builds the named scene's objects after a LoadLevel.</summary>
 		public static Action<string> SceneBuilder;
 		public static string loadedLevelName { get; internal set; } = "";
