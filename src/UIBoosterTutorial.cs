@@ -32,7 +32,8 @@ public class UIBoosterTutorial : MonoBehaviour {
 
 		setGridCellWidth();
 		mBoosterGrid.GetComponent<BoosterCenterOn>().onFinished = setDescription;
-		getAllBoosters();
+		if (mBoosters == null)
+			getAllBoosters();
 		
 		// The labels and panel start hidden, and the panel fades in over 2 seconds of unscaled
 		// time.
