@@ -324,6 +324,7 @@ public class UIFbSyncScript : MonoBehaviour, AlertBackgroundSpriteProvider
 		}
 		CIUtilities.PlaySound(mClickSound);
 		// The 1.2 s wait lets the 2 s move partly finish before the first device pulse starts.
+		mDeviceAnimState = DeviceAnimStates.eAnimateOne;
 		Invoke("animateDevice",1.2f);
 	}
 	
@@ -387,8 +388,8 @@ public class UIFbSyncScript : MonoBehaviour, AlertBackgroundSpriteProvider
 	void animateDevice()
 	{
 		// Every state except eMoveAll chains the next call through the PunchScale oncomplete;
-		// eMoveAll ends the chain. mDeviceAnimState starts at eNone and nothing in this class
-		// assigns eAnimateOne, so the chain runs only if another part sets the state.
+		// eMoveAll ends the chain. mDeviceAnimState starts at eNone and moveSprites sets
+		// eAnimateOne before the chain starts.
 		switch(mDeviceAnimState)
 		{
 		//Animation For First Device!
