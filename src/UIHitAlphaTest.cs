@@ -60,11 +60,11 @@ public class UIHitAlphaTest : MonoBehaviour
 			return false;
 
 		// Project this position onto the triangle, getting the barycentric coordinate
-		pos -= Vector3.Dot(pos - v1, normal) * normal;
+		pos -= Vector3.Dot(pos - v1, normal.normalized) * normal.normalized;
 		float magnitude = normal.magnitude;
-		float va = Vector3.Cross(v2 - pos, v3 - pos).magnitude / magnitude;
+		float va = Vector3.Dot(Vector3.Cross(v3 - pos, v2 - pos), normal) / (magnitude * magnitude);
 		if (va < 0f || va > 1f) return false;
-		float vb = Vector3.Cross(v3 - pos, v1 - pos).magnitude / magnitude;
+		float vb = Vector3.Dot(Vector3.Cross(v1 - pos, v3 - pos), normal) / (magnitude * magnitude);
 		if (vb < 0f || vb > 1f) return false;
 		float vc = 1f - va - vb;
 		if (vc < 0f || vc > 1f) return false;
