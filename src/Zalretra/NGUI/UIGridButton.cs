@@ -45,7 +45,7 @@ namespace Zalretra.NGUI {
             if(true == mDeferredExecution)
             {
                 UIButton.current	=	this;
-                is_drag				=	true;
+                is_drag				=	false;
                 EventDelegate.Execute(onClick);
                 UIButton.current	=	null;
             }
