@@ -155,11 +155,12 @@ public class ScrollRectEnsureVisible : MonoBehaviour {
 		var slotWidth = ((float) target.gameObject.transform.GetSiblingIndex () / (float) mScrollRect.content.GetChild(0).GetChild(0).childCount);
 		
 		// slotWidth is sibling index over child count, e.g. index 3 of 12 gives 0.25; index 0
-		// gives 0, so the divisions below become infinite or NaN.
+		// gives 0, in which case the divisions below are skipped and the unit stays zero.
 		Vector2 percentPerSlot = Vector2.zero;
 	    
 	    //  getting the unit per slot
-	    percentPerSlot = new Vector2 (offset.x / slotWidth, offset.y / slotWidth);
+	    if (slotWidth > 0f)
+	    	percentPerSlot = new Vector2 (offset.x / slotWidth, offset.y / slotWidth);
 		
 		//  getting the slot size
 		Vector2 slotSize = new Vector2 (slotWidth, slotWidth);
