@@ -418,6 +418,11 @@ public class VCStoreController : MonoBehaviour
 	private void OfferPurchaseHandler (Boolean value)
 	{
 		//disable old activity indicator
+		if (m_scrollviewGrid.transform.childCount == 0)
+		{
+			UpdateCountLabel ();
+			return;
+		}
 		GameObject offerStoreCell = m_scrollviewGrid.transform.GetChild (0).gameObject;
 		offerStoreCell.GetComponent<OfferStoreCell>().StopAnimating();
 		if (value)
