@@ -72,20 +72,20 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
 					continue;
 				}
 				else if(!CIGameManager.Instance().shouldPassthroughCell(j+the_GridSize)){
-					int topLeft = CIGameEngine.Instance().getBottomLeft(j,the_GridSize);
-					int topRight = CIGameEngine.Instance().getBottomRight(j,the_GridSize);
-					if(topLeft>=0 && CIGameManager.Instance().shouldPassthroughCell(topLeft)){
-						destIndex = topLeft;
-					}else if(topRight>=0 && CIGameManager.Instance().shouldPassthroughCell(topRight)){
+					int bottomLeft = CIGameEngine.Instance().getBottomLeft(j,the_GridSize);
+					int bottomRight = CIGameEngine.Instance().getBottomRight(j,the_GridSize);
+					if(bottomLeft>=0 && CIGameManager.Instance().shouldPassthroughCell(bottomLeft)){
+						destIndex = bottomLeft;
+					}else if(bottomRight>=0 && CIGameManager.Instance().shouldPassthroughCell(bottomRight)){
 						// A letter pulled diagonally from the row being cleared is turned back
 						// into a normal tile.
-						if(row==topRight/the_GridSize){
-							if(CIGameManager.Instance().isSpecialTile(CIGameManager.Instance().mCellData[topRight].mType)){
+						if(row==bottomRight/the_GridSize){
+							if(CIGameManager.Instance().isSpecialTile(CIGameManager.Instance().mCellData[bottomRight].mType)){
 
 							}
-							CIGameManager.Instance().mCellData[topRight].mType = CICellType.eNormalTile;
+							CIGameManager.Instance().mCellData[bottomRight].mType = CICellType.eNormalTile;
 						}
-						destIndex = topRight;
+						destIndex = bottomRight;
 					}
 					else{//no need to check for inverted board. that is handled above.
 						pathAvailable=false;
@@ -301,12 +301,12 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
 					continue;
 				}
 				else if(!CIGameManager.Instance().shouldPassthroughCell(j+the_GridSize)){
-					int topLeft = CIGameEngine.Instance().getBottomLeft(j,the_GridSize);
-					int topRight = CIGameEngine.Instance().getBottomRight(j,the_GridSize);
-					if(topLeft>=0 && CIGameManager.Instance().shouldPassthroughCell(topLeft)){
-						destIndex = topLeft;
-					}else if(topRight>=0 && CIGameManager.Instance().shouldPassthroughCell(topRight)){
-						destIndex = topRight;
+					int bottomLeft = CIGameEngine.Instance().getBottomLeft(j,the_GridSize);
+					int bottomRight = CIGameEngine.Instance().getBottomRight(j,the_GridSize);
+					if(bottomLeft>=0 && CIGameManager.Instance().shouldPassthroughCell(bottomLeft)){
+						destIndex = bottomLeft;
+					}else if(bottomRight>=0 && CIGameManager.Instance().shouldPassthroughCell(bottomRight)){
+						destIndex = bottomRight;
 					}
 					else{//no need to check for inverted board. that is handled above.
 						pathAvailable=false;
@@ -387,12 +387,12 @@ public partial class CIGameScreen : MonoBehaviour, AlertBackgroundSpriteProvider
 						// diagonal step is taken, so later rows are read from the new column.
 						k = (col%the_GridSize)+l*the_GridSize;
 						if(CIGameManager.Instance().isEmptyTile(k) ){
-							int topLeft = CIGameEngine.Instance().getBottomLeft(k,the_GridSize);
-							int topRight = CIGameEngine.Instance().getBottomRight(k,the_GridSize);
-							if(topLeft>=0 && CIGameManager.Instance().shouldPassthroughCell(topLeft)){
-								k=topLeft;
-							}else if(topRight>=0 && CIGameManager.Instance().shouldPassthroughCell(topRight)){
-								k=topRight;
+							int bottomLeft = CIGameEngine.Instance().getBottomLeft(k,the_GridSize);
+							int bottomRight = CIGameEngine.Instance().getBottomRight(k,the_GridSize);
+							if(bottomLeft>=0 && CIGameManager.Instance().shouldPassthroughCell(bottomLeft)){
+								k=bottomLeft;
+							}else if(bottomRight>=0 && CIGameManager.Instance().shouldPassthroughCell(bottomRight)){
+								k=bottomRight;
 							}
 							else{
 								// An empty tile with no usable diagonal is skipped, not treated as
