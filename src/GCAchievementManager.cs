@@ -203,10 +203,6 @@ public class GCAchievementManager : MonoBehaviour
 			
 			GCAchievementTriggeringCondition achievementEnum = (GCAchievementTriggeringCondition)l_id;
 			bool l_isComlpeted = (bool)GetAchievementParameterValue(achievementEnum, AchievementParam.kAchievementParamIsCompleted);
-			// Numbers from MiniJSON may come back as long or double, so they go through
-			// Convert.ToDecimal before the int cast.
-			int l_progress = (int)Convert.ToDecimal(GetAchievementParameterValue(achievementEnum, AchievementParam.kAchievementParamProgress));
-			
 			
 			if(l_isComlpeted)
 			{
