@@ -592,13 +592,13 @@ public void skipTutorial(){
 			{
 				// With nothing completed, entry 0 is read only as a placeholder. The next id is
 				// then forced to 0, meaning the first lesson.
-				Dictionary<string, object> test = (Dictionary<string, object>)CIGameEngine.Instance().mTutorials[(int)CIGamePlayer.Instance().mCompletedTutorial == 0 ?0:(int)CIGamePlayer.Instance().mCompletedTutorial-1];
+				Dictionary<string, object> lesson = (Dictionary<string, object>)CIGameEngine.Instance().mTutorials[(int)CIGamePlayer.Instance().mCompletedTutorial == 0 ?0:(int)CIGamePlayer.Instance().mCompletedTutorial-1];
 				// Zero-based index of the next lesson: next_tutorial minus one, or 0 when nothing
 				// is completed.
-				int tutorialID = (int)CIGamePlayer.Instance().mCompletedTutorial == 0? 0: System.Convert.ToInt32(test["next_tutorial"])-1;			
+				int tutorialID = (int)CIGamePlayer.Instance().mCompletedTutorial == 0? 0: System.Convert.ToInt32(lesson["next_tutorial"])-1;			
 				if(CIGameEngine.Instance().mTutorials.Count> tutorialID){
-					test = (Dictionary<string, object>)CIGameEngine.Instance().mTutorials[tutorialID];
-					int level = System.Convert.ToInt32(test["level"]);
+					lesson = (Dictionary<string, object>)CIGameEngine.Instance().mTutorials[tutorialID];
+					int level = System.Convert.ToInt32(lesson["level"]);
 					// Only a lesson that belongs to the requested level is shown. Later lessons
 					// wait until their level is played.
 					if(level == inLevel){
@@ -655,11 +655,11 @@ public void skipTutorial(){
 	public void showNextTutorial(){
 		if(hasTutorialForLevel(CIGamePlayer.Instance().mCurrentLevel)){
 			isTutorialDisplayCompleted = false;
-			Dictionary<string, object> test = (Dictionary<string, object>) CIGameEngine.Instance().mTutorials[(int) CIGamePlayer.Instance().mCompletedTutorial == 0 ?0: (int)CIGamePlayer.Instance().mCompletedTutorial-1];
+			Dictionary<string, object> lesson = (Dictionary<string, object>) CIGameEngine.Instance().mTutorials[(int) CIGamePlayer.Instance().mCompletedTutorial == 0 ?0: (int)CIGamePlayer.Instance().mCompletedTutorial-1];
 
 			// One-based id to start: 1 when nothing is completed, otherwise the completed lesson's
 			// next_tutorial.
-			int tutorialID = (int)CIGamePlayer.Instance().mCompletedTutorial == 0?1: System.Convert.ToInt32(test["next_tutorial"]);
+			int tutorialID = (int)CIGamePlayer.Instance().mCompletedTutorial == 0?1: System.Convert.ToInt32(lesson["next_tutorial"]);
 			// Boosters stay hidden during lessons 1, 24, 25 and 27.
 			mShouldHideBoosters= (tutorialID == 1 || tutorialID == 24 || tutorialID == 25 || tutorialID == 27)?true:false;
 			if(CIGameEngine.Instance().mTutorials.Count>=tutorialID){
