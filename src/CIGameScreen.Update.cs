@@ -444,16 +444,16 @@ public partial class CIGameScreen : MonoBehaviour , AlertBackgroundSpriteProvide
 					}
 					else
 					{
-						int right_index = CIGameEngine.Instance().getBottomLeft(cellCheck, gridSize);
-						int left_index = CIGameEngine.Instance().getBottomRight(cellCheck, gridSize);
+						int left_index = CIGameEngine.Instance().getBottomLeft(cellCheck, gridSize);
+						int right_index = CIGameEngine.Instance().getBottomRight(cellCheck, gridSize);
 						
-						if(right_index >= 0 && CIGameManager.Instance().isVacantTile(right_index))
-						{
-							chosenCell = right_index;		
-						}
-						else if(left_index >= 0 && CIGameManager.Instance().isVacantTile(left_index))
+						if(left_index >= 0 && CIGameManager.Instance().isVacantTile(left_index))
 						{
 							chosenCell = left_index;		
+						}
+						else if(right_index >= 0 && CIGameManager.Instance().isVacantTile(right_index))
+						{
+							chosenCell = right_index;		
 						}	
 						else
 						{
@@ -494,16 +494,16 @@ public partial class CIGameScreen : MonoBehaviour , AlertBackgroundSpriteProvide
 					}
 					else
 					{
-						int right_index = CIGameEngine.Instance().getTopLeft(cellCheck, gridSize);
-						int left_index = CIGameEngine.Instance().getTopRight(cellCheck, gridSize);
+						int left_index = CIGameEngine.Instance().getTopLeft(cellCheck, gridSize);
+						int right_index = CIGameEngine.Instance().getTopRight(cellCheck, gridSize);
 						
-						if(right_index >= 0 && CIGameManager.Instance().isVacantTile(right_index))
-						{
-							chosenCell = right_index;		
-						}
-						else if(left_index >= 0 && CIGameManager.Instance().isVacantTile(left_index))
+						if(left_index >= 0 && CIGameManager.Instance().isVacantTile(left_index))
 						{
 							chosenCell = left_index;		
+						}
+						else if(right_index >= 0 && CIGameManager.Instance().isVacantTile(right_index))
+						{
+							chosenCell = right_index;		
 						}	
 						else
 						{
