@@ -97,13 +97,10 @@ public class MenuTests
 	{
 		// A launch with no unfinished game and no weather alert seen opens the menu.
 		CIGamePlayer.Instance().deleteGame();
-		CIGamePlayer.Instance().mIsLaunchImageLoaded = false;
 		PlayerPrefs.DeleteKey("weatherAlertShowed");
-		PlayerPrefs.SetInt("enableRemoteNotification", 1);
 		try
 		{
-			Scenes.Start(Application.persistentDataPath);
-			Engine.Run(10);
+			TestGame.Launch();
 			CIMenuController menu = UnityEngine.Object.FindObjectOfType<CIMenuController>();
 			int faults = Engine.ExceptionCount;
 			menu.aboutAction();

@@ -43,10 +43,19 @@ static class TestGame
 	/// </summary>
 	public static void StartGameScreen()
 	{
-		// Each launch shows its launch image again, and only then leaves the loading scene.
-		CIGamePlayer.Instance().mIsLaunchImageLoaded = false;
 		PlayerPrefs.SetInt("weatherAlertShowed", 1);
 		PlayerPrefs.SetInt("LifeGifted", 1);
+		Launch();
+	}
+
+	/// <summary>
+	/// A launch of the game on the test data folder, with the push prompt already seen, run for ten
+	/// seconds.
+	/// </summary>
+	public static void Launch()
+	{
+		// Each launch shows its launch image again, and only then leaves the loading scene.
+		CIGamePlayer.Instance().mIsLaunchImageLoaded = false;
 		PlayerPrefs.SetInt("enableRemoteNotification", 1);
 		Scenes.Start(Application.persistentDataPath);
 		Engine.Run(10);
