@@ -255,7 +255,7 @@ public class BoosterOfferIAPDialog : MonoBehaviour
             if (mOfferLocation == OfferLocation.kOfferLocationGameScreen)
             {
                 listInGameBoosters = (List<object>)dictionary["in_game_boosters"];
-                for (int i = 0; i < listInGameBoosters.Count - 1; i++)
+                for (int i = 0; i < listInGameBoosters.Count; i++)
                 {
                     intBoosterId = Convert.ToInt32(listInGameBoosters[i]);
                     // Booster ids may be negative, and their absolute value is used to look up the

@@ -61,6 +61,39 @@ public class ServicesTests
 	}
 
 	/// <summary>
+	/// On level 1's game screen (boosters -101, -102, -105 and 107) the booster offered is a used-up
+	/// one, the last of the list too.
+	/// </summary>
+	[Fact]
+	public void GameScreenOfferNamesTheUsedUpBoosterWhereverItStandsInTheList()
+	{
+		PowerupManager powerups = PowerupManager.SharedInstance();
+		BoosterOfferIAPDialog offer = BoosterOfferIAPDialog.SharedInstance();
+		int[] ids = { 101, 102, 105, 107 };
+		int[] counts = Array.ConvertAll(ids, id => Convert.ToInt32(powerups.GetPowerupValue(id, PowerupParam.kPowerupParamValue)));
+		CIGamePlayer.Instance().mCurrentLevel = 1;
+		offer.setOfferLocation(OfferLocation.kOfferLocationGameScreen);
+		try
+		{
+			foreach (int usedUp in new[] { 105, 107 })
+			{
+				for (int i = 0; i < ids.Length; i++)
+				{
+					powerups.AddPowerup(ids[i], (ids[i] == usedUp ? 0 : 1) - Convert.ToInt32(powerups.GetPowerupValue(ids[i], PowerupParam.kPowerupParamValue)));
+				}
+				Assert.Equal(usedUp == 105 ? -105 : 107, offer.unAvailableGameBoosterId());
+			}
+		}
+		finally
+		{
+			for (int i = 0; i < ids.Length; i++)
+			{
+				powerups.AddPowerup(ids[i], counts[i] - Convert.ToInt32(powerups.GetPowerupValue(ids[i], PowerupParam.kPowerupParamValue)));
+			}
+		}
+	}
+
+	/// <summary>
 	/// With ads switched on by the game settings, each launch is a chance for an ad; the network
 	/// never has one, so none is shown and the chances are only counted.
 	/// </summary>
