@@ -1093,9 +1093,9 @@ public class CIPowerupUsageHintController : MonoBehaviour {
 			return bCanShowTip;
 		}
 		
-		// Random.Range with ints excludes the upper bound, so this yields 1..6.
-		mTutorialState = (TutorialState)UnityEngine.Random.Range(1, 7);
-		mPowerupButtonIndex = (int)mTutorialState;
+		// Random.Range with ints excludes the upper bound, so this yields the power-up IDs 101..106.
+		mTutorialState = (TutorialState)(100 + UnityEngine.Random.Range(1, 7));
+		mPowerupButtonIndex = getButtonIndexFromID((int)mTutorialState);
 
 		string description_string = getDescription();
 		UILabel description = mTutorialDescription.GetComponent<UILabel>();

@@ -32,8 +32,6 @@ public class LikeUsAnimation : MonoBehaviour {
 		{
 			bonusLabelObject.GetComponent<UILabel>().text = CILocalizationManager.Instance().Get("default_LikeUsBonusLabel");
 		}
-	
-		bonusLabelObject.GetComponent<UILabel>().text = string.Empty;
 	}
 	
 	/// <summary>

@@ -725,3 +725,62 @@ public class InvertedBoardTests
 		}
 	}
 }
+
+/// <summary>
+/// The dialogs of the game screen as the host builds it.
+/// </summary>
+public class GameScreenDialogTests
+{
+	static GameScreenDialogTests()
+	{
+		TestGame.Load();
+	}
+
+	/// <summary>
+	/// A tip for a booster picked at random shows that booster's description.
+	/// </summary>
+	[Fact]
+	public void TestTipShowsTheDescriptionOfABooster()
+	{
+		for (int id = 101; id <= 107; id++)
+		{
+			PlayerPrefs.SetInt("shownHintFor" + id, 1);
+		}
+		try
+		{
+			TestGame.BeginLevel(3);
+			CIPowerupUsageHintController tip = CIPowerupUsageHintController.Instance();
+			tip.showTestTutorial();
+			Engine.Run(1);
+			Assert.InRange((int)tip.mTutorialState, 101, 106);
+			Assert.NotEmpty(tip.mTutorialDescription.GetComponent<UILabel>().text);
+			tip.endTutorial();
+		}
+		finally
+		{
+			Engine.Reset();
+			Scenes.Stop();
+		}
+	}
+
+	/// <summary>
+	/// The like-us prompt that a signed-in player gets after a won level shows its bonus line.
+	/// </summary>
+	[Fact]
+	public void LikeUsPromptShowsItsBonusLine()
+	{
+		try
+		{
+			CILevelCompleteController complete = TestGame.BeginLevel(1).mLevelComplete.GetComponent<CILevelCompleteController>();
+			typeof(CILevelCompleteController).GetMethod("showLikeUs", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(complete, null);
+			Engine.Run(2);
+			LikeUsAnimation likeUs = UnityEngine.Object.FindObjectOfType<LikeUsAnimation>();
+			Assert.NotEmpty(likeUs.bonusLabelObject.GetComponent<UILabel>().text);
+		}
+		finally
+		{
+			Engine.Reset();
+			Scenes.Stop();
+		}
+	}
+}
