@@ -400,11 +400,10 @@ public class FollowersManager : System.IDisposable {
 					List<object> allLevels = followerDict2.ContainsKey("levels") ? (List<object>)followerDict2["levels"] : new List<object>();
 					// add the new level if not alredy added.
 					long levelValue = System.Convert.ToInt64(CIGamePlayer.Instance().mCurrentLevel);
-					// The check uses long to match values loaded from JSON, but the add stores an
-					// int, so the list can hold both types until the next save and reload.
+					// Checked and stored as long, the type of values loaded from JSON.
 					bool containsCheck = allLevels.Contains(levelValue);
 					if(!containsCheck){
-						allLevels.Add(CIGamePlayer.Instance().mCurrentLevel);
+						allLevels.Add(levelValue);
 					}
 					((Dictionary<string, object>)mFollowersList[i])["levels"] = allLevels;
 					alreadyInList = true;
@@ -418,7 +417,7 @@ public class FollowersManager : System.IDisposable {
 			followerDict["name"] = name;
 			followerDict["status"] = 0;
 			List<object> allLevels = new List<object>();
-			allLevels.Add(CIGamePlayer.Instance().mCurrentLevel);
+			allLevels.Add(System.Convert.ToInt64(CIGamePlayer.Instance().mCurrentLevel));
 			followerDict["levels"] = allLevels;
 			mFollowersList.Add(followerDict);
 		}

@@ -129,6 +129,22 @@ public class SlipTests
 		Assert.Equal(1, Convert.ToInt32(file["dirtyBit"]));
 	}
 
+	/// <summary>
+	/// An id unfollowed on a level, whether followed before or not, is at once among that level's
+	/// unfollowed ids that the level-begin leaderboard asks for.
+	/// </summary>
+	[Fact]
+	public void UnfollowedIdIsAmongItsLevelsUnfollowedIdsAtOnce()
+	{
+		FollowersManager followers = (FollowersManager)Activator.CreateInstance(typeof(FollowersManager), true);
+		CIGamePlayer.Instance().mCurrentLevel = 4;
+		followers.followFid("210987654321", "Bo Kim");
+		followers.unFollowFid("210987654321", "Bo Kim");
+		followers.unFollowFid("310987654321", "Cy Park");
+		Assert.Contains("210987654321", followers.getCurrentUnFollowersIdForLevel(4));
+		Assert.Contains("310987654321", followers.getCurrentUnFollowersIdForLevel(4));
+	}
+
 	[Fact]
 	public void BothBotListsHoldElevenBots()
 	{
