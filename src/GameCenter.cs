@@ -19,8 +19,9 @@ public class GameCenter : MonoBehaviour
 	void Awake() 
 	{
 		// Set here as well, so a GameCenter placed in a scene becomes the shared instance without
-		// creating another.
+		// creating another; either way Play Games becomes Social's platform before any sign-in.
 		s_globalRef = this;
+		PlayGamesPlatform.Activate();
 	}
 
 	// Use this for initialization
@@ -54,8 +55,8 @@ public class GameCenter : MonoBehaviour
 		});
 	}
 	/// <summary>
-	/// Creates the component on first use under the shared interface parent and activates Play
-	/// Games as Social's platform before any sign-in.
+	/// Creates the component on first use under the shared interface parent; its Awake activates
+	/// Play Games.
 	/// </summary>
 	public static GameCenter SharedInstance()
 	{
@@ -64,7 +65,6 @@ public class GameCenter : MonoBehaviour
 			GameObject gcObject=new GameObject("GameCenterInterface");
 			gcObject.transform.parent=gameObject.transform;
 			s_globalRef = gcObject.AddComponent<GameCenter>() ;
-			PlayGamesPlatform.Activate();
 		}
 		return s_globalRef;
 	}
