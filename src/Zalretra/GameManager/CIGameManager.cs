@@ -1005,8 +1005,7 @@ namespace Zalretra.GameManager
 		/// </summary>
 		private int getNextNormalCell()
 		{
-			System.Random rand = new System.Random ();
-			int returnIndex = rand.Next () % (mGridSize * mGridSize);
+			int returnIndex = UnityEngine.Random.Range (0, mGridSize * mGridSize);
 			int offset = returnIndex;
 			for (int i = 0; i < mGridSize * mGridSize; i++) 
 			{
@@ -3064,8 +3063,7 @@ namespace Zalretra.GameManager
 			{
 				while(true)
 				{
-					System.Random rand = new System.Random ();
-					int index = rand.Next () % preset_words.Count;
+					int index = UnityEngine.Random.Range (0, preset_words.Count);
 					string thisWord = (string)preset_words [index];
 					if (thisWord.IndexOfAny (zeroPriorityLettersArray) != -1) 
 					{
