@@ -70,7 +70,8 @@ public class ServicesTests
 		PowerupManager powerups = PowerupManager.SharedInstance();
 		BoosterOfferIAPDialog offer = BoosterOfferIAPDialog.SharedInstance();
 		int[] ids = { 101, 102, 105, 107 };
-		int[] counts = Array.ConvertAll(ids, id => Convert.ToInt32(powerups.GetPowerupValue(id, PowerupParam.kPowerupParamValue)));
+		Func<int, int> countOf = id => Convert.ToInt32(powerups.GetPowerupValue(id, PowerupParam.kPowerupParamValue));
+		int[] counts = Array.ConvertAll(ids, id => countOf(id));
 		CIGamePlayer.Instance().mCurrentLevel = 1;
 		offer.setOfferLocation(OfferLocation.kOfferLocationGameScreen);
 		try
@@ -79,7 +80,7 @@ public class ServicesTests
 			{
 				for (int i = 0; i < ids.Length; i++)
 				{
-					powerups.AddPowerup(ids[i], (ids[i] == usedUp ? 0 : 1) - Convert.ToInt32(powerups.GetPowerupValue(ids[i], PowerupParam.kPowerupParamValue)));
+					powerups.AddPowerup(ids[i], (ids[i] == usedUp ? 0 : 1) - countOf(ids[i]));
 				}
 				Assert.Equal(usedUp == 105 ? -105 : 107, offer.unAvailableGameBoosterId());
 			}
@@ -88,7 +89,7 @@ public class ServicesTests
 		{
 			for (int i = 0; i < ids.Length; i++)
 			{
-				powerups.AddPowerup(ids[i], counts[i] - Convert.ToInt32(powerups.GetPowerupValue(ids[i], PowerupParam.kPowerupParamValue)));
+				powerups.AddPowerup(ids[i], counts[i] - countOf(ids[i]));
 			}
 		}
 	}
